@@ -15,6 +15,7 @@ namespace SetupSqlExpress
         public long downloadsize = 0;
         public Exception lastException;
         public bool done = false;
+        public string downloadurl = "https://www.vendor.example/downloads/installerfiles/sqlexpress/sqlexpr.exe";
 
         protected override void Dispose(bool disposing)
         {
@@ -133,6 +134,7 @@ namespace SetupSqlExpress
         public void StartDownloading()
         {
             done = false;
+            lastException = null;
             this.progressBar1.Value = 0;
             this.groupBox1.Visible = true;
             System.Threading.Thread downloadthread = new System.Threading.Thread(new System.Threading.ThreadStart(DoDownload));
@@ -168,7 +170,7 @@ namespace SetupSqlExpress
                 destinationfile = new FileStream(temppath, FileMode.Create);
                 bw = new BinaryWriter(destinationfile);
 
-                WebRequest wreq = WebRequest.Create("https://www.vendor.example/downloads/installerfiles/sqlexpress/sqlexpr.exe");
+                WebRequest wreq = WebRequest.Create(downloadurl);
 
                 webresponse = wreq.GetResponse();
                 this.downloadsize = webresponse.ContentLength;

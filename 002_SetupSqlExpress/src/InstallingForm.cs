@@ -36,24 +36,7 @@ namespace SetupSqlExpress
             this.timer1.Stop();
             // do all the setup
             string newsapwd = Guid.NewGuid().ToString("n") + "!!#%1";
-
-            System.Diagnostics.Process p = new System.Diagnostics.Process();
-            p.StartInfo.WorkingDirectory = Application.StartupPath;
-            p.StartInfo.FileName = Path.Combine(Application.StartupPath, "sqlexpr.exe");
-
-            StringBuilder cmdlineparams = new StringBuilder();
-            cmdlineparams.AppendFormat(" SECURITYMODE=SQL ");
-            cmdlineparams.AppendFormat(" SAPWD=\"" + newsapwd + "\"");
-            cmdlineparams.AppendFormat(" INSTANCENAME=SMARTERTICKET ");
-            p.StartInfo.Arguments = string.Format("/qb ADDLOCAL=\"SQL_Engine,SQL_Data_Files,Client_Components\" {0}", cmdlineparams.ToString());
-            p.StartInfo.UseShellExecute = false;
-
-            p.Start();
-            while (!p.HasExited)
-            {
-                System.Threading.Thread.Sleep(10);
-                Application.DoEvents();
-            }
+            RunInstaller(newsapwd);
 
             this.CreateDBLabel.Visible = true;
             Application.DoEvents();
@@ -131,6 +114,30 @@ namespace SetupSqlExpress
             }
             Application.Exit();
 
+        }
+
+        /// <summary>
+        /// Runs the downloaded installer silently as instance SMARTERTICKET and waits for it to end.
+        /// </summary>
+        public void RunInstaller(string newsapwd)
+        {
+            System.Diagnostics.Process p = new System.Diagnostics.Process();
+            p.StartInfo.WorkingDirectory = Application.StartupPath;
+            p.StartInfo.FileName = Path.Combine(Application.StartupPath, "SQLExpr.exe");
+
+            StringBuilder cmdlineparams = new StringBuilder();
+            cmdlineparams.AppendFormat(" SECURITYMODE=SQL ");
+            cmdlineparams.AppendFormat(" SAPWD=\"" + newsapwd + "\"");
+            cmdlineparams.AppendFormat(" INSTANCENAME=SMARTERTICKET ");
+            p.StartInfo.Arguments = string.Format("/qb ADDLOCAL=\"SQL_Engine,SQL_Data_Files,Client_Components\" {0}", cmdlineparams.ToString());
+            p.StartInfo.UseShellExecute = false;
+
+            p.Start();
+            while (!p.HasExited)
+            {
+                System.Threading.Thread.Sleep(10);
+                Application.DoEvents();
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -35,7 +35,7 @@ namespace SetupSqlExpress
                 int intInstances = 0;
                 foreach (string strKeyName in strKeyArray)
                 {
-                    if (strKeyName.StartsWith("MSSQL."))
+                    if (strKeyName.StartsWith("MSSQL.", StringComparison.OrdinalIgnoreCase))
                         intInstances++;
                 }
 
@@ -47,7 +47,7 @@ namespace SetupSqlExpress
                 int intBuiltInstances = 0;
                 foreach (string strKeyName in strKeyArray)
                 {
-                    if (strKeyName.StartsWith("MSSQL."))
+                    if (strKeyName.StartsWith("MSSQL.", StringComparison.OrdinalIgnoreCase))
                     {
                         using (Microsoft.Win32.RegistryKey sqlKey = RegKey.OpenSubKey(strKeyName.ToString(), false))  // Open for Read Only (false)
                             strInstanceArray[intBuiltInstances] = (string)sqlKey.GetValue("");  // "" = default value key
@@ -114,6 +114,11 @@ namespace SetupSqlExpress
             catch (ManagementException e)
             {
                 System.Console.WriteLine("Error: " + e.ErrorCode + ", " + e.Message);
+                return false;
+            }
+            catch (NotImplementedException)
+            {
+                // WMI is not there (Mono): the same answer as when it finds nothing
                 return false;
             }
         }

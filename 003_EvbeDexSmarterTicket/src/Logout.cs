@@ -136,7 +136,7 @@ namespace EvbeDex.SmarterTicket
 				{
 					int oldAgentId = ticket.AgentID;
 					// Transfer the ticket, and keep the sender the same, no replacement agent
-					Ticket.TransferTicket(ticket.TicketNumber, 0, group.GroupID, "", Ticket.BoolOption.Unchecked, Ticket.BoolOption.Unchecked, true);
+					Ticket.TransferTicket(ticket.TicketNumber, 0, group.GroupID, "", Ticket.BoolOption.Leave, Ticket.BoolOption.Leave, true);
 					// The ticket is reloaded because the transfer may assign it to another agent.
 					// It is forwarded only when a different, nonzero agent now holds it.
 					Ticket t2 = Ticket.Get(ticket.TicketNumber);

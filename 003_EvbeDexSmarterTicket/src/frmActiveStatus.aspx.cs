@@ -74,7 +74,7 @@ namespace EvbeDex.SmarterTicket
 					int agentId = int.Parse(Request.QueryString["groupid"]);
 					Agent.Logout_Group(AgentId, agentId);
 					// Don't retain any actions in the querystring
-					Response.Redirect("frmactivestatus.aspx?agentid=" + AgentId.ToString());
+					Response.Redirect("frmActiveStatus.aspx?agentid=" + AgentId.ToString());
 					return;
 				}
 				else if (action == "start")
@@ -83,7 +83,7 @@ namespace EvbeDex.SmarterTicket
 					int agentId= int.Parse(Request.QueryString["groupid"]);
 					Agent.Activate(AgentId, agentId);
 					// Don't retain any actions in the querystring
-					Response.Redirect("frmactivestatus.aspx?agentid=" + AgentId.ToString());
+					Response.Redirect("frmActiveStatus.aspx?agentid=" + AgentId.ToString());
 					return;
 				}
 			}
@@ -136,13 +136,13 @@ namespace EvbeDex.SmarterTicket
 				{
 					dr["img"] = Global.SelectedSkinVPath + "Images/Misc/DotGreenOn.gif";
 					dr["GroupStatus"] = PageString("StatusOn");
-					dr["ActionLink"] = string.Format("<a href=\"frmactivestatus.aspx?agentid={0}&action=stop&groupid={1}\">{2}</a>", agentId, group.GroupID, PageString("StopOne"));
+					dr["ActionLink"] = string.Format("<a href=\"frmActiveStatus.aspx?agentid={0}&action=stop&groupid={1}\">{2}</a>", agentId, group.GroupID, PageString("StopOne"));
 				}
 				else
 				{
 					dr["img"] = Global.SelectedSkinVPath + "Images/Misc/DotRedOn.gif";
 					dr["GroupStatus"] = PageString("StatusOff");
-					dr["ActionLink"] = string.Format("<a href=\"frmactivestatus.aspx?agentid={0}&action=start&groupid={1}\">{2}</a>", agentId, group.GroupID, PageString("StartOne"));
+					dr["ActionLink"] = string.Format("<a href=\"frmActiveStatus.aspx?agentid={0}&action=start&groupid={1}\">{2}</a>", agentId, group.GroupID, PageString("StartOne"));
 				}
 				dt.Rows.Add(dr);
 			}
@@ -153,14 +153,14 @@ namespace EvbeDex.SmarterTicket
 		{
 			Agent.ActivateAll(AgentId);
 			// Don't retain any actions in the querystring
-			Response.Redirect("frmactivestatus.aspx?agentid=" + AgentId.ToString());
+			Response.Redirect("frmActiveStatus.aspx?agentid=" + AgentId.ToString());
 		}
 
 		private void StopAll_Click(object sender, System.EventArgs e)
 		{
 			Agent.Logout_AllGroups(AgentId);
 			// Don't retain any actions in the querystring
-			Response.Redirect("frmactivestatus.aspx?agentid=" + AgentId.ToString());
+			Response.Redirect("frmActiveStatus.aspx?agentid=" + AgentId.ToString());
 		}
 	}
 }

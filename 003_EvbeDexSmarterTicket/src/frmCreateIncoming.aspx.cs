@@ -75,7 +75,7 @@ namespace EvbeDex.SmarterTicket
 
 				if (UserHelper.CurrentAgent != null && ((Agent)UserHelper.CurrentAgent).AgentID != 0)
 				{
-					string s = AgentSetting.GetSetting(((Agent)UserHelper.CurrentAgent).AgentID, AgentSetting.AgentSettingKeys.fcb_break_mode);
+					string s = AgentSetting.GetSetting(((Agent)UserHelper.CurrentAgent).AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode);
 					if (s == "paragraph")
 						txtBody.BreakMode = FreeTextBoxControls.BreakMode.Paragraph;
 					else
@@ -328,7 +328,7 @@ namespace EvbeDex.SmarterTicket
 			ticket.Save();
 			reply.Save();
 			
-			Ticket.AssignTicket(ticket.TicketNumber, agentId, groupId, Ticket.BoolOption.NotSet, Ticket.BoolOption.NotSet);
+			Ticket.AssignTicket(ticket.TicketNumber, agentId, groupId, Ticket.BoolOption.Leave, Ticket.BoolOption.Leave);
 			ticket.Load(ticket.TicketNumber);
 			// Set the original group assignment so that it is known where this ticket
 			// originated historically

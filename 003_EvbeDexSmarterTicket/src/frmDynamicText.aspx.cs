@@ -10,7 +10,6 @@ using EvbeDex.SmarterTicket;
 using EvbeDex.SmarterTicket.HelperClasses;
 using EvbeDex.SmarterTicket.Data;
 using EvbeDex.Web;
-using GlobalResources;
 using System.Globalization;
 
 namespace EvbeDex.SmarterTicket

@@ -83,7 +83,7 @@ namespace EvbeDex.SmarterTicket
 
 		private void btnBack_Click(object sender, EventArgs e)
 		{
-			Response.Redirect(WebPath.VirtualAppPath + "default.aspx");		
+			Response.Redirect(WebPath.VirtualAppPath + "Default.aspx");		
 		}
 	}
 }

@@ -9,7 +9,7 @@ using EvbeDex.SmarterTicket.HelperClasses;
 using EvbeDex.SmarterTicket.UserControls;
 using EvbeDex.SmarterTicket;
 using EvbeDex.SmarterTicket.Data;
-using GlobalResources;
+using EvbeDex.Web;
 using Com.Keyoti.RapidSpell;
 
 namespace EvbeDex.SmarterTicket

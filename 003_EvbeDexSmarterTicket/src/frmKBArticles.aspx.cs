@@ -12,7 +12,6 @@ using EvbeDex.SmarterTicket.HelperClasses;
 using EvbeDex.SmarterTicket.UserControls;
 using EvbeDex.SmarterTicket.Data;
 using EvbeDex.Web;
-using GlobalResources;
 using System.Web.Security;
 using System.Globalization;
 

@@ -39,11 +39,11 @@ namespace EvbeDex.SmarterTicket
 			{
 				try
 				{
-					this.txtNumRecentlyEdited.Text = this.Global.Settings.DB_KBMaxRecentlyChanged.ToString();
-					this.txtNumPopularPerCategory.Text = this.Global.Settings.DB_KBMaxPopularItems.ToString();
-					this.txtNumSearchResults.Text = this.Global.Settings.DB_KBMaxSearchResults.ToString();
-					this.chkEnablePublicKB.Checked = this.Global.Settings.DB_KBEnabledPublic;
-					this.chkEnablePrivateKB.Checked = this.Global.Settings.DB_KBEnabledPrivate;
+					this.txtNumRecentlyEdited.Text = Global.Settings.DB_KBMaxRecentlyChanged.ToString();
+					this.txtNumPopularPerCategory.Text = Global.Settings.DB_KBMaxPopularItems.ToString();
+					this.txtNumSearchResults.Text = Global.Settings.DB_KBMaxSearchResults.ToString();
+					this.chkEnablePublicKB.Checked = Global.Settings.DB_KBEnabledPublic;
+					this.chkEnablePrivateKB.Checked = Global.Settings.DB_KBEnabledPrivate;
 				}
 				catch(Exception ex)
 				{

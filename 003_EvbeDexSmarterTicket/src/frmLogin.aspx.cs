@@ -87,7 +87,7 @@ namespace EvbeDex.SmarterTicket
                         if (UserHelper.CurrentAgent != null)
                         {
                             this.Session["___autoticketnumber"] = Request.QueryString["autoticketnumber"];
-                            Response.Redirect(WebPath.VirtualAppPath + "agent/frmTickets.aspx");
+                            Response.Redirect(WebPath.VirtualAppPath + "Agent/frmTickets.aspx");
                         }
                         else
                         {
@@ -186,18 +186,18 @@ namespace EvbeDex.SmarterTicket
                 {
                     // If no database, only the primary admin can access it for initial setup
                     if (DatabaseManager.CurrentDatabaseVersion == 0 && UserHelper.CurrentAgent.IsPrimaryAdmin)
-                        return "systemadmin/frmmrssettings.aspx?nodb=true";
+                        return "SystemAdmin/frmMrsSettings.aspx?nodb=true";
 
                     // Make sure this installation is licensed before going to the login screen
                     if (!EvbeDex.SmarterTicket.HelperClasses.Licensing.IsLicenseActivated && UserHelper.CurrentAgent.IsAdministrator)
-                        return "systemadmin/frmActivation.aspx";
+                        return "SystemAdmin/frmActivation.aspx";
 
                     // Load the queue for the primary admin
                     if (UserHelper.CurrentAgent.IsPrimaryAdmin)
-                        return "agent/frmTickets.aspx?mode=queue";
+                        return "Agent/frmTickets.aspx?mode=queue";
                 }
                 catch { }
-                return "agent/frmTickets.aspx";
+                return "Agent/frmTickets.aspx";
             }
         }
 
@@ -239,12 +239,12 @@ namespace EvbeDex.SmarterTicket
 						UserHelper.CurrentAgent.RealName = "System Administrator";
 
 						if (doredirect)
-							HttpContext.Current.Response.Redirect(WebPath.VirtualAppPath + "systemadmin/frmmrssettings.aspx?nodb=true");
+							HttpContext.Current.Response.Redirect(WebPath.VirtualAppPath + "SystemAdmin/frmMrsSettings.aspx?nodb=true");
 					}
 
 					// Redirect non-activated agents to activation page
 					if (!EvbeDex.SmarterTicket.HelperClasses.Licensing.IsLicenseActivated)	
-						HttpContext.Current.Response.Redirect(WebPath.VirtualAppPath + "systemadmin/frmActivation.aspx");
+						HttpContext.Current.Response.Redirect(WebPath.VirtualAppPath + "SystemAdmin/frmActivation.aspx");
 				}
 				else
 				{

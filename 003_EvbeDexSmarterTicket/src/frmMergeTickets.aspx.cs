@@ -104,10 +104,10 @@ namespace EvbeDex.SmarterTicket
 
 				// Note: This piece of code to get "CustomerHasResponded" taken
 				// from frmTickets.GetTasks().
-				TicketNote note = TicketNote.GetMostRecent(ticket.TicketNumber);
-				if(note != null && note.FromOperator)
+				Reply[] replies = Reply.GetQuickListByTicket(ticket.TicketNumber, true);
+				if(replies.Length > 0)
 				{
-					customerHasResponded = TicketNote.GetMostRecent(ticket.TicketNumber, (int)TicketNote.FieldFlags.OpenClosed, TicketNote.FlaggedSet.Includes, true, TicketNote.FlaggedSortOrder.MostRecent, false).FromOperator? true : false;
+					customerHasResponded = replies[0].FromCustomer;
 
 					if(customerHasResponded && ticket.IsOpen)
 						ticketStatus = TicketStatusImage.Green;
@@ -121,9 +121,9 @@ namespace EvbeDex.SmarterTicket
 				dr["TicketNumber"] = ticket.TicketNumber;
 				dr["OpenDate"] = ticket.OpenDate;
 				dr["FromAddress"] = HttpUtility.HtmlEncode(ticket.FromAddress);
-				dr["Subject"] = ticket.Subject + (ticket.IsPinned ? string.Format("&nbsp;<img src=\"{0}/images/misc/pinon.gif\"/>", SmarterTicket.Global.SelectedSkinVPath) : string.Empty);
-				dr["Status_Priority"] = string.Format("<img src=\"{0}/images/misc/dot{1}on.gif\"/>/<img src=\"{0}/images/misc/priority_{2}.gif\"/>", SmarterTicket.Global.SelectedSkinVPath, ticketStatus.ToString(), ticket.Priority.ToString());
-				dr["Unread"] = ticket.IsUnreadForThisAgent(ticket.AgentID) ? string.Format("<img src=\"{0}/images/misc/unread.gif\"/>", SmarterTicket.Global.SelectedSkinVPath) : "&nbsp";
+				dr["Subject"] = ticket.Subject + (ticket.IsPinned ? string.Format("&nbsp;<img src=\"{0}/Images/Misc/PinOn.gif\"/>", SmarterTicket.Global.SelectedSkinVPath) : string.Empty);
+				dr["Status_Priority"] = string.Format("<img src=\"{0}/Images/Misc/Dot{1}On.gif\"/>/<img src=\"{0}/Images/Misc/Priority_{2}.gif\"/>", SmarterTicket.Global.SelectedSkinVPath, ticketStatus.ToString(), ticket.Priority.ToString());
+				dr["Unread"] = ticket.IsUnreadForThisAgent(ticket.AgentID) ? string.Format("<img src=\"{0}/Images/Misc/Unread.gif\"/>", SmarterTicket.Global.SelectedSkinVPath) : "&nbsp";
 				dr["CurrentDepartment"] = p.DepartmentName;
 				dr["CurrentGroup"] = AgentGroup.Get(ticket.GroupID).GroupName;
 				dr["CurrentAgent"] = (ticket.AgentID > 0) ? Agent.Get(ticket.AgentID).UserName : string.Empty;

@@ -9,6 +9,7 @@ using ComponentArt.Web.UI;
 
 using EvbeDex.SmarterTicket.HelperClasses;
 using EvbeDex.SmarterTicket.Data;
+using EvbeDex.Web;
 
 namespace EvbeDex.SmarterTicket
 {
@@ -56,7 +57,7 @@ namespace EvbeDex.SmarterTicket
 				{
 					if(Session["Reply" + replyId] == null || Session["Reply" + replyId].ToString() != "1")
 					{
-						Response.Redirect(WebPath.VirtualAppPath + "default.aspx");
+						Response.Redirect(WebPath.VirtualAppPath + "Default.aspx");
 					}
 				}
 

@@ -120,9 +120,9 @@ namespace EvbeDex.SmarterTicket
 			lstSortBy.Items.Clear();
 
 			// email is order newest - oldest by default
-			lstSortBy.Items.Add(new ListItem(PageString("SortOldestFirst"), ((int)Ticket.SortByOptions.ModifiedOldestFirst).ToString()));
-			lstSortBy.Items.Add(new ListItem(PageString("SortNewestFirst"), ((int)Ticket.SortByOptions.ModifiedNewestFirst).ToString()));
-			lstSortBy.SelectedValue = ((int)Ticket.SortByOptions.ModifiedNewestFirst).ToString();
+			lstSortBy.Items.Add(new ListItem(PageString("SortOldestFirst"), ((int)Ticket.SortByOptions.OldestFirst).ToString()));
+			lstSortBy.Items.Add(new ListItem(PageString("SortNewestFirst"), ((int)Ticket.SortByOptions.NewestFirst).ToString()));
+			lstSortBy.SelectedValue = ((int)Ticket.SortByOptions.NewestFirst).ToString();
 		}
 
 		private void PopulateAgents()
@@ -284,9 +284,9 @@ namespace EvbeDex.SmarterTicket
 			SearchInfo.Advanced = si;
             
 			string sortQuery = "";
-			if(si.info.SortBy == Ticket.SortByOptions.ModifiedNewestFirst)
+			if(si.info.SortBy == Ticket.SortByOptions.NewestFirst)
 				sortQuery = "&sort=ElapsedTimeSeconds";
-			else if(si.info.SortBy == Ticket.SortByOptions.ModifiedOldestFirst)
+			else if(si.info.SortBy == Ticket.SortByOptions.OldestFirst)
 				sortQuery = "&sort=ElapsedTimeSeconds desc";
             
 			Response.Redirect("frmTickets.aspx?mode=advsearch" + sortQuery);

@@ -54,7 +54,7 @@ namespace EvbeDex.SmarterTicket
 				{
 					if(UserHelper.CurrentAgent.AgentID != 0)
 					{
-						string setting = EvbeDex.SmarterTicket.Data.AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, Data.AgentSetting.AgentSettingKeys.ComposingEnterKey);
+						string setting = EvbeDex.SmarterTicket.Data.AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, Data.AgentSetting.AgentSettingKeys.HTMLBreakMode);
 						if(setting == "paragraph")
 							txtBody.BreakMode = FreeTextBoxControls.BreakMode.Paragraph;
 						else

@@ -193,7 +193,7 @@ namespace EvbeDex.SmarterTicket
                 bool showParaInsert = false;
                 // The paragraph insert style applies only when the agent's signature type is
                 // exactly "paragraph".
-                if (AgentSetting.GetSetting(((AgentBase)agent).AgentID, AgentSetting.AgentSettingKeys.SignatureType) == "paragraph")
+                if (AgentSetting.GetSetting(((AgentBase)agent).AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode) == "paragraph")
                     showParaInsert = true;
 
                 // Hide for now
@@ -1092,7 +1092,7 @@ namespace EvbeDex.SmarterTicket
                     // Adding to the top because this is typically a reply to a customer
                     if (Global.Settings.UseNiceBox)
                     {
-                        string fSig = AgentSetting.GetSetting(((AgentBase)UserHelper.CurrentAgent).AgentID, AgentSetting.AgentSettingKeys.SignatureType);
+                        string fSig = AgentSetting.GetSetting(((AgentBase)UserHelper.CurrentAgent).AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode);
                         if (response.IsHtml)
                             txtBody.Text = HtmlConverter.JoinParts(response.BodyText, txtBody.Text, true, fSig == "paragraph", "");
                         else

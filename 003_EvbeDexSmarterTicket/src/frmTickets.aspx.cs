@@ -184,7 +184,7 @@ namespace EvbeDex.SmarterTicket
 				{
 					int c = 14;
 					try{
-						c = int.Parse(AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.MessagesPerPage));
+						c = int.Parse(AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.RowsPerPage));
 					}
 					catch{}
 					
@@ -546,7 +546,7 @@ var DeleteConfirmation = ""{0}"";
 
 			DataTable dt = null;// doing this declaration here makes it not need to be in each brach of the PageMode IF statement
 
-			bool includedeleted = AgentSetting.GetBoolSetting(AgentID, AgentSetting.AgentSettingKeys.ViewingMode);
+			bool includedeleted = AgentSetting.GetBoolSetting(AgentID, AgentSetting.AgentSettingKeys.ViewingMode, false);
 
 			if(PageMode == PageModes.Queue)
 				dt = TicketHelper.GetQueue(mode);
@@ -557,7 +557,7 @@ var DeleteConfirmation = ""{0}"";
 			else if(PageMode == PageModes.AllOpen)
 			{
 				SearchInfo si = new SearchInfo();
-				si.info.SearchType = Ticket.TicketSearchType.Automatic;
+				si.info.SearchType = Ticket.TicketSearchType.Advanced;
 				si.info.SearchString = "";
 				si.info.ClosedTickets = false;
 				si.info.IncludeBodyText = false;
@@ -576,7 +576,7 @@ var DeleteConfirmation = ""{0}"";
 			else if(PageMode == PageModes.AllWaiting)
 			{
 				SearchInfo si = new SearchInfo();
-				si.info.SearchType = Ticket.TicketSearchType.Automatic;
+				si.info.SearchType = Ticket.TicketSearchType.Advanced;
 				si.info.SearchString = "";
 				si.info.ClosedTickets = false;
 				si.info.IncludeBodyText = false;
@@ -666,11 +666,11 @@ var DeleteConfirmation = ""{0}"";
 			PostBind(total);
 
 			// set visible colums based on user preferences
-			dgMain.Columns[3].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.Show_Column_TicketNumber);
-			dgMain.Columns[4].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.Show_Column_Subject);
-			dgMain.Columns[5].Visible = !AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.Show_Column_Subject);
-			dgMain.Columns[6].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.Show_Column_From);
-			dgMain.Columns[8].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.Show_Column_Agent);
+			dgMain.Columns[3].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.ShowTicketNumber, false);
+			dgMain.Columns[4].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.ShowSubject, true);
+			dgMain.Columns[5].Visible = !AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.ShowSubject, true);
+			dgMain.Columns[6].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.ShowFromAddress, true);
+			dgMain.Columns[8].Visible = AgentSetting.GetBoolSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.ShowAssignedAgent, false);
 
 
 		}

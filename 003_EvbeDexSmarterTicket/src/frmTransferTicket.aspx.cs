@@ -321,8 +321,8 @@ namespace EvbeDex.SmarterTicket
 					GroupID = Convert.ToInt32(selectedAgent.Substring(1));
 				}
 
-				Ticket.BoolOption IsActive = Ticket.BoolOption.NotSet;
-				Ticket.BoolOption IsPendingReply = Ticket.BoolOption.NotSet;
+				Ticket.BoolOption IsActive = Ticket.BoolOption.Leave;
+				Ticket.BoolOption IsPendingReply = Ticket.BoolOption.Leave;
 				// Status mapping: active means active and pending reply, waiting means active but
 				// not pending, closed clears both. Without a match both stay NotSet.
 				if(lstStatus.SelectedValue == "active")
@@ -412,8 +412,8 @@ namespace EvbeDex.SmarterTicket
 					GroupID = Convert.ToInt32(selectedAgent.Substring(1));
 				}
 
-				Ticket.BoolOption IsActive = Ticket.BoolOption.NotSet;
-				Ticket.BoolOption IsPendingReply = Ticket.BoolOption.NotSet;
+				Ticket.BoolOption IsActive = Ticket.BoolOption.Leave;
+				Ticket.BoolOption IsPendingReply = Ticket.BoolOption.Leave;
 				if(lstStatus.SelectedValue == "active")
 				{
 					IsActive = Ticket.BoolOption.True;

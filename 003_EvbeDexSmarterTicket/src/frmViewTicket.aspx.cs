@@ -269,11 +269,11 @@ var DeleteConfirmation = ""{0}"";
 			string frompage = Request.QueryString["frompage"];
 			string tmpUrl = "frmViewTicket.aspx?ticketnum=" + TicketNumber;
 			if (frompage == "mytickets") 
-				tmpUrl = WebPath.VirtualAppPath + "agent/frmTickets.aspx";
+				tmpUrl = WebPath.VirtualAppPath + "Agent/frmTickets.aspx";
 			else if (frompage == "queue") 
-				tmpUrl = WebPath.VirtualAppPath + "agent/frmSearchTickets.aspx?queueonly=true";
+				tmpUrl = WebPath.VirtualAppPath + "Agent/frmSearchTickets.aspx?queueonly=true";
 			else if (frompage == "search") 
-				tmpUrl = WebPath.VirtualAppPath + "agent/frmSearchTickets.aspx";
+				tmpUrl = WebPath.VirtualAppPath + "Agent/frmSearchTickets.aspx";
 			
 			Response.Redirect(tmpUrl);
 		}

@@ -4,7 +4,6 @@ namespace EvbeDex.SmarterTicket
     using System.Globalization;
 	using System.Web;
     using Nevron;
-    using EvbeDex.Compression;
     using EvbeDex.Licensing;
 	using EvbeDex.Web;
     using EvbeDex.Web.Controls;
@@ -339,14 +338,14 @@ namespace EvbeDex.SmarterTicket
 			if (open)
 			{
 				if (waitingOnCust)
-					return Global.SelectedSkinVPath + "images/Misc/DotYellowOn.gif";
+					return Global.SelectedSkinVPath + "Images/Misc/DotYellowOn.gif";
 				else
 					// If the ticket is open and we are waiting for the agent, then make it green
-					return Global.SelectedSkinVPath + "images/Misc/DotGreenOn.gif";
+					return Global.SelectedSkinVPath + "Images/Misc/DotGreenOn.gif";
 			}
 			else
 				// If the ticket is closed, then make it red
-				return Global.SelectedSkinVPath + "images/Misc/DotRedOn.gif";
+				return Global.SelectedSkinVPath + "Images/Misc/DotRedOn.gif";
 		}
 
 		/// <summary>
@@ -363,12 +362,12 @@ namespace EvbeDex.SmarterTicket
 		{
 			switch(level)
 			{
-				case Ticket.PriorityLevels.Low: return Global.SelectedSkinVPath + "images/Misc/Priority_Low.gif";
-				case Ticket.PriorityLevels.High: return Global.SelectedSkinVPath + "images/Misc/Priority_High.gif";
-				case Ticket.PriorityLevels.Urgent: return Global.SelectedSkinVPath + "images/Misc/Priority_Urgent.gif";
+				case Ticket.PriorityLevels.Low: return Global.SelectedSkinVPath + "Images/Misc/Priority_Low.gif";
+				case Ticket.PriorityLevels.High: return Global.SelectedSkinVPath + "Images/Misc/Priority_High.gif";
+				case Ticket.PriorityLevels.Urgent: return Global.SelectedSkinVPath + "Images/Misc/Priority_Urgent.gif";
 			}
 
-			return Global.SelectedSkinVPath + "images/Misc/Priority_Normal.gif";
+			return Global.SelectedSkinVPath + "Images/Misc/Priority_Normal.gif";
 		}
 
 		/// <summary>
@@ -384,9 +383,9 @@ namespace EvbeDex.SmarterTicket
 		public static string GetPinImagePath(bool isPinned)
 		{
 			if (isPinned)
-				return Global.SelectedSkinVPath + "images/Misc/PinOn.gif";
+				return Global.SelectedSkinVPath + "Images/Misc/PinOn.gif";
 			else
-				return Global.SelectedSkinVPath + "images/Misc/PinOff.gif";
+				return Global.SelectedSkinVPath + "Images/Misc/PinOff.gif";
 		}
 		#endregion
 	}

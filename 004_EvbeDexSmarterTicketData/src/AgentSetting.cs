@@ -22,6 +22,7 @@ namespace EvbeDex.SmarterTicket.Data {
             ShowWaitingTicketsInMyTickets,
             DefaultFontFace,
             DefaultFontSize,
+            ViewingMode,
         }
         
         /// <summary>

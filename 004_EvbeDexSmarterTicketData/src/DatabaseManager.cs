@@ -206,7 +206,7 @@ namespace EvbeDex.SmarterTicket.Data
                     if (DataLayerGenerator_Settings.IsMySQLDirect)
                     {
                         queries = new string[] {
-                                                   "ALTER TABLE {2} MODIFY {3} ntext {4}"
+                                                   "ALTER TABLE {2} MODIFY {3} longtext {4}"
 						};
 
                         try

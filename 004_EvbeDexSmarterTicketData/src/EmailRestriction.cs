@@ -1,5 +1,7 @@
 namespace EvbeDex.SmarterTicket.Data 
 {
+	using Utility = EvbeDex.Utility;
+
 	#region EmailRestriction
 
 	public class EmailRestriction : EmailRestrictionBase

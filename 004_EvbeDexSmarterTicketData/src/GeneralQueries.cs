@@ -274,10 +274,9 @@ namespace EvbeDex.SmarterTicket.Data
 							System.Convert.ToInt32( dr["month"]),
                             System.Convert.ToInt32( dr["day"] ));
 						string opendateString = opendate.ToShortDateString();
-						// Row index equals the hour, 0 to 23. The direct cast needs the database
-						// to return avg_resp_sec as a 32-bit integer; a decimal or 64-bit average
-						// would throw here.
-						ret.Rows[(int)dr["hour"]][opendateString] = (int)dr[ "avg_resp_sec" ];
+						// Row index equals the hour, 0 to 23. MySQL returns the average as a
+						// decimal, so it is converted rather than cast.
+						ret.Rows[(int)dr["hour"]][opendateString] = System.Convert.ToInt32( dr[ "avg_resp_sec" ] );
 					}
 				}
 				finally 

@@ -163,9 +163,13 @@ namespace EvbeDex.SmarterTicket.Data
 		EnableIssueClassifications,
 
 		/// <summary>
-		/// Currently the last key, so its value is one more than EnableIssueClassifications; new
-		/// keys belong after it.
+		/// Its value is one more than EnableIssueClassifications; new keys belong after the last
+		/// key.
 		/// </summary>
-		ExpirationNotification
+		ExpirationNotification,
+		/// <summary>
+		/// "&lt;license key&gt; &lt;expiration date&gt;" of a lease or trial key found expired.
+		/// </summary>
+		ProdLicenseKeyInvalidInfo
 	}
 }

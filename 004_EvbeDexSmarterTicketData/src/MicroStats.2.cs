@@ -186,7 +186,7 @@ WHERE     (AgentID = @agentid and GroupID = @groupid and (eventcode=0 or eventco
                             agentGroupIDs += ",";
                         agentGroupIDs += ag.GroupID;
                     }
-                    filters = " and MS.GroupID in (" + agentGroupIDs + ")";
+                    filters = " and MS.GroupID in (" + (agentGroupIDs.Length > 0 ? agentGroupIDs : "0") + ")";
                 }
                 else
                     filters = (DataLayerGenerator_Settings.IsSQLorMSDE == true ? 
@@ -265,7 +265,7 @@ WHERE     (AgentID = @agentid and GroupID = @groupid and (eventcode=0 or eventco
                             agentGroupIDs += ",";
                         agentGroupIDs += ag.GroupID;
                     }
-                    filters = " and MS.GroupID in (" + agentGroupIDs + ")";
+                    filters = " and MS.GroupID in (" + (agentGroupIDs.Length > 0 ? agentGroupIDs : "0") + ")";
                 }
                 else
                     filters = " and MS.GroupID in (select GroupID from SmarterTicket_AgentGroup where DepartmentID = " + deptID + ")";
@@ -338,7 +338,7 @@ WHERE     (AgentID = @agentid and GroupID = @groupid and (eventcode=0 or eventco
                             agentGroupIDs += ",";
                         agentGroupIDs += ag.GroupID;
                     }
-                    filters = " and MS.GroupID in (" + agentGroupIDs + ")";
+                    filters = " and MS.GroupID in (" + (agentGroupIDs.Length > 0 ? agentGroupIDs : "0") + ")";
                 }
                 else
                     filters = (DataLayerGenerator_Settings.IsSQLorMSDE == true ? 

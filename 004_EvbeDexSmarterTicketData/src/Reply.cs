@@ -519,9 +519,8 @@ namespace EvbeDex.SmarterTicket.Data
                 {
                     case DataLayerGenerator_DatabaseType.MySQLDirect:
                         return GetQuickListFromQuery_MySQLDirect(query, new string[0], parameters);
-                    case DataLayerGenerator_DatabaseType.SQL:
+                    case DataLayerGenerator_DatabaseType.Microsoft_Sql_Server:
                     case DataLayerGenerator_DatabaseType.MSDE:
-                    case DataLayerGenerator_DatabaseType.Custom:
                     default:
                         return GetQuickListFromQuery_SQL(query, new string[0], parameters);
                 }
@@ -539,9 +538,8 @@ namespace EvbeDex.SmarterTicket.Data
                 {
                     case DataLayerGenerator_DatabaseType.MySQLDirect:
                         return GetQuickListFromQuery_MySQLDirect(query, extras, parameters);
-                    case DataLayerGenerator_DatabaseType.SQL:
+                    case DataLayerGenerator_DatabaseType.Microsoft_Sql_Server:
                     case DataLayerGenerator_DatabaseType.MSDE:
-                    case DataLayerGenerator_DatabaseType.Custom:
                     default:
                         return GetQuickListFromQuery_SQL(query, extras, parameters);
                 }

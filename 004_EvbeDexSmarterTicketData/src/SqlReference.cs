@@ -36,7 +36,7 @@ namespace EvbeDex.SmarterTicket.Data
 		/// </summary>
 		public string GenerateStatusQuery()
 		{
-			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MSSQL ||
+			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.Microsoft_Sql_Server ||
 				 DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MSDE)
 			{
 				// "not in" with a subquery compares against the master column; a NULL reference is
@@ -68,7 +68,7 @@ namespace EvbeDex.SmarterTicket.Data
 		/// </summary>
 		public string GenerateListQuery()
 		{
-			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MSSQL ||
+			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.Microsoft_Sql_Server ||
 				DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MSDE)
 			{
 				return string.Format("select * from {4}{0}{5} where {1} not in (select {2} from {4}{3}{5})",
@@ -99,7 +99,7 @@ namespace EvbeDex.SmarterTicket.Data
 			FailedRecords = -1;
 
 			// Any database type other than MSSQL, MSDE or MySQLDirect leaves FailedRecords at -1.
-			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MSSQL ||
+			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.Microsoft_Sql_Server ||
 				DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MSDE)
 			{
 				using (DataLayerImpersonate impersonate = new DataLayerImpersonate())

@@ -1261,7 +1261,7 @@ namespace EvbeDex.SmarterTicket.Data
 			}
 			else
 			{
-				sql = "select * from [SmarterTicket_Ticket] where (datediff(mi, OpenDate, @OpenedBefore) >= 0 and IsOpen = 0) order by OpenDate";
+				sql = "select * from SmarterTicket_Ticket where (timestampdiff(minute, OpenDate, @OpenedBefore) >= 0 and IsOpen = 0) order by OpenDate";
 			}
 			SqlParameter p = new SqlParameter("@OpenedBefore", openedBefore);
 
@@ -1296,13 +1296,13 @@ namespace EvbeDex.SmarterTicket.Data
 			{
 				sql = @"select	* 
 						from	SmarterTicket_Ticket t 
-						where	datediff(OpenDate, @OpenedBefore) >= 0 
+						where	timestampdiff(minute, OpenDate, @OpenedBefore) >= 0 
 						and		IsOpen = 1 
 						and		not exists 
 						(select	* 
 						from	SmarterTicket_MicroStats 
 						where	TicketID = t.TicketID 
-						and		datediff(@LatestActivity, EventTime) >= 0)
+						and		timestampdiff(minute, @LatestActivity, EventTime) >= 0)
 						order by OpenDate";
 			}
 			ArrayList alParams = new ArrayList();

@@ -47,6 +47,8 @@ namespace CoreLab.MySql
 
 		public string ServerVersion { get { return inner.ServerVersion; } }
 
+		public ConnectionState State { get { return inner.State; } }
+
 		public void Open() { inner.Open(); }
 
 		public void Close() { inner.Close(); }

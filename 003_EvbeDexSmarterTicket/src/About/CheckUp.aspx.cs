@@ -666,7 +666,7 @@ namespace EvbeDex.SmarterTicket.About
 		{
 			string q = query;
 			bool bSuccess = false;
-			if (cs.DatabaseType == DataLayerGenerator_DatabaseType.MicrosoftSql || cs.DatabaseType == DataLayerGenerator_DatabaseType.MicrosoftOdbc)
+			if (cs.DatabaseType == DataLayerGenerator_DatabaseType.Microsoft_Sql_Server || cs.DatabaseType == DataLayerGenerator_DatabaseType.MSDE)
 			{
 				// The ODBC type also runs through SqlHelper with the SQL Server default query.
 				if (q == "")
@@ -690,7 +690,7 @@ namespace EvbeDex.SmarterTicket.About
 					bSuccess = false;
 				}
 			}
-			else if (cs.DatabaseType == DataLayerGenerator_DatabaseType.MySql)
+			else if (cs.DatabaseType == DataLayerGenerator_DatabaseType.MySQLDirect)
 			{
 				if (q == "")
 					q = "select CURRENT_DATE";

@@ -126,12 +126,12 @@ namespace EvbeDex.SmarterTicket.Customer
 				{
 					SubjectLabel.Text = "<img border=0 align=absmiddle src='" + Global.SelectedSkinVPath + "Images/Misc/SecuritySmall.gif'> " + SubjectLabel.Text;
 					if(UserHelper.CurrentAgent == null)
-						Response.Redirect("../default.aspx");
+						Response.Redirect("../Default.aspx");
 				}
 
 				EvbeDex.SmarterTicket.Data.KBCategory kbc = EvbeDex.SmarterTicket.Data.KBCategory.Get(a.CategoryID);
 				if(kbc.Private && UserHelper.CurrentAgent == null)
-					Response.Redirect("../default.aspx");
+					Response.Redirect("../Default.aspx");
 
 				#region Page Title
 				title = a.Subject;

@@ -117,12 +117,12 @@ namespace EvbeDex.SmarterTicket.Customer
             HGResults.Columns[4].HeaderText = PageString("Views");
 
             System.Collections.Hashtable categoryHash = new System.Collections.Hashtable();
-            KBCategory[] catArray = KBCategory.GetAll();
+            Data.KBCategory[] catArray = Data.KBCategory.GetAll();
             // Entry 0 gives articles with CategoryID 0 a blank category. An article whose category
             // is absent from the table gets null here, throws on category.Private, and is skipped
             // by the empty catch.
-            categoryHash[0] = new KBCategory();
-            foreach (KBCategory category in catArray)
+            categoryHash[0] = new Data.KBCategory();
+            foreach (Data.KBCategory category in catArray)
             {
                 categoryHash[category.CategoryID] = category;
             }
@@ -139,13 +139,13 @@ namespace EvbeDex.SmarterTicket.Customer
             // Asks for five times the result limit because rows for private articles or categories
             // are dropped below for non-agents; the loop stops once the limit is reached. For
             // example, a limit of 20 fetches up to 100 articles.
-            KBArticle[] articles = KBArticle.Search(search, Global.Settings.DB_KBMaxSearchResults * 5, categoryid, (UserHelper.CurrentAgent != null));
+            Data.KBArticle[] articles = Data.KBArticle.Search(search, Global.Settings.DB_KBMaxSearchResults * 5, categoryid, (UserHelper.CurrentAgent != null));
             int disporder = 0;
-            foreach (KBArticle article in articles)
+            foreach (Data.KBArticle article in articles)
             {
                 try
                 {
-                    KBCategory category = (KBCategory)categoryHash[article.CategoryID];
+                    Data.KBCategory category = (Data.KBCategory)categoryHash[article.CategoryID];
 
                     // Make sure that only users authorized to view the selected category are able to view the article. 
                     if (category.Private || article.Private)

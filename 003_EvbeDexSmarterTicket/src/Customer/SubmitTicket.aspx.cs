@@ -86,11 +86,11 @@ namespace EvbeDex.SmarterTicket.Customer
             if (!IsPostBack)
             {
 				// Captcha
-				CaptchaRow.Visible = EvbeDex.SmarterTicket.HelperClasses.Global.Settings.DB_SubmitTickets_RequireCaptcha;
-				AttachmentsRow.Visible = EvbeDex.SmarterTicket.HelperClasses.Global.Settings.DB_SubmitTickets_AllowAttachments;
+				CaptchaRow.Visible = Global.Settings.DB_SubmitTickets_RequireCaptcha;
+				AttachmentsRow.Visible = Global.Settings.DB_SubmitTickets_AllowAttachments;
 
 				Data.IssueClass[] iss = new EvbeDex.SmarterTicket.Data.IssueClass[0];
-				if (HelperClasses.Global.Settings.DB_EnableIssueClassifications)
+				if (Global.Settings.DB_EnableIssueClassifications)
 					iss = Data.IssueClass.GetAll();
 
 				if (iss.Length > 0 && ShouldShowIssueTypes)
@@ -122,7 +122,7 @@ namespace EvbeDex.SmarterTicket.Customer
 				// Determine the text mode based on the agent's setting
 				if (HelperClasses.UserHelper.CurrentAgent != null && HelperClasses.UserHelper.CurrentAgent.AgentID != 0)
 				{
-					string breakMode = Data.AgentSetting.GetSetting(HelperClasses.UserHelper.CurrentAgent.AgentID, Data.AgentSetting.AgentSettingKeys.TextMode);
+					string breakMode = Data.AgentSetting.GetSetting(HelperClasses.UserHelper.CurrentAgent.AgentID, Data.AgentSetting.AgentSettingKeys.HTMLBreakMode);
 					if (breakMode == "paragraph")
 					{
 						this.txtBody.BreakMode = FreeTextBoxControls.BreakMode.Paragraph;
@@ -159,7 +159,7 @@ namespace EvbeDex.SmarterTicket.Customer
 		/// </summary>
 		private void InitTextBox()
 		{
-			if (HelperClasses.Global.Settings.UseNiceBox == true)
+			if (Global.Settings.UseNiceBox == true)
 			{
 				txtBody.DownLevelCols = 80;
 				txtBody.DownLevelRows = 14;
@@ -210,7 +210,7 @@ namespace EvbeDex.SmarterTicket.Customer
 		{
 			get
 			{
-				return HelperClasses.Global.Settings.DB_EnableIssueClassifications;
+				return Global.Settings.DB_EnableIssueClassifications;
 			}
 		}
 
@@ -311,7 +311,7 @@ namespace EvbeDex.SmarterTicket.Customer
 			}
 
 			// Check for a body
-			if (HelperClasses.Global.Settings.UseNiceBox == true)
+			if (Global.Settings.UseNiceBox == true)
 			{
 				if (txtBody.Text.Length == 0)
 				{
@@ -399,7 +399,7 @@ namespace EvbeDex.SmarterTicket.Customer
 			// Create Reply Object
 			EvbeDex.SmarterTicket.Data.Reply r = new Data.Reply();
 			r.AgentID = toWho;
-			if (HelperClasses.Global.Settings.UseNiceBox == true)
+			if (Global.Settings.UseNiceBox == true)
 			{
 				r.BodyHtml = txtBody.Text;
 				r.BodyText = EvbeDex.Web.HtmlConverter.HtmlToPlainText(txtBody.Text);
@@ -413,7 +413,7 @@ namespace EvbeDex.SmarterTicket.Customer
 			r.Subject = Subject.Text;
 			r.FromCustomer = true;
 			r.FromAddress = EmailAddress.Text;
-			r.SetFullMimeDecodedWithLimit(r.BodyText, HelperClasses.Global.Settings.DB_MaxRawContentSizeKB);
+			r.SetFullMimeDecodedWithLimit(r.BodyText, Global.Settings.DB_MaxRawContentSizeKB);
 			r.ToAddress = d.EmailAddress;
 			r.ToCustomer = false;
 			r.InitialFromCustomer = true;
@@ -450,7 +450,7 @@ namespace EvbeDex.SmarterTicket.Customer
 			}
 
 			// Assign the ticket, and close off the net affects since no one saw the ticket yet (only in creation), save it again
-			Data.Ticket.AssignTicket(t.TicketNumber, toWho, fls, EvbeDex.SmarterTicket.Data.Ticket.BoolOption.NoChange, EvbeDex.SmarterTicket.Data.Ticket.BoolOption.NoChange);
+			Data.Ticket.AssignTicket(t.TicketNumber, toWho, fls, EvbeDex.SmarterTicket.Data.Ticket.BoolOption.Leave, EvbeDex.SmarterTicket.Data.Ticket.BoolOption.Leave);
 			t.Load(t.TicketNumber);
 			t.OriginalGroupID = fls;
 			t.Save();

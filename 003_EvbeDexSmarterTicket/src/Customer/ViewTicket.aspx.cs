@@ -89,7 +89,7 @@ namespace EvbeDex.SmarterTicket.Customer {
 				InitTextBox();
 				if (UserHelper.CurrentAgent != null && UserHelper.CurrentAgent.AgentID != 0)
 				{
-					string fonttype = AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.EditorFontType);
+					string fonttype = AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode);
 					if (fonttype == "paragraph")
 					{
 						txtBody.BreakMode = FreeTextBoxControls.BreakMode.Paragraph;

@@ -83,7 +83,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		public static string GeneratePrefix()
 		{
 			// Built from the current ticks, so calls within the same tick give the same prefix.
-			return NumberStringConversion.Encode(System.DateTime.Now.Ticks, NumberStringConversion.StringTypes.LargeAdvanced);
+			return NumberStringConversion.Encode(System.DateTime.Now.Ticks, NumberStringConversion.StringTypes.FullAlphaNumericLowercase);
 		}
 	}
 }

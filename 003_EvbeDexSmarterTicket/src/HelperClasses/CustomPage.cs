@@ -466,13 +466,13 @@ namespace EvbeDex.SmarterTicket.HelperClasses
             // this request.
             if (UserHelper.CurrentAgent == null)
 			{
-                Response.Redirect(WebPath.VirtualAppPath + "login.aspx?autologin=false");
+                Response.Redirect(WebPath.VirtualAppPath + "Login.aspx?autologin=false");
 				return;
             }
 			// Non-admins on admin-only pages go to login without the autologin=false flag.
 			if (AdminOnly && !(UserHelper.CurrentAgent.IsAdministrator))
             {
-                Response.Redirect(WebPath.VirtualAppPath + "login.aspx");
+                Response.Redirect(WebPath.VirtualAppPath + "Login.aspx");
             }
 		}
 		#endregion

@@ -27,7 +27,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
             if (UserHelper.CurrentAgent != null && UserHelper.CurrentAgent.AgentID != 0)
             {
                 string atb;
-                atb = AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.LineBreakMode);
+                atb = AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode);
                 if (atb == "paragraph")
                 {
                     ftb.BreakMode = FreeTextBoxControls.BreakMode.Paragraph;

@@ -161,7 +161,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                     }
                     return false;
                 }
-                ConnectionString cs = EvbeDex.SmarterTicket.ConnectionString.Parse(Global.Settings.ConnectionString);
+                ConnectionString cs = ConnectionString.Parse(Global.Settings.ConnectionString);
                 string sqlex = cs.DataSource.ToUpper(CultureInfo.InvariantCulture) + "|" + cs.InitialCatalog.ToUpper(CultureInfo.InvariantCulture);
                 if (sqlex.ToUpper(CultureInfo.InvariantCulture) != lic["sqlserver"].ToUpper(CultureInfo.InvariantCulture) && lic["sqlserver"] != "NOMACHINENAMEAVAILABLE")
                 {

@@ -377,7 +377,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
 			newParent = AddMenuItemWithBreak(menu, TopGroup, "MENU_MultiTicketAction_MergeTickets", "");
 			newParent.LookId = "Default";
-			newParent.Look.LeftIconUrl = Global.SelectedSkinVPath + "images/menu/merge.gif";
+			newParent.Look.LeftIconUrl = Global.SelectedSkinVPath + "Images/Menu/merge.gif";
 			newParent.ID = "MultiTicketActionMergeTickets";
 			newParent.TextWrap = false;
 
@@ -911,7 +911,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		public static void BuildHelpMenu(Menu WinXpMenu, CustomPage page)
 		{
 			// Holds the menu XML text, not a path; it is passed to LoadXml below.
-			string menuPath = CacheHelper.GetTextFileVirtual(WebPath.VirtualAppPath + "config/MenuHelp.xml", 120);
+			string menuPath = CacheHelper.GetTextFileVirtual(WebPath.VirtualAppPath + "Config/MenuHelp.xml", 120);
 			SetupMenu(WinXpMenu);
 			// Localising, hiding and FindItemById all work on the loaded items, so they must run
 			// after LoadXml.
@@ -946,7 +946,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		{
 			// Menu.xml is read the same way as the help menu's file, then localised and filtered
 			// by rights and licence.
-			string menuPath = CacheHelper.GetTextFileVirtual(WebPath.VirtualAppPath + "config/Menu.xml", 120);
+			string menuPath = CacheHelper.GetTextFileVirtual(WebPath.VirtualAppPath + "Config/Menu.xml", 120);
 			SetupMenu(WinXpMenu);
 			WinXpMenu.LoadXml(menuPath);
 			WinXpMenu.ImagesBaseUrl = Global.SelectedSkinVPath;

@@ -10,10 +10,10 @@ using System.Collections;
 using EvbeDex.SmarterMail.Mime;
 using Abderaware.Net.Mime;
 using EvbeDex.Utility;
-using EvbeDex.SmarterTicket.Global;
 using System.Web;
 using Abderaware.IO;
 using Encoder = EvbeDex.Common.Text.Encoder;
+using Message = EvbeDex.SmarterMail.Mime.Message;
 
 namespace EvbeDex.SmarterTicket.HelperClasses
 {
@@ -64,7 +64,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 								htForwarding[s.ToLower(System.Globalization.CultureInfo.InvariantCulture).Trim()] = a;
 						}
 
-						itmp = AgentSetting.GetSetting(a.AgentID,AgentSetting.AgentSettingKeys.AlsoForwardTo).Split(',',';');
+						itmp = AgentSetting.GetSetting(a.AgentID,AgentSetting.AgentSettingKeys.ForwardingReplies).Split(',',';');
 						foreach(string s in itmp)
 						{
 							// add if address is not invalid
@@ -165,7 +165,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
 		private static bool AllowAutoResponding(string emailAddress)
 		{
-			string[] addressesToIgnore = EmailRestriction.RestrictionList(EmailRestriction.Restriction.SendAutoResponseRestricted);
+			string[] addressesToIgnore = EmailRestriction.RestrictionList(EmailRestriction.Restriction.DisableAutoResponse);
 			foreach (string item in addressesToIgnore)
 			{
 				if (StringUtilities.GlobalToLower(emailAddress).IndexOf(StringUtilities.GlobalToLower(item)) >= 0)
@@ -244,7 +244,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
 				reply.FromAddress = fromAddress;
 
-				reply.SetFullMimeDecodedWithLimit(System.Text.Encoding.Default.GetString(data2), Settings.DB_MaxRawContentSizeKB);
+				reply.SetFullMimeDecodedWithLimit(System.Text.Encoding.Default.GetString(data2), Global.Settings.DB_MaxRawContentSizeKB);
 				reply.ToAddress = mimeMessage.To;
 				reply.ToCustomer = false;
 				bool notifyCustomerOfNewTicket = false;
@@ -349,7 +349,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 						}
 					}
 
-					Ticket.AssignTicket(reply.TicketNumber,agentID2,frontLine, Ticket.BoolOption.DontChange, Ticket.BoolOption.DontChange);
+					Ticket.AssignTicket(reply.TicketNumber,agentID2,frontLine, Ticket.BoolOption.Leave, Ticket.BoolOption.Leave);
 					if(agentID2 == 0)
 						Log(data.sb,"assigning the ticket to group: " + AgentGroup.Get(frontLine).GroupName);
 					else
@@ -565,7 +565,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
 						if(agentID != ticket.AgentID)
 						{
-							Ticket.AssignTicket(ticket.TicketNumber, agentID, ticket.GroupID, Ticket.BoolOption.DontChange, Ticket.BoolOption.DontChange);
+							Ticket.AssignTicket(ticket.TicketNumber, agentID, ticket.GroupID, Ticket.BoolOption.Leave, Ticket.BoolOption.Leave);
 						}
 						Ticket.OpenTicketNow(ticket.TicketNumber);
 

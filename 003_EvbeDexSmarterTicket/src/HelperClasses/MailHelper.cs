@@ -5,9 +5,7 @@ using System.Collections;
 using System.Text;
 using EvbeDex.SmarterTicket;
 using EvbeDex.SmarterTicket.Data;
-using EvbeDex.SmarterTicket.Global;
 using EvbeDex.Web;
-using EvbeDex.Compression;
 using EvbeDex.Common;
 using EvbeDex.Common.MAIL;
 using EvbeDex.Common.Text;
@@ -23,10 +21,10 @@ namespace EvbeDex.SmarterTicket.HelperClasses
         {
             // With no absolute path configured, the body comes back unchanged, because the link
             // would have no base address.
-            if (Settings.HttpAbsolutePath.Trim() != "")
+            if (Global.Settings.HttpAbsolutePath.Trim() != "")
             {
-                string suffix = String.Format("<br>\r\n<a href='{0}/login.aspx?autoticketnumber={1}&end=true'>Administrate this ticket online</a>",
-                    Settings.HttpAbsolutePath, ticketNumber);
+                string suffix = String.Format("<br>\r\n<a href='{0}/Login.aspx?autoticketnumber={1}&end=true'>Administrate this ticket online</a>",
+                    Global.Settings.HttpAbsolutePath, ticketNumber);
 
                 // The link goes in front of the last "</body>", found ignoring case. Without one,
                 // it is appended at the end.
@@ -42,12 +40,12 @@ namespace EvbeDex.SmarterTicket.HelperClasses
         }
         public static string AppendForwardSuffixToTextBody(string htmlBody, string ticketNumber)
         {
-            if (Settings.HttpAbsolutePath.Trim() != "")
+            if (Global.Settings.HttpAbsolutePath.Trim() != "")
             {
                 // This is the same placement rule as the HTML version, but with a plain-text line
                 // instead of an anchor.
-                string suffix = String.Format("\r\n\r\nAdministrate this ticket online: {0}/login.aspx?autoticketnumber={1}&end=true",
-                    Settings.HttpAbsolutePath, ticketNumber);
+                string suffix = String.Format("\r\n\r\nAdministrate this ticket online: {0}/Login.aspx?autoticketnumber={1}&end=true",
+                    Global.Settings.HttpAbsolutePath, ticketNumber);
 
                 int idx = htmlBody.ToLower(System.Globalization.CultureInfo.InvariantCulture).LastIndexOf("</body>");
 
@@ -63,7 +61,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
         {
             try
             {
-                string matchString = "login.aspx?autoticketnumber=";
+                string matchString = "Login.aspx?autoticketnumber=";
                 string matchString2 = "Administrate this";
                 int idx = text.LastIndexOf(matchString);
 
@@ -106,7 +104,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
         {
             try
             {
-                string matchString = "login.aspx?autoticketnumber=";
+                string matchString = "Login.aspx?autoticketnumber=";
                 int idx = text.LastIndexOf(matchString);
 
                 if (idx > -1)
@@ -115,7 +113,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                     // The last '<' before the link text is taken as the start of the opening
                     // anchor tag. The first '>' after the link closes that tag, and the next '>'
                     // closes "</a>". So "<a
-                    // href='x/login.aspx?autoticketnumber=5&end=true'>Administrate this ticket
+                    // href='x/Login.aspx?autoticketnumber=5&end=true'>Administrate this ticket
                     // online</a>" is removed whole, while any "<br>" before it stays.
                     int beginIndex = firstOfHtml.LastIndexOf('<');
 
@@ -187,7 +185,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                 string a2 = a1;
                 // When the compose mode isn't HTML, line breaks get a "<br>" so the HTML part
                 // keeps them. The plain part is later built back from this HTML.
-                if (Settings.DB_ComposeMode != "html")
+                if (Global.Settings.DB_ComposeMode != "html")
                 {
                     //Create an HTML-Friendly newline
                     a2 = a1.Replace("\r\n", "<br>\r\n");
@@ -195,7 +193,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
                 // The label is HTML-encoded because it goes inside the link markup. A blank
                 // setting falls back to the default wording.
-                string viewOnlineText = System.Web.HttpUtility.HtmlEncode(Settings.DB_AutoResp_ViewOnline_Text);
+                string viewOnlineText = System.Web.HttpUtility.HtmlEncode(Global.Settings.DB_AutoResp_ViewOnline_Text);
                 if (viewOnlineText.Trim().Length == 0)
                 {
                     viewOnlineText = "view this ticket online";
@@ -203,10 +201,10 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                 // The view-online link is added only when an absolute path is set and the setting
                 // equals "true" in any letter case. The customer address is URL-encoded for the
                 // query string.
-                if (Settings.HttpAbsolutePath.Length > 0 && Settings.DB_AutoResp_ViewOnline_Enabled.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "true" && viewOnlineText.Trim().Length > 0)
+                if (Global.Settings.HttpAbsolutePath.Length > 0 && Global.Settings.DB_AutoResp_ViewOnline_Enabled.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "true" && viewOnlineText.Trim().Length > 0)
                 {
-                    a2 = String.Format("{0}<br><br><a href='{1}/customer/viewticket.aspx?email={2}&ticketnum={3}'>{4}</a>",
-                            a2, Settings.HttpAbsolutePath, System.Web.HttpUtility.UrlEncode(custMsgToText), ticketNumber, viewOnlineText);
+                    a2 = String.Format("{0}<br><br><a href='{1}/Customer/ViewTicket.aspx?email={2}&ticketnum={3}'>{4}</a>",
+                            a2, Global.Settings.HttpAbsolutePath, System.Web.HttpUtility.UrlEncode(custMsgToText), ticketNumber, viewOnlineText);
                 }
 
 
@@ -216,7 +214,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                 {
                     // A missing or non-numeric encoding setting keeps the default code page. Any
                     // parse error is ignored.
-                    codePage = Convert.ToInt32(Settings.DB_TextEncoding);
+                    codePage = Convert.ToInt32(Global.Settings.DB_TextEncoding);
                 }
                 catch
                 {
@@ -237,14 +235,14 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                 text1.ContentSubtypeParameters.Add("charset", text1Enc.encoding.BodyName);
                 // The transfer-encoding header must match how the encoder produced the body:
                 // quoted-printable when it chose QP, otherwise 7bit.
-                text1.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text1Enc.transferEncoding == EncodedResult.TransferEncodings.QP) ? "quoted-printable" : "7bit");
+                text1.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text1Enc.transferEncoding == EncodedResult.TransferEncodings.Quoted) ? "quoted-printable" : "7bit");
                 message.Parts.Add(text1);
 
                 Abderaware.Net.Mime.Part text2 = new Abderaware.Net.Mime.Part("text", "html");
                 text2.Body = a2;
                 text2.ContentSubtypeParameters.Remove("charset");
                 text2.ContentSubtypeParameters.Add("charset", text2Enc.encoding.BodyName);
-                text2.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text2Enc.transferEncoding == EncodedResult.TransferEncodings.QP) ? "quoted-printable" : "7bit");
+                text2.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text2Enc.transferEncoding == EncodedResult.TransferEncodings.Quoted) ? "quoted-printable" : "7bit");
                 message.Parts.Add(text2);
 
                 EncodedResult subEnc = Encoder.EncodeHeaderString(String.Format("re: [{0}] {1}", ticketNumber, subject), codePage, "Subject: ");
@@ -333,7 +331,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 				int codePage = 28591;
 				try
 				{
-					codePage = Convert.ToInt32(Settings.DB_TextEncoding);
+					codePage = Convert.ToInt32(Global.Settings.DB_TextEncoding);
 				}
 				catch
 				{}
@@ -349,14 +347,14 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                 textPart1.Body = text;
                 textPart1.ContentSubtypeParameters.Remove("charset");
 				textPart1.ContentSubtypeParameters.Add("charset", text1Enc.encoding.BodyName);
-                textPart1.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text1Enc.transferEncoding == EncodedResult.TransferEncodings.QP) ? "quoted-printable" : "7bit");
+                textPart1.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text1Enc.transferEncoding == EncodedResult.TransferEncodings.Quoted) ? "quoted-printable" : "7bit");
                 message.Parts.Add(textPart1);
 
                 Abderaware.Net.Mime.Part textPart2 = new Abderaware.Net.Mime.Part("text", "html");
                 textPart2.Body = text1;
                 textPart2.ContentSubtypeParameters.Remove("charset");
 				textPart2.ContentSubtypeParameters.Add("charset", text2Enc.encoding.BodyName);
-                textPart2.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text2Enc.transferEncoding == EncodedResult.TransferEncodings.QP) ? "quoted-printable" : "7bit");
+                textPart2.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding", (text2Enc.transferEncoding == EncodedResult.TransferEncodings.Quoted) ? "quoted-printable" : "7bit");
                 message.Parts.Add(textPart2);
                 
                 EncodedResult subEnc = Encoder.EncodeHeaderString(String.Format("re: {0}", subject),  codePage, "Subject: ");
@@ -511,14 +509,18 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                 QuickMail.SendAbderawareMsg(msg, mailServer, "", "", 300);
         }
 
+        public static void SendWithSettings(string to, string from, string subject, string cc, string bcc, string bodyText, MailFormat mailFormat)
+        {
+            SendWithSettings(to, from, subject, cc, bcc, bodyText, mailFormat, null);
+        }
         public static void SendWithSettings(string to, string from, string subject, string cc, string bcc, string bodyText, MailFormat mailFormat, FileInfo[] attachments)
         {
             // This uses the global SMTP settings, not a department's. The caller supplies the From
             // address.
-            if (Settings.EnableSmtpAuth)
-                QuickMail.SendWithCDO(Settings.SmtpServer, to, from, subject, cc, bcc, bodyText, mailFormat, Settings.SmtpAuthUsername, Settings.SmtpAuthPassword, attachments);
+            if (Global.Settings.EnableSmtpAuth)
+                QuickMail.SendWithCDO(Global.Settings.SmtpServer, to, from, subject, cc, bcc, bodyText, mailFormat, Global.Settings.SmtpAuthUsername, Global.Settings.SmtpAuthPassword, attachments);
             else
-                QuickMail.SendWithCDO(Settings.SmtpServer, to, from, subject, cc, bcc, bodyText, mailFormat, null, null, attachments);
+                QuickMail.SendWithCDO(Global.Settings.SmtpServer, to, from, subject, cc, bcc, bodyText, mailFormat, null, null, attachments);
         }
         public static void SendClosingEmail(string ticketNumber)
         {

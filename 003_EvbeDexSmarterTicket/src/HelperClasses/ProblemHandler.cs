@@ -10,7 +10,6 @@ using System.Net;
 using EvbeDex.Common.MAIL;
 using EvbeDex.Web;
 using EvbeDex.SmarterTicket.Data;
-using EvbeDex.SmarterTicket.Global;
 
 namespace EvbeDex.SmarterTicket.HelperClasses
 {
@@ -33,6 +32,10 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		private static string _DnsName = string.Empty;
 
 		#region "Problem Reporters"
+		public static void ReportProblem(System.Exception ex, string note)
+		{
+			ReportProblem(ex, note, true, false);
+		}
 		public static void ReportProblem(System.Exception ex, string note, bool log, bool email)
 		{
 			ReportProblem(ex, note, null, log, email);
@@ -60,7 +63,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 				if (attachments == null || attachments.Length == 0)
 				{
 					// Check the settings
-					if (Settings.EmailErrorReporting == "errorsonly")
+					if (Global.Settings.EmailErrorReporting == "errorsonly")
 					{
 						email = false;
 					}
@@ -175,7 +178,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 				// Attempt to send email using Settings first (it has authentication ability)
 				try
 				{
-					MailHelper.SendWithSettings(Settings.AlertEmailAddress, Settings.AlertEmailAddress, "SmarterTicket Problem (" + DnsName + ")", null, null, ErrorText, MailFormat.Text, attachments);
+					MailHelper.SendWithSettings(Global.Settings.AlertEmailAddress, Global.Settings.AlertEmailAddress, "SmarterTicket Problem (" + DnsName + ")", null, null, ErrorText, MailFormat.Text, attachments);
 				}
 				catch
 				{
@@ -183,7 +186,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 					try
 					{
 						// This fallback sends no attachments.
-						EvbeDex.Common.MAIL.QuickMail.SendWithCDO(Settings.SmtpServer, Settings.AlertEmailAddress, Settings.AlertEmailAddress, "SmarterTicket Problem (" + DnsName + ")", ErrorText, MailFormat.Text);
+						EvbeDex.Common.MAIL.QuickMail.SendWithCDO(Global.Settings.SmtpServer, Global.Settings.AlertEmailAddress, Global.Settings.AlertEmailAddress, "SmarterTicket Problem (" + DnsName + ")", ErrorText, MailFormat.Text);
 					}
 					catch {} // If emailing didn't work then ignore the error
 				}

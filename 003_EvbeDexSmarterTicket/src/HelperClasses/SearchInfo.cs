@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using EvbeDex.SmarterTicket.Global;
 using EvbeDex.SmarterTicket.Data;
 
 

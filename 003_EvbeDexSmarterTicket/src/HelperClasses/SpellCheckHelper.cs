@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using EvbeDex.Web;
-using EvbeDex.SmarterTicket.Global;
 using System.Collections;
 using System.IO;
 using System.Globalization;
@@ -32,7 +31,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 			spell.LicenseKey = "YOUR-RAPIDSPELL-LICENSE-KEY";
 
 			// Set the dictionary
-			string dictFile = Settings.DictFilePath.Trim();
+			string dictFile = Global.Settings.DictFilePath.Trim();
 			if(dictFile.Length > 5 && dictFile.EndsWith(".dict")) dictFile = dictFile.Substring(0, dictFile.Length - 5);
 			if(dictFile.Length > 0 && !File.Exists(WebPath.PhysicalAppPath + "Skins\\_dictionaries\\" + dictFile + ".dict"))
 				dictFile = "";
@@ -93,7 +92,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
 			// Add user words
 			spell.IncludeUserDictionaryInSuggestions = true;
-            spell.UserDictionaryFile = WebPath.PhysicalAppPath + "config/UserDictionary.userdict";
+            spell.UserDictionaryFile = WebPath.PhysicalAppPath + "Config/UserDictionary.userdict";
 
 			// Return characteristic
 			return ret;

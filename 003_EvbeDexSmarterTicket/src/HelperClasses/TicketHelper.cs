@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using EvbeDex.Web;
-using EvbeDex.SmarterTicket.Global;
 using EvbeDex.SmarterTicket.Data;
 
 

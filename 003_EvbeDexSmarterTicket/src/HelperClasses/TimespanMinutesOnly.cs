@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using EvbeDex.Web;
-using EvbeDex.SmarterTicket.Global;
 using EvbeDex.SmarterTicket.Data;
 
 
@@ -22,6 +21,11 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		public TimeSpanMinutesOnly(DateTime start, DateTime stop)
 		{
 			ts = stop - start;
+		}
+
+		public TimeSpanMinutesOnly(int seconds)
+		{
+			ts = TimeSpan.FromSeconds(seconds);
 		}
 
 		//To string

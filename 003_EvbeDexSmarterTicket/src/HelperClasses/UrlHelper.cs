@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using EvbeDex.SmarterTicket.Global;
 using EvbeDex.Web;
 
 namespace EvbeDex.SmarterTicket.HelperClasses
@@ -24,7 +23,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 			{
 				System.Random rnd = new Random(System.Environment.TickCount);
 				int num = rnd.Next(0, 50);
-				string activationUrl = string.Format("http://a{0}.activation.example/Activation.asmx", num);
+				string activationUrl = string.Format(Global.Settings.ActivationUrl, num);
 				return activationUrl;
 			}
 		}

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Web;
 using EvbeDex.SmarterTicket.Data;
-using EvbeDex.SmarterTicket.Global;
 
 namespace EvbeDex.SmarterTicket.HelperClasses
 {
@@ -91,13 +90,13 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		public static Agent DoLogin(string username, string password)
 		{
 			Agent user = null;
-			if (!EvbeDex.Licensing.Licensing.IsLicenseActivated)
+			if (!Licensing.IsLicenseActivated)
 			{
 				return null;
 			}
 			if (username.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "admin")
 			{
-				if (password == Settings.AdminPassword)
+				if (password == Global.Settings.AdminPassword)
 				{
 					try
 					{
@@ -118,7 +117,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 			else
 			{
 				int maxAllowed = 0;
-				maxAllowed = EvbeDex.Licensing.Licensing.ProductLicense.MaxUsers;
+				maxAllowed = Licensing.ProductLicense.MaxUsers;
 				if (maxAllowed != -1 && Agent.GetActivatedAgentCount() > maxAllowed)
 				{
 					return null;

@@ -6,7 +6,6 @@ namespace EvbeDex.SmarterTicket.Reports
 	using System.Web;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
-	using EvbeDex.PreBuilt;
 	using EvbeDex.SmarterTicket.HelperClasses;
 	using EvbeDex.SmarterTicket.Data;
 

@@ -5,7 +5,6 @@ namespace EvbeDex.SmarterTicket.Reports
 	using System.Web;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
-	using EvbeDex.PreBuilt;
 	using EvbeDex.SmarterTicket.HelperClasses;
 
 

@@ -5,8 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web;
 using EvbeDex.SmarterTicket.HelperClasses;
-using EvbeDex.SmarterTicket.NBridgeAssembly;
-using EvbeDex.SmarterTicket.ReportingComponents;
 using EvbeDex.SmarterTicket.Reports.Controls;
 using EvbeDex.SmarterTicket.Data;
 using Microsoft.ApplicationBlocks.Data;
@@ -152,7 +150,8 @@ order	by DEPT.departmentName",
                 filterType = " and GRP.GroupID = " + filterGroupID.ToString();
             }
             return String.Format(@"
-select	DEPT.departmentName + ' / ' + GRP.groupName as NameValue,
+select	" + (DataLayerGenerator_Settings.IsSQLorMSDE ? "DEPT.departmentName + ' / ' + GRP.groupName"
+                     : "CONCAT(DEPT.departmentName, ' / ', GRP.groupName)") + @" as NameValue,
 		MS.EventCode as EventCode,
 		GRP.groupName as NameShort,
 		count(MS.EventCode) as Field0

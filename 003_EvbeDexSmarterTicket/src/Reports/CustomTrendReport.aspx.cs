@@ -64,23 +64,23 @@ namespace EvbeDex.SmarterTicket.Reports
 
 			if (Request.QueryString["groupBy"].ToLower(System.Globalization.CultureInfo.InvariantCulture) == "department")
 			{
-				this.ReportSettingsControl1.ShowFilter = Controls.ReportSettingsControl.FilterTypes.Departments;
-				this.ReportSettingsControl1.ShowColumnChecks = Controls.ReportSettingsControl.ColumnCheckTypes.Departments;
+				this.ReportSettingsControl1.ShowFilter = Reports.Controls.ReportSettingsControl.FilterTypes.Departments;
+				this.ReportSettingsControl1.ShowColumnChecks = Reports.Controls.ReportSettingsControl.ColumnCheckTypes.Departments;
 			}
 			else if (Request.QueryString["groupBy"].ToLower(System.Globalization.CultureInfo.InvariantCulture) == "group")
 			{
-				this.ReportSettingsControl1.ShowFilter = Controls.ReportSettingsControl.FilterTypes.DepartmentsAndGroups;
-				this.ReportSettingsControl1.ShowColumnChecks = Controls.ReportSettingsControl.ColumnCheckTypes.Groups;
+				this.ReportSettingsControl1.ShowFilter = Reports.Controls.ReportSettingsControl.FilterTypes.DepartmentsAndGroups;
+				this.ReportSettingsControl1.ShowColumnChecks = Reports.Controls.ReportSettingsControl.ColumnCheckTypes.Groups;
 			}
 			else
 			{
-				this.ReportSettingsControl1.ShowFilter = Controls.ReportSettingsControl.FilterTypes.All;
-				this.ReportSettingsControl1.ShowColumnChecks = Controls.ReportSettingsControl.ColumnCheckTypes.Agents;
+				this.ReportSettingsControl1.ShowFilter = Reports.Controls.ReportSettingsControl.FilterTypes.All;
+				this.ReportSettingsControl1.ShowColumnChecks = Reports.Controls.ReportSettingsControl.ColumnCheckTypes.Agents;
 			}
 
 			// Non-admins get no filter choices. The handler also forces their own agent ID.
 			if (!UserHelper.CurrentAgent.IsAdministrator)
-				this.ReportSettingsControl1.ShowFilter = Controls.ReportSettingsControl.FilterTypes.None;
+				this.ReportSettingsControl1.ShowFilter = Reports.Controls.ReportSettingsControl.FilterTypes.None;
 
 			// Results stay hidden on first load until a report is requested.
 			if (!this.IsPostBack)

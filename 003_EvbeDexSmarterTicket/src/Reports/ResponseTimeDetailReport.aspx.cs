@@ -309,7 +309,7 @@ order by MS.TicketID, EventTime";
                 int code = Convert.ToInt32(reader["EventCode"]);
                 // Status is read only from the creation row, so a ticket with no creation row in
                 // the results keeps an empty status.
-                if (code == (int)LogFile.TicketChangeEvents.TicketCreated)
+                if (code == (int)MicroStatsCode.EmailReceived)
                 {
                     lastTicStart = Convert.ToDateTime(reader["EventTime"]);
                     lastUserMax = reader["UserName"].ToString();
@@ -331,11 +331,11 @@ order by MS.TicketID, EventTime";
                     else
                         record.status = PageString("open");
                 }
-                else if (code == (int)LogFile.TicketChangeEvents.AAFEmailSent
-                      || code == (int)LogFile.TicketChangeEvents.CCAdded
-                      || code == (int)LogFile.TicketChangeEvents.ResponseEmailSent
-                      || code == (int)LogFile.TicketChangeEvents.TicketForwardedToExternal
-                      || code == (int)LogFile.TicketChangeEvents.TicketForwardedToStaff)
+                else if (code == (int)MicroStatsCode.OutgoingMessages
+                      || code == (int)MicroStatsCode.MarkedWaiting
+                      || code == (int)MicroStatsCode.Closes
+                      || code == (int)MicroStatsCode.ReCloses
+                      || code == (int)MicroStatsCode.AutoCloses)
                 {
                     lastUserMax = reader["UserName"].ToString();
                     lastUserFullNameMax = reader["RealName"].ToString();

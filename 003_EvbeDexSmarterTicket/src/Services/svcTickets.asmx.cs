@@ -186,7 +186,7 @@ namespace EvbeDex.SmarterTicket.Services
 				ticket.Save();
 				reply.Save();
 
-				Data.Ticket.AssignTicket(ticket.TicketNumber, agentIDToAssignTo, groupID, Data.Ticket.BoolOption.No, Data.Ticket.BoolOption.No);
+				Data.Ticket.AssignTicket(ticket.TicketNumber, agentIDToAssignTo, groupID, Data.Ticket.BoolOption.Leave, Data.Ticket.BoolOption.Leave);
 				ticket.Load(ticket.TicketNumber);
 				ticket.OriginalGroupID = groupID;
 				ticket.Save();

@@ -17,6 +17,7 @@ using EvbeDex.Web.Controls;
 
 namespace EvbeDex.SmarterTicket.SystemAdmin
 {
+	using Licensing = EvbeDex.SmarterTicket.HelperClasses.Licensing;
 	/// <summary>
 	/// Code behind for frmActivation
 	/// </summary>
@@ -307,7 +308,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				// The stored value is "<key> <date>", split at the first space. A missing
 				// separator returns false. An unparsable date throws, and the catch then returns
 				// false.
-				string setting = GlobalSetting.GetSetting(GlobalSettingKeys.FailedRenewalLastKeyExpirationDate);
+				string setting = GlobalSetting.GetSetting(GlobalSettingKeys.ProdLicenseKeyInvalidInfo);
 				if (setting.Length > 0)
 				{
 					int splitPos = setting.IndexOf(' ');
@@ -451,7 +452,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		{
 			try
 			{
-				string setting = GlobalSetting.GetSetting(GlobalSettingKeys.LastReactivationAttempt);
+				string setting = GlobalSetting.GetSetting(GlobalSettingKeys.LastActivationResult);
 				// A value of "success" in any case means the last re-activation worked, so no
 				// error is shown.
 				if (setting.ToLower() == "success")
@@ -758,7 +759,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			try
 			{
 				if (blnSucceeded)
-					GlobalSetting.SetSetting(GlobalSettingKeys.LastReactivationAttempt, "Success");
+					GlobalSetting.SetSetting(GlobalSettingKeys.LastActivationResult, "Success");
 			}
 			catch { }
 

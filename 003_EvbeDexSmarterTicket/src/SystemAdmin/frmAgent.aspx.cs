@@ -5,9 +5,8 @@ using System.Web.UI.HtmlControls;
 using ComponentArt.Web.UI;
 using EvbeDex.SmarterTicket.Data;
 using EvbeDex.SmarterTicket.HelperClasses;
-using EvbeDex.SmarterTicket.HelperClasses.Utils;
 using EvbeDex.SmarterTicket.UserControls;
-using EvbeDex.SmarterTicket.HelperClasses.Licensing;
+using static EvbeDex.SmarterTicket.HelperClasses.Licensing;
 
 namespace EvbeDex.SmarterTicket.SystemAdmin
 {

@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using ComponentArt.Web.UI;
 using EvbeDex.SmarterTicket.Data;
 using EvbeDex.SmarterTicket.HelperClasses;
-using EvbeDex.SmarterTicket.HelperClasses.Utils;
 using EvbeDex.SmarterTicket.UserControls;
 
 namespace EvbeDex.SmarterTicket.SystemAdmin
@@ -76,9 +75,9 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
             dr = dt.NewRow();
             // Both primary admins and administrators get the admin icon.
             if(a.IsPrimaryAdmin || a.IsAdministrator)
-               dr["img"]=this.Global.SelectedSkinVPath + "Images/Misc/Admin.gif";
+               dr["img"]=Global.SelectedSkinVPath + "Images/Misc/Admin.gif";
             else
-               dr["img"]=this.Global.SelectedSkinVPath + "Images/Misc/User.gif";
+               dr["img"]=Global.SelectedSkinVPath + "Images/Misc/User.gif";
             dr["Username"] = a.UserName;
             dr["RealName"] = a.RealName;
             dr["Tickets"]=cnt;
@@ -92,12 +91,12 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
                }
                else
                {
-                  dr["ActiveGroups"] = String.Format("<a href='../agent/frmactivestatus.aspx?agentid={0}'>{1}</a>",a.AgentID,ast.ToString().Replace("/"," / "));                  
+                  dr["ActiveGroups"] = String.Format("<a href='../Agent/frmActiveStatus.aspx?agentid={0}'>{1}</a>",a.AgentID,ast.ToString().Replace("/"," / "));                  
                }
             }
             else
             {
-               dr["ActiveGroups"] = String.Format("<a href='../agent/frmactivestatus.aspx?agentid={0}'>{1}</a>",a.AgentID,ast.ToString().Replace("/"," / "));
+               dr["ActiveGroups"] = String.Format("<a href='../Agent/frmActiveStatus.aspx?agentid={0}'>{1}</a>",a.AgentID,ast.ToString().Replace("/"," / "));
             }               
             dr["LoggedInOut"] = a.WebActive ? "IN" : "OUT";
             // The primary admin gets "-" in place of a delete link, so it cannot be deleted from

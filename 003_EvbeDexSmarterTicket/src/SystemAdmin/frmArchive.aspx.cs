@@ -425,7 +425,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				row = myTable.NewRow();
 				// The edit column is always empty because archived tickets cannot be edited.
 				row["EditURL"] ="";
-				row["Image"] = string.Format("<img src=\"{0}\" border=\"0\"/>", Path.Combine(Global.SelectedSkinVPath, "images\\misc\\dotredon.gif"));
+				row["Image"] = string.Format("<img src=\"{0}\" border=\"0\"/>", Path.Combine(Global.SelectedSkinVPath, "Images\\Misc\\DotRedOn.gif"));
 				row["Number"] = ti.TicketNumber;
 				row["Email"] = ti.FromEmailAddress;
 				row["Group"] = ti.Group.GroupName;

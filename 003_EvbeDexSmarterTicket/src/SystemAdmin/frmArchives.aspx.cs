@@ -74,7 +74,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		private void Page_Load(object sender, EventArgs e)
 		{
 			if(!Global.Enable30Features)
-				Response.Redirect("../default.aspx");
+				Response.Redirect("../Default.aspx");
 
 			SmartNavigation = true;
 
@@ -187,7 +187,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 					string ticketCount = string.Empty;
 					string url = string.Empty;
 					url = string.Format("frmArchive.aspx?name={0}&type=", archiveInfo.ArchiveName);
-					string image = archiveInfo.TicketCount > 0 ? string.Format("<a href=\"{0}\"><img src=\"{1}\" border=\"0\"/></a>", url + "search", System.IO.Path.Combine(Global.SelectedSkinVPath, @"images\icons\search.gif")) : string.Empty;
+					string image = archiveInfo.TicketCount > 0 ? string.Format("<a href=\"{0}\"><img src=\"{1}\" border=\"0\"/></a>", url + "search", System.IO.Path.Combine(Global.SelectedSkinVPath, @"Images\Icons\Search.gif")) : string.Empty;
 					if(archiveInfo.IsValid)
 					{
 						archiveStatus = "Valid / " + archiveInfo.Status.ToString();

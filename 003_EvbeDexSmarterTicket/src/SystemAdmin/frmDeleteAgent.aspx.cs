@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using ComponentArt.Web.UI;
 using EvbeDex.SmarterTicket.Data;
 using EvbeDex.SmarterTicket.HelperClasses;
-using EvbeDex.Web.HttpModules.GZipModule;
 using System.Data.SqlClient;
 
 namespace EvbeDex.SmarterTicket.SystemAdmin {

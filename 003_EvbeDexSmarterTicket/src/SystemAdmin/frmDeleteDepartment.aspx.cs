@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using ComponentArt.Web.UI;
-using EvbeDex.Web.HttpModules.GZipModule;
 using EvbeDex.SmarterTicket.HelperClasses;
 using EvbeDex.SmarterTicket.Data;
 using System.Data.SqlClient;

@@ -121,7 +121,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				if ((UserHelper.CurrentAgent != null) && (UserHelper.CurrentAgent.AgentID != 0))
                 {
 					string FormatLineBreaks;
-					FormatLineBreaks = AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.LineBreaks);
+					FormatLineBreaks = AgentSetting.GetSetting(UserHelper.CurrentAgent.AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode);
 					
 					// Only the exact value "paragraph" selects paragraph mode. Any other value,
 					// including null, gives line-break mode.

@@ -80,7 +80,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			StringBuilder sb = new StringBuilder();
 			
 			// This must be the same path SaveButton_Click writes.
-			string fileName = EvbeDex.Web.WebPath.PhysicalAppPath + "config/UserDictionary.userdict";
+			string fileName = EvbeDex.Web.WebPath.PhysicalAppPath + "Config/UserDictionary.userdict";
 			    
 		  	UserDictionary spellCheckUserDictionary = new UserDictionary(fileName);
 				  	
@@ -127,7 +127,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		private void SaveButton_Click(object sender, System.EventArgs e)
 		{
 			// Remove the dictionary file if it exists
-			string fileName = EvbeDex.Web.WebPath.PhysicalAppPath + "config/UserDictionary.userdict";
+			string fileName = EvbeDex.Web.WebPath.PhysicalAppPath + "Config/UserDictionary.userdict";
 			    
 			try
 			{

@@ -73,8 +73,8 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		{
 			if(IsPostBack == false)
 			{
-				AlertOption.Items.Add(new ListItem(PageString("NeverAlert"), ((short)GroupAlertOptions.None).ToString()));
-				AlertOption.Items.Add(new ListItem(PageString("AlertWhenNoAgent"), ((short)GroupAlertOptions.IsNoAgentInGroup).ToString()));
+				AlertOption.Items.Add(new ListItem(PageString("NeverAlert"), ((short)GroupAlertOptions.Never).ToString()));
+				AlertOption.Items.Add(new ListItem(PageString("AlertWhenNoAgent"), ((short)GroupAlertOptions.WhenInactive).ToString()));
 
 				string strDeptID = Request.QueryString["deptid"];
 				if(strDeptID != null)
@@ -175,7 +175,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				return;
 			}
 
-			if(group.AlertOption == GroupAlertOptions.IsNoAgentInGroup && group.GroupAlertAddress.Trim().Length == 0)
+			if(group.AlertOption == GroupAlertOptions.WhenInactive && group.GroupAlertAddress.Trim().Length == 0)
 			{
 				this.ResultFailure = this.PageString("ErrorNoAlertAddress");
 				return;

@@ -70,7 +70,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			// Redirect with endResponse true stops the request, so nothing below runs for
 			// non-primary admins.
 			if ((HelperClasses.UserHelper.CurrentAgent == null) || !HelperClasses.UserHelper.CurrentAgent.IsPrimaryAdmin) {
-				Response.Redirect(WebPath.VirtualAppPath + "login.aspx", true);
+				Response.Redirect(WebPath.VirtualAppPath + "Login.aspx", true);
 			}
 
 			// This is cleared on every request, postbacks included, before any handler sets it.
@@ -162,7 +162,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				// Load up the list box
 				bool useWindowsAuth = DataLayerGenerator_Settings.useWindowsAuthentication;
 
-				string dbTypeStr = DataLayerGenerator_DatabaseType.MicrosoftSQLServer.ToString();
+				string dbTypeStr = DataLayerGenerator_DatabaseType.Microsoft_Sql_Server.ToString();
 				// The suffixes are what GetSelectedDatabaseType and SetVisibilityFromDatabaseType
 				// look for, so these values must keep them.
 				string dbMSQLDefault = dbTypeStr + "_Default";
@@ -176,7 +176,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				this.DatabaseType.Items.Add(new ListItem(this.PageString("MicrosoftSQLServer_Default"), dbMSQLDefault));
 				this.DatabaseType.Items.Add(new ListItem(this.PageString("MicrosoftSQLServer_WindowsAuthentication"), dbMSQLWinAuth));
 				this.DatabaseType.Items.Add(new ListItem(this.PageString("MicrosoftSQLServer_SQLAuthentication"), dbMSQLSQLAuth));
-				this.DatabaseType.Items.Add(new ListItem(this.PageString("MySQL"), DataLayerGenerator_DatabaseType.MySQL.ToString()));
+				this.DatabaseType.Items.Add(new ListItem(this.PageString("MySQL"), DataLayerGenerator_DatabaseType.MySQLDirect.ToString()));
 
 				this.SetSelectedDatabaseType();
 				this.SetVisibilityFromDatabaseType();
@@ -227,7 +227,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		private void SetDefaultValues()
 		{
 			// The default database name is the HelpApplicationID.
-			this.txtDbName.Text = this.HelpApplicationID;
+			this.txtDbName.Text = HelpApplicationID;
 			this.txtSqlUserName.Text = "SmarterTicketUser";
 			this.txtServerName.Text = ".\\SmarterTicket";
 			this.txtDomainName.Text = "";
@@ -236,10 +236,10 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		private void SetSelectedDatabaseType()
 		{
 			try {
-				string dbTypeStr = DataLayerGenerator_DatabaseType.MicrosoftSQLServer.ToString();
+				string dbTypeStr = DataLayerGenerator_DatabaseType.Microsoft_Sql_Server.ToString();
 				string compareStr = DataLayerGenerator_Settings.type.ToString();
 				// For SQL Server, the auth suffix is appended so the value matches a list item,
-				// such as "MicrosoftSQLServer_SQLAuth". MySQL stays "MySQL".
+				// such as "Microsoft_Sql_Server_SQLAuth". MySQL stays "MySQLDirect".
 				if (compareStr.ToUpper().IndexOf(dbTypeStr.ToUpper()) != -1) {
 					if (DataLayerGenerator_Settings.useWindowsAuthentication) {
 						compareStr = compareStr + "_WindowsAuth";
@@ -302,8 +302,8 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			dbType = this.DatabaseType.SelectedValue;
 			useWindowsAuth = false;
 
-			string dbMSQLTypeStr = DataLayerGenerator_DatabaseType.MicrosoftSQLServer.ToString();
-			// Every "MicrosoftSQLServer_*" value collapses to the bare enum name so that
+			string dbMSQLTypeStr = DataLayerGenerator_DatabaseType.Microsoft_Sql_Server.ToString();
+			// Every "Microsoft_Sql_Server_*" value collapses to the bare enum name so that
 			// Enum.Parse accepts it. Windows auth is true only for the "_WindowsAuth" item;
 			// "_Default" and "_SQLAuth" both mean SQL sign-in.
 			if (dbType.ToUpper().StartsWith(dbMSQLTypeStr.ToUpper())) {
@@ -374,7 +374,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				return;
 			}
 
-			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MySQL) {
+			if (DataLayerGenerator_Settings.type == DataLayerGenerator_DatabaseType.MySQLDirect) {
 				// UseUnicode is switched off before this connection opens, and the real value is
 				// only chosen once the server version is known. "3.23.58" and "4.0.27" keep it
 				// off; "4.1.22" and "5.0.51" turn it on.
@@ -414,7 +414,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				this.LoadSettings();
 				this.ResultSuccess = PageString("SavedSettings");
 			} catch (Exception) {
-				this.ResultFailure = String.Format(PageString("FailedToSave"), WebPath.VirtualAppPath + "About/Checkup.aspx");
+				this.ResultFailure = String.Format(PageString("FailedToSave"), WebPath.VirtualAppPath + "About/CheckUp.aspx");
 			}
 		}
 
@@ -454,7 +454,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 
 			// Setting default to fail
 			bool good = false;
-			if (cs.DatabaseType == DataLayerGenerator_DatabaseType.MicrosoftSQLServer) {
+			if (cs.DatabaseType == DataLayerGenerator_DatabaseType.Microsoft_Sql_Server) {
 				string[] dbList = { cs.InitialCatalog };
 				if (q == "") {
 					// If a query isn't specified, then use this one for microsft SQL Server
@@ -492,7 +492,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 						break;
 					}
 				}
-			} else if (cs.DatabaseType == DataLayerGenerator_DatabaseType.MySQL) {
+			} else if (cs.DatabaseType == DataLayerGenerator_DatabaseType.MySQLDirect) {
 				if (q == "") {
 					// If one isn't specified, then use this query for MySQL
 					q = "select CURRENT_DATE";
@@ -529,7 +529,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		{
 			this.SetVisibilityFromDatabaseType();
 			try {
-				string dbTypeStr = DataLayerGenerator_DatabaseType.MicrosoftSQLServer.ToString();
+				string dbTypeStr = DataLayerGenerator_DatabaseType.Microsoft_Sql_Server.ToString();
 				string dbMSQLDefault = dbTypeStr + "_Default";
 				// Picking Default overwrites whatever the user typed with the shipped values.
 				if (this.DatabaseType.SelectedValue == dbMSQLDefault) {
@@ -616,7 +616,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				// Credentials are checked only for SQL Server names containing a backslash. The
 				// impersonation is disposed at once, because it exists only to prove that the
 				// account can sign in.
-				if (un.IndexOf("\\") >= 0 && type == DataLayerGenerator_DatabaseType.MicrosoftSQLServer) {
+				if (un.IndexOf("\\") >= 0 && type == DataLayerGenerator_DatabaseType.Microsoft_Sql_Server) {
 					using (Impersonation impersonation = new Impersonation(un, pw)) {
 						if (impersonation.IsImpersonating == false) {
 							this.ResultFailure = string.Format(PageString("ErrorCouldNotAuthenticate"), un);

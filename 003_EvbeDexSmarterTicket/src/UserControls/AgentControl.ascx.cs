@@ -295,7 +295,7 @@ namespace EvbeDex.SmarterTicket.UserControls
 
 
 		// Any value other than "paragraph", including a missing one, shows line mode.
-		string html_break = AgentSetting.GetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.HtmlBreakMode);
+		string html_break = AgentSetting.GetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode);
 		if (html_break == "paragraph")
 		{
 			HtmlBreakModeLine.Checked = false;
@@ -307,7 +307,7 @@ namespace EvbeDex.SmarterTicket.UserControls
 			HtmlBreakModeLine.Checked = true;
 		}
 
-		this.ForwardingReplies = AgentSetting.GetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ForwardingReplyEmails);
+		this.ForwardingReplies = AgentSetting.GetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ForwardingReplies);
 
 		// rows per page
 		try 
@@ -321,22 +321,22 @@ namespace EvbeDex.SmarterTicket.UserControls
 		}
 
 		// home page settings
-		this.chkShowTicketNumber.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowTicketNumberColumn, false);
-		this.chkShowFromAddress.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowFromAddressColumn, true);
-		this.chkShowSubject.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowSubjectColumn, true);
-		this.chkShowAgent.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowAgentColumn, false);
-		// This checkbox is bound to the HideWaitingTickets key both here and in SaveExtras.
-		this.chkShowWaitingTickets.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.HideWaitingTickets, false);
+		this.chkShowTicketNumber.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowTicketNumber, false);
+		this.chkShowFromAddress.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowFromAddress, true);
+		this.chkShowSubject.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowSubject, true);
+		this.chkShowAgent.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowAssignedAgent, false);
+		// This checkbox is bound to the ShowWaitingTicketsInMyTickets key both here and in SaveExtras.
+		this.chkShowWaitingTickets.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowWaitingTicketsInMyTickets, false);
 		// Seeding has to happen before the read below, so that it returns a value that is in the
 		// list. The seed is the current selection, which is "3" on the first request.
-		if(!AgentSetting.Exist(agent.AgentID, new Data.AgentSetting.AgentSettingKeys[] {Data.AgentSetting.AgentSettingKeys.RecentTickets_Days, Data.AgentSetting.AgentSettingKeys.RecentTickets_ShowClosedTickets}))
+		if(!AgentSetting.Exist(agent.AgentID, new Data.AgentSetting.AgentSettingKeys[] {Data.AgentSetting.AgentSettingKeys.MyRecentTickets_DaysInterval, Data.AgentSetting.AgentSettingKeys.MyRecentTickets_ShowClosed}))
 		{
-			AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.RecentTickets_Days, this.ddRecentTickets_Days.SelectedValue);
-			AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.RecentTickets_ShowClosedTickets, "true");
+			AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.MyRecentTickets_DaysInterval, this.ddRecentTickets_Days.SelectedValue);
+			AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.MyRecentTickets_ShowClosed, "true");
 		}
 		// There is no try here: a stored day count outside the listed choices makes this throw.
-		this.ddRecentTickets_Days.SelectedValue = AgentSetting.GetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.RecentTickets_Days);
-		this.cbRecentTickets_ShowClosedTickets.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowClosedTickets, true);
+		this.ddRecentTickets_Days.SelectedValue = AgentSetting.GetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.MyRecentTickets_DaysInterval);
+		this.cbRecentTickets_ShowClosedTickets.Checked = AgentSetting.GetBoolSetting(agent.AgentID, AgentSetting.AgentSettingKeys.MyRecentTickets_ShowClosed, true);
 
 		// default font settings
 		try
@@ -395,19 +395,19 @@ namespace EvbeDex.SmarterTicket.UserControls
 	public void SaveExtras(Agent agent)
 	{
 		if (HtmlBreakModeParagraph.Checked)
-			AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.HtmlBreakMode, "paragraph");
+			AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode, "paragraph");
 		else
-			AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.HtmlBreakMode, "line");
+			AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.HTMLBreakMode, "line");
 		
-		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ForwardingReplyEmails, this.ForwardingReplies);
-		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowTicketNumberColumn, this.chkShowTicketNumber.Checked.ToString());
-		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowSubjectColumn, this.chkShowSubject.Checked.ToString());
-		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowFromAddressColumn, this.chkShowFromAddress.Checked.ToString());
-		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.RecentTickets_ShowAgentColumn, this.chkShowAgent.Checked.ToString());
-		AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.RecentTickets_Days, this.ddRecentTickets_Days.SelectedValue);
-		AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.RecentTickets_ShowClosedTickets, this.cbRecentTickets_ShowClosedTickets.Checked.ToString());
+		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ForwardingReplies, this.ForwardingReplies);
+		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowTicketNumber, this.chkShowTicketNumber.Checked.ToString());
+		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowSubject, this.chkShowSubject.Checked.ToString());
+		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowFromAddress, this.chkShowFromAddress.Checked.ToString());
+		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.ShowAssignedAgent, this.chkShowAgent.Checked.ToString());
+		AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.MyRecentTickets_DaysInterval, this.ddRecentTickets_Days.SelectedValue);
+		AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.MyRecentTickets_ShowClosed, this.cbRecentTickets_ShowClosedTickets.Checked.ToString());
 		AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.RowsPerPage, this.RowsPerPage.ToString());
-		AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.HideWaitingTickets, this.chkShowWaitingTickets.Checked.ToString());
+		AgentSetting.SetSetting(agent.AgentID, Data.AgentSetting.AgentSettingKeys.ShowWaitingTicketsInMyTickets, this.chkShowWaitingTickets.Checked.ToString());
 		
 		// default font settings
 		AgentSetting.SetSetting(agent.AgentID, AgentSetting.AgentSettingKeys.DefaultFontFace, this.DefaultFontFaceBox.SelectedValue);

@@ -81,7 +81,7 @@ namespace EvbeDex.SmarterTicket.UserControls
 					<tr><td class=lbgroup colspan=3><table class=lbitem cellpadding=2 cellspacing=0 width=100%>", PageString("Tasks")));
 
 				output.Write(String.Format("<tr><td class=lbitem colspan=2><a class=lbitem href=\"{1}\"><img border=0 align=absmiddle src='{2}'></a> <a class=lbitem href=\"{1}\">{0}</a></td></tr>", PageString("SubmitATicket"), WebPath.VirtualAppPath + "Customer/SubmitTicket.aspx", Global.SelectedSkinVPath + "Images/Icons/Send.gif"));
-				output.Write(String.Format("<tr><td class=lbitem colspan=2><a class=lbitem href=\"{1}\"><img border=0 align=absmiddle src='{2}'></a> <a class=lbitem href=\"{1}\">{0}</a></td></tr>", PageString("GetTickets"), WebPath.VirtualAppPath + "Customer/Gettickets.aspx", Global.SelectedSkinVPath + "Images/Icons/Download.gif"));
+				output.Write(String.Format("<tr><td class=lbitem colspan=2><a class=lbitem href=\"{1}\"><img border=0 align=absmiddle src='{2}'></a> <a class=lbitem href=\"{1}\">{0}</a></td></tr>", PageString("GetTickets"), WebPath.VirtualAppPath + "Customer/GetTickets.aspx", Global.SelectedSkinVPath + "Images/Icons/Download.gif"));
 				output.Write(String.Format("<tr><td class=lbitem colspan=2><a class=lbitem href=\"{1}\"><img border=0 align=absmiddle src='{2}'></a> <a class=lbitem href=\"{1}\">{0}</a></td></tr>", PageString("ViewTicket"), WebPath.VirtualAppPath + "Customer/ViewTicket.aspx", Global.SelectedSkinVPath + "Images/Icons/Search.gif"));
 
 				// Closes the inner item table and the outer group table opened above.

@@ -92,7 +92,7 @@ namespace EvbeDex.SmarterTicket.UserControls
 					));
 				output.Write(String.Format("<tr><td class=lbitem colspan=2><a class=lbitem href=\"{1}\"><img border=0 align=absmiddle src='{2}'></a> <a class=lbitem href=\"{1}\">{0}</a></td></tr>"
 					, Web.ResourceManager.GetGlobalResourceString("Customer.GetTickets_TITLE")
-					, WebPath.VirtualAppPath + "Customer/Gettickets.aspx"
+					, WebPath.VirtualAppPath + "Customer/GetTickets.aspx"
 					, Global.SelectedSkinVPath + "Images/Icons/Download.gif"
 					));
 				output.Write(String.Format("<tr><td class=lbitem colspan=2><a class=lbitem href=\"{1}\"><img border=0 align=absmiddle src='{2}'></a> <a class=lbitem href=\"{1}\">{0}</a></td></tr>"

@@ -95,7 +95,7 @@ namespace EvbeDex.SmarterTicket.UserControls
 				</table>",
 					PageString("LogOut"),
 					WebPath.VirtualAppPath + "Logout.aspx",
-					WebPath.VirtualAppPath + "agent/frmActiveStatus.aspx");
+					WebPath.VirtualAppPath + "Agent/frmActiveStatus.aspx");
 			}
 			else
 			{

@@ -84,7 +84,7 @@ namespace EvbeDex.SmarterTicket.UserControls
 					return false;
 				}
 			
-				string lastError = GlobalSetting.GetSetting(GlobalSettingKeys.AutoLeaseRenewLastResult);
+				string lastError = GlobalSetting.GetSetting(GlobalSettingKeys.LastActivationResult);
 				
 				// An empty stored result or "success" in any letter case counts as no failure.
 				if (lastError.Length == 0 || lastError.ToLower() == "success")

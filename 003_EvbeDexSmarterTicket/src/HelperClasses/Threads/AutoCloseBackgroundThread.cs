@@ -1,8 +1,6 @@
 using System;
 using System.Web.Mail;
 using System.Threading;
-using EvbeDex.SmarterTicket.Global;
-using EvbeDex.SmarterTicket.Web;
 using EvbeDex.SmarterTicket.Data;
 
 
@@ -36,7 +34,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 				try
 				{
 					if (Licensing.IsLicenseActivated &&
-						Settings.RunAutoClose)
+						Global.Settings.RunAutoClose)
 					{
 						RunAutoClose();
 					}
@@ -53,8 +51,8 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 
 		public void RunAutoClose()
 		{
-			var AutoCloseShouldSendMail = Settings.SendOnAutoClose;
-			var HoursCounterForAutoClose = Settings.AutoCloseHours;
+			var AutoCloseShouldSendMail = Global.Settings.SendOnAutoClose;
+			var HoursCounterForAutoClose = Global.Settings.AutoCloseHours;
 			if (HoursCounterForAutoClose < 1)
 				throw new Exception("Autoclose time is less than 1");
 			var et = EmailTemplate.Get("AutoClose");

@@ -1,9 +1,7 @@
 using System;
 using System.Threading;
 using EvbeDex.SmarterTicket.Data;
-using EvbeDex.SmarterTicket.Web;
 using System.Web.Mail;
-using EvbeDex.SmarterTicket.Global;
 namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 {
 	/// <summary>
@@ -71,8 +69,8 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
                                     // Send an email to the admin notifying them
                                     if (rel.IdleShouldAlertAdmin)
                                     {
-                                        string fromAddress = Settings.DB_Alert_FromAddress;
-                                        string toAddress = Settings.DB_Alert_FromAddress;
+                                        string fromAddress = Global.Settings.DB_Alert_FromAddress;
+                                        string toAddress = Global.Settings.DB_Alert_FromAddress;
                                         string subject = string.Format("Auto-logout completed for agent {0}", agent.FormattedNameRealFirst);
                                         string copyAdr = "";
                                         string bcc = "";

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using EvbeDex.SmarterTicket.Data;
-using EvbeDex.SmarterTicket.Global;
 
 namespace EvbeDex.SmarterTicket.HelperClasses.Threads {
 	/// <summary>
@@ -39,7 +38,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads {
 			try {
 				Status="Examining";
 				// Only ids are fetched; each reply is loaded individually below.
-				long[] reply_id=Reply.GetAllNotConverted(Settings.DB_MaxRawContentSizeKB);
+				long[] reply_id=Reply.GetAllNotConverted(Global.Settings.DB_MaxRawContentSizeKB);
 				if(shouldAbort) {
 					Status="Cancelled";
 					PercentageDone=100;
@@ -73,7 +72,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads {
 						}
 
 						// Any failure on one reply is swallowed so the rest are still processed.
-						candidate.SetFullMimeDecodedWithLimit(candidate.FullMimeDecoded,Settings.DB_MaxRawContentSizeKB);
+						candidate.SetFullMimeDecodedWithLimit(candidate.FullMimeDecoded,Global.Settings.DB_MaxRawContentSizeKB);
 						if(shouldAbort) {
 							Status="Cancelled";
 							PercentageDone=100;

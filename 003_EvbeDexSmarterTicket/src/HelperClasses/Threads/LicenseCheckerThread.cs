@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using EvbeDex.SmarterTicket.Data;
-using EvbeDex.SmarterTicket.Global;
 using EvbeDex.Licensing;
 using System.Globalization;
 
@@ -65,7 +64,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 		{
 			try
 			{
-				ConnectionString conn = ConnectionString.Parse(Settings.ConnectionString);
+				ConnectionString conn = ConnectionString.Parse(Global.Settings.ConnectionString);
 
 				int activatedAgentsCount = 0;
 				int departmentCount = 0;
@@ -145,7 +144,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 			
 			try
 			{
-				string t = GlobalSetting.GetSetting(GlobalSettingKeys.LeaseNextCheckTime);
+				string t = GlobalSetting.GetSetting(GlobalSettingKeys.NextLeaseAutomaticActivation);
 				if (t.Length > 0)
 				{
 					nextCheckTime = DateTime.Parse(t);
@@ -161,7 +160,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 			{
 				// The invariant "u" format is used so DateTime.Parse can read it back under any
 				// culture.
-				GlobalSetting.SetSetting(GlobalSettingKeys.LeaseNextCheckTime, nextCheckTime.ToString("u", CultureInfo.InvariantCulture));
+				GlobalSetting.SetSetting(GlobalSettingKeys.NextLeaseAutomaticActivation, nextCheckTime.ToString("u", CultureInfo.InvariantCulture));
 			}
 			catch
 			{ }
@@ -183,7 +182,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 
 					if (success)
 					{
-						GlobalSetting.SetSetting(GlobalSettingKeys.LeaseStatus, "Success");
+						GlobalSetting.SetSetting(GlobalSettingKeys.LastActivationResult, "Success");
 						break;
 					}
 					else
@@ -194,12 +193,12 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
 							error = "Failed to connect to EvbeDex activation server.";
 						}
 						
-						GlobalSetting.SetSetting(GlobalSettingKeys.LeaseStatus, string.Format("Error: {0}", error));
+						GlobalSetting.SetSetting(GlobalSettingKeys.LastActivationResult, string.Format("Error: {0}", error));
 					}
 				}
 				catch (Exception e)
 				{
-					GlobalSetting.SetSetting(GlobalSettingKeys.LeaseStatus, string.Format("Error: {0}", e.Message));
+					GlobalSetting.SetSetting(GlobalSettingKeys.LastActivationResult, string.Format("Error: {0}", e.Message));
 					error = string.Format("Error: {0}", e.Message);
 				}
 			}

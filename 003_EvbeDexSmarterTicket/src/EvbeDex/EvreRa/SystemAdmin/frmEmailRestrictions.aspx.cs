@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
-using EvbeDex.EvreRa.HelperClasses;
-using EvbeDex.EvreRa.Data;
+using EvbeDex.SmarterTicket.HelperClasses;
+using EvbeDex.SmarterTicket.Data;
 using EvbeDex.Utility;
 
 namespace EvbeDex.EvreRa.SystemAdmin
@@ -9,7 +9,7 @@ namespace EvbeDex.EvreRa.SystemAdmin
 	/// <summary>
 	/// Summary description for Page.
 	/// </summary>
-	public class frmEmailRestrictions : EvbeDex.EvreRa.HelperClasses.CustomPage
+	public class frmEmailRestrictions : EvbeDex.SmarterTicket.HelperClasses.CustomPage
 	{
 		private const string PAGE_Title = "Title";
 		private const string PAGE_Instructions = "AutoRespondExclusionListInstructions";
@@ -18,7 +18,7 @@ namespace EvbeDex.EvreRa.SystemAdmin
 		#region Server Control Declarations
 
 		protected EvbeDex.Web.Controls.CustomPageTitle Custompagetitle1;
-		protected EvbeDex.EvreRa.UserControls.SkinTextImageButton SaveButton;
+		protected EvbeDex.SmarterTicket.UserControls.SkinTextImageButton SaveButton;
 		protected EvbeDex.Web.Controls.AutoLabel SystemAdminLabel;
 		protected EvbeDex.Web.Controls.AutoLabel SystemAdminUsernameLabel;
 		protected System.Web.UI.HtmlControls.HtmlTable SysAdminSection1;
@@ -27,11 +27,11 @@ namespace EvbeDex.EvreRa.SystemAdmin
 		protected System.Web.UI.WebControls.Label CompactDatabaseStatusText;
 		protected System.Web.UI.WebControls.Label ShrinkDatabaseStatusText;
 		protected System.Web.UI.WebControls.Panel pnlExclusions;
-		protected EvbeDex.EvreRa.UserControls.SkinTextImageButton SKINTEXTIMAGEBUTTON1;
-		protected EvbeDex.EvreRa.UserControls.SkinTextImageButton SaveAnywayButton;
+		protected EvbeDex.SmarterTicket.UserControls.SkinTextImageButton SKINTEXTIMAGEBUTTON1;
+		protected EvbeDex.SmarterTicket.UserControls.SkinTextImageButton SaveAnywayButton;
 		protected EvbeDex.Web.Controls.CustomPageTitle CUSTOMPAGETITLE2;
 		protected System.Web.UI.WebControls.Panel pnlWarning;
-		protected EvbeDex.EvreRa.UserControls.SkinTextImageButton CancelButton;
+		protected EvbeDex.SmarterTicket.UserControls.SkinTextImageButton CancelButton;
 		protected System.Web.UI.HtmlControls.HtmlTable Table4;
 		protected EvbeDex.Web.Controls.AutoLabel Note;
 		protected System.Web.UI.WebControls.Label lblInputWarning;
@@ -84,7 +84,7 @@ namespace EvbeDex.EvreRa.SystemAdmin
 				Title = PageString(PAGE_Title);
 				lblAutoRespondInstructions.Text = PageString(PAGE_Instructions);
 
-				string[] sList = EvbeDex.EvreRa.Data.EmailRestriction.RestrictionList(EvbeDex.EvreRa.Data.EmailRestriction.Restriction.AutoRespondExclusion);
+				string[] sList = EvbeDex.SmarterTicket.Data.EmailRestriction.RestrictionList(EvbeDex.SmarterTicket.Data.EmailRestriction.Restriction.DisableAutoResponse);
 
 				System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
@@ -142,7 +142,7 @@ namespace EvbeDex.EvreRa.SystemAdmin
 
 			// The raw split array, empty pieces included, is passed. The text box is then refilled
 			// from the returned list rather than from what was typed.
-			splitRecords = EvbeDex.EvreRa.Data.EmailRestriction.RefreshRestrictionList(EvbeDex.EvreRa.Data.EmailRestriction.Restriction.AutoRespondExclusion, splitRecords);
+			splitRecords = EvbeDex.SmarterTicket.Data.EmailRestriction.RefreshRestrictionList(EvbeDex.SmarterTicket.Data.EmailRestriction.Restriction.DisableAutoResponse, splitRecords);
 
 			txtEmailPatternList.Text = StringUtilities.ToList(splitRecords, System.Environment.NewLine);
 		}
@@ -156,7 +156,7 @@ namespace EvbeDex.EvreRa.SystemAdmin
 			// lowercased as typed.
 			string[] splitRecords = StringUtilities.GlobalToLower(txtEmailPatternList.Text).Split(System.Environment.NewLine.ToCharArray());
 
-			splitRecords = EvbeDex.EvreRa.Data.EmailRestriction.RefreshRestrictionList(EvbeDex.EvreRa.Data.EmailRestriction.Restriction.AutoRespondExclusion, splitRecords);
+			splitRecords = EvbeDex.SmarterTicket.Data.EmailRestriction.RefreshRestrictionList(EvbeDex.SmarterTicket.Data.EmailRestriction.Restriction.DisableAutoResponse, splitRecords);
 
 			txtEmailPatternList.Text = StringUtilities.ToList(splitRecords, System.Environment.NewLine);
 		}

@@ -2,16 +2,17 @@ using System;
 using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using EvbeDex.EvreRa.Data;
-using EvbeDex.EvreRa.HelperClasses;
+using EvbeDex.SmarterTicket.Data;
+using EvbeDex.SmarterTicket.HelperClasses;
 using EvbeDex.Utility;
+using EvbeDex.SmarterTicket;
 
 namespace EvbeDex.EvreRa.SystemAdmin
 {
 	/// <summary>
 	/// Summary description for Page.
 	/// </summary>
-	public class frmEmailSettings : EvbeDex.EvreRa.HelperClasses.CustomPage
+	public class frmEmailSettings : EvbeDex.SmarterTicket.HelperClasses.CustomPage
 	{
 		#region Server Control Declarations
 
@@ -33,7 +34,7 @@ namespace EvbeDex.EvreRa.SystemAdmin
 		protected System.Web.UI.HtmlControls.HtmlTableRow SettingsButtonRow;
 		protected System.Web.UI.HtmlControls.HtmlTableRow SettingsRow;
 		protected EvbeDex.Web.Controls.CustomPageTitle Custompagetitle1;
-		protected EvbeDex.EvreRa.UserControls.SkinTextImageButton SaveButton;
+		protected EvbeDex.SmarterTicket.UserControls.SkinTextImageButton SaveButton;
 		protected EvbeDex.Web.Controls.AutoLabel AdminEmailAccountLabel;
 		protected EvbeDex.Web.Controls.AutoLabel AdminNoteLabel;
 		protected EvbeDex.Web.Controls.AutoLabel ErrorReportingLabel;
@@ -157,8 +158,8 @@ namespace EvbeDex.EvreRa.SystemAdmin
 			{
 				// Both stores are reloaded before the page's values are applied. Settings not on
 				// this page are therefore written back with their current stored values.
-				Global.Settings.Load(EvbeDex.EvreRa.HelperClasses.Settings.SettingsLocation.File);
-				Global.Settings.Load(EvbeDex.EvreRa.HelperClasses.Settings.SettingsLocation.Database);
+				Global.Settings.Load(EvbeDex.SmarterTicket.HelperClasses.Settings.SettingsLocation.File);
+				Global.Settings.Load(EvbeDex.SmarterTicket.HelperClasses.Settings.SettingsLocation.Database);
 				Global.Settings.EmailErrorReporting = EmailErrorReporting.SelectedValue;
 				Global.Settings.SmtpServer = AdminSmtpServer.Text;
 				Global.Settings.AlertEmailAddress = AdminEmailAddress.Text;
@@ -177,8 +178,8 @@ namespace EvbeDex.EvreRa.SystemAdmin
 
 				// The file is saved before the database, so a failure in the database save leaves
 				// the file already updated.
-				Global.Settings.Save(EvbeDex.EvreRa.HelperClasses.Settings.SettingsLocation.File);
-				Global.Settings.Save(EvbeDex.EvreRa.HelperClasses.Settings.SettingsLocation.Database);
+				Global.Settings.Save(EvbeDex.SmarterTicket.HelperClasses.Settings.SettingsLocation.File);
+				Global.Settings.Save(EvbeDex.SmarterTicket.HelperClasses.Settings.SettingsLocation.Database);
 
 				ResultSuccess = PageString("SavedSettings");
 			}

@@ -1,24 +1,25 @@
 using System;
 using System.Web;
 using System.Globalization;
-using EvbeDex.EvreRa.Data;
-using EvbeDex.EvreRa.HelperClasses;
+using EvbeDex.SmarterTicket.Data;
+using EvbeDex.SmarterTicket.HelperClasses;
 using EvbeDex.Web;
+using EvbeDex.SmarterTicket;
 
 namespace EvbeDex.EvreRa.SystemAdmin
 {
 	/// <summary>
 	/// Summary description for frmEmailTemplate.
 	/// </summary>
-	public class frmEmailTemplate : EvbeDex.EvreRa.HelperClasses.CustomPage
+	public class frmEmailTemplate : EvbeDex.SmarterTicket.HelperClasses.CustomPage
 	{
 		#region Controls
 		protected EvbeDex.Web.Controls.CustomPageTitle Custompagetitle1;
-		protected EvbeDex.EvreRa.UserControls.SkinTextImageButton SaveButton;
-		protected EvbeDex.EvreRa.UserControls.IconBarSeparator IconBarSeparator1;
-		protected EvbeDex.EvreRa.UserControls.SkinImage SkinImage1;
+		protected EvbeDex.SmarterTicket.UserControls.SkinTextImageButton SaveButton;
+		protected EvbeDex.SmarterTicket.UserControls.IconBarSeparator IconBarSeparator1;
+		protected EvbeDex.SmarterTicket.UserControls.SkinImage SkinImage1;
 		protected EvbeDex.Web.Controls.GlobalizedLabel Globalizedlabel6;
-		protected EvbeDex.EvreRa.UserControls.SkinTextImageButton CancelButton;
+		protected EvbeDex.SmarterTicket.UserControls.SkinTextImageButton CancelButton;
 		protected System.Web.UI.WebControls.Label TemplateNameLabel;
 		protected System.Web.UI.WebControls.TextBox TemplateSubjectBox;
 		protected FreeTextBoxControls.FreeTextBox txtResponseBody;

@@ -1,16 +1,17 @@
 using System;
 using System.Data;
 using System.Web;
-using EvbeDex.EvreRa.HelperClasses;
-using EvbeDex.EvreRa.UserControls;
+using EvbeDex.SmarterTicket.HelperClasses;
+using EvbeDex.SmarterTicket.UserControls;
 using EvbeDex.Web.Controls;
+using EvbeDex.SmarterTicket;
 
 namespace EvbeDex.EvreRa.SystemAdmin
 {
 	/// <summary>
 	/// Summary description for frmEmailTemplates.
 	/// </summary>
-	public class frmEmailTemplates : EvbeDex.EvreRa.HelperClasses.CustomPage
+	public class frmEmailTemplates : EvbeDex.SmarterTicket.HelperClasses.CustomPage
 	{
 		protected EvbeDex.Web.Controls.CustomPageTitle Custompagetitle2;
 		protected EvbeDex.Web.Controls.HoverGrid HoverGridResults;

@@ -1,0 +1,30 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="EvbeDex.SmarterTicket.Customer.GetTickets" %>
+<%@ Register TagPrefix="EW" Namespace="EvbeDex.Web.Controls" Assembly="EvbeDex.Web" %>
+<%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
+<form id="frmMain" runat="server">
+	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
+	<table>
+		<tr id="EntryRow" runat="server">
+			<td>
+				<asp:Label id="EnterEmailAddressText" runat="server" />
+				<asp:TextBox id="EmailAddress" runat="server" />
+			</td>
+		</tr>
+	</table>
+	<table>
+		<tr id="ResultRow" runat="server">
+			<td>
+				<asp:Label id="EmailSentText" runat="server" />
+			</td>
+		</tr>
+	</table>
+	<SMWC:SkinTextImageButton id="GetTicketsButton" runat="server" />
+	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
+	<asp:TextBox id="txtUser" runat="server" />
+	<asp:TextBox id="txtPass" runat="server" />
+	<asp:CheckBox id="chkRememberMe" runat="server" />
+	<asp:ImageButton id="btnEnterClick" runat="server" />
+	<asp:LinkButton id="btnGo" runat="server" />
+	<SMWC:SkinTextImageButton id="SearchButton" runat="server" />
+	<asp:HyperLink id="HyperLink1" runat="server" />
+</form>

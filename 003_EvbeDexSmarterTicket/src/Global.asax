@@ -1,0 +1,1 @@
+<%@ Application Inherits="EvbeDex.SmarterTicket.Global" Language="C#" %>

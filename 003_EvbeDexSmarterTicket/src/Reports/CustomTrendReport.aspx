@@ -1,0 +1,14 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="EvbeDex.SmarterTicket.Reports.CustomTrendReport" %>
+<%@ Register TagPrefix="EW" Namespace="EvbeDex.Web.Controls" Assembly="EvbeDex.Web" %>
+<%@ Register TagPrefix="uc" TagName="ReportSettingsControl" Src="Controls/ReportSettings.ascx" %>
+<form id="frmMain" runat="server">
+	<EW:CustomPageTitle id="titleControl" runat="server" />
+	<asp:Label id="lblAltMenu" runat="server" />
+	<uc:ReportSettingsControl id="ReportSettingsControl1" runat="server" />
+	<table id="ResultsTable" runat="server">
+		<tr><td>
+			<asp:Image id="ChartImage1" runat="server" />
+			<EW:HoverGrid id="HoverGrid1" runat="server" AutoGenerateColumns="False" />
+		</td></tr>
+	</table>
+</form>

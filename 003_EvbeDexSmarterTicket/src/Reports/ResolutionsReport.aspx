@@ -1,0 +1,22 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="EvbeDex.SmarterTicket.Reports.ResolutionsReport" %>
+<%@ Register TagPrefix="EW" Namespace="EvbeDex.Web.Controls" Assembly="EvbeDex.Web" %>
+<%@ Register TagPrefix="uc" TagName="ReportSettingsControl" Src="Controls/ReportSettings.ascx" %>
+<form id="frmMain" runat="server">
+	<EW:CustomPageTitle id="titleControl" runat="server" />
+	<asp:Label id="lblAltMenu" runat="server" />
+	<uc:ReportSettingsControl id="ReportSettingsControl1" runat="server" />
+	<table id="ResultsTable" runat="server">
+		<tr><td>
+			<EW:HoverGrid id="HoverGrid1" runat="server" AutoGenerateColumns="False">
+				<Columns>
+					<asp:BoundColumn DataField="TimePeriod" />
+					<asp:BoundColumn DataField="TicketNumber" />
+					<asp:BoundColumn DataField="LastAgent" />
+					<asp:BoundColumn DataField="BodyText" />
+				</Columns>
+			</EW:HoverGrid>
+		</td></tr>
+	</table>
+	<asp:DropDownList id="FilterList" runat="server" />
+	<asp:LinkButton id="btnGetReport" runat="server" />
+</form>

@@ -1,0 +1,3 @@
+<%@ Control Language="c#" AutoEventWireup="false" Inherits="SMWeb.Skins._controls.ContentControl" enableViewState="False" %>
+</body>
+</html>

@@ -1,0 +1,2 @@
+UPDATE SmarterTicket_Constants SET VersionNumber = 15 WHERE PK = 1
+GO/*!!!*/

@@ -1,0 +1,2 @@
+UPDATE [dbo].[SmarterTicket_Constants] SET [VersionNumber] = 17 WHERE [PK] = 1
+GO/*!!!*/

@@ -1,0 +1,2 @@
+UPDATE [dbo].[SmarterTicket_Constants] SET [VersionNumber] = 6 WHERE [PK] = 1
+GO/*!!!*/

@@ -1,0 +1,9 @@
+namespace EvbeDex.Common.Data
+{
+	/// <summary>
+	/// The data layer imports this namespace; nothing in it is called.
+	/// </summary>
+	internal class DataNamespace
+	{
+	}
+}

@@ -1,0 +1,45 @@
+#!/bin/bash
+# Local mail servers for the help desk, on 127.0.0.1: exim4 (SMTP, port 25) delivers mail for the domain
+# helpdesk.test into the Maildirs of the local users support, customer and admin (password = user name);
+# dovecot (POP3, port 110) serves those Maildirs. Idempotent; run as root.
+set -e
+here="$(cd "$(dirname "$0")" && pwd)"
+for p in exim4-daemon-light dovecot-pop3d; do
+	dpkg -s "$p" >/dev/null 2>&1 || { apt-get update -qq; DEBIAN_FRONTEND=noninteractive apt-get install -y -qq exim4-daemon-light dovecot-pop3d >/dev/null; break; }
+done
+: > /etc/dovecot/helpdesk.passwd.new
+for u in support customer admin; do
+	id "$u" >/dev/null 2>&1 || useradd -m -s /usr/sbin/nologin "$u"
+	home=$(getent passwd "$u" | cut -d: -f6)
+	mkdir -p "$home/Maildir/cur" "$home/Maildir/new" "$home/Maildir/tmp"
+	chown -R "$u:$u" "$home/Maildir"
+	echo "$u:{PLAIN}$u" >> /etc/dovecot/helpdesk.passwd.new
+done
+mv /etc/dovecot/helpdesk.passwd.new /etc/dovecot/helpdesk.passwd
+cat > /etc/exim4/update-exim4.conf.conf <<'CONF'
+dc_eximconfig_configtype='local'
+dc_other_hostnames='helpdesk.test'
+dc_local_interfaces='127.0.0.1'
+dc_readhost=''
+dc_relay_domains=''
+dc_minimaldns='false'
+dc_relay_nets=''
+dc_smarthost=''
+CFILEMODE='644'
+dc_use_split_config='false'
+dc_hide_mailname=''
+dc_mailname_in_oh='true'
+dc_localdelivery='maildir_home'
+CONF
+update-exim4.conf
+if ! (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null; then
+	/usr/sbin/exim4 -bd -q1m
+fi
+if ! (exec 3<>/dev/tcp/127.0.0.1/110) 2>/dev/null; then
+	/usr/sbin/dovecot -c "$here/dovecot.conf"
+fi
+for i in $(seq 1 20); do
+	(exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null && (exec 3<>/dev/tcp/127.0.0.1/110) 2>/dev/null && break
+	sleep 0.5
+done
+echo "Mail is running on 127.0.0.1: SMTP 25, POP3 110 (users support, customer, admin @helpdesk.test)"
