@@ -321,6 +321,8 @@ namespace Nevron.Chart.WebForm
 				angle = -dates.LabelStyle.Angle.Angle;
 			else if (categories != null && Array.IndexOf(categories.LabelFitModes, LabelFitMode.Rotate) >= 0 && widest > slotGuess)
 				angle = -90;
+			if (angle != 0 && angle != -90)
+				yLabelWidth = Math.Max(yLabelWidth, Math.Min(r.Width / 4, widest * (float)Math.Cos(angle * Math.PI / 180)));
 			float xLabelHeight = angle == 0 ? g.MeasureString("Xg", font).Height * (widest > slotGuess ? 2 : 1) + 6
 				: Math.Min(r.Height / 3, widest * (float)Math.Abs(Math.Sin(angle * Math.PI / 180)) + g.MeasureString("Xg", font).Height + 6);
 

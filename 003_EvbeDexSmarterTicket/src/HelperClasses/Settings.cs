@@ -160,7 +160,10 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 				foreach (PropertyInfo property in GetProperties(location))
 				{
 					XmlElement element = doc.CreateElement(property.Name);
-					element.InnerText = Convert.ToString(property.GetValue(this, null), CultureInfo.InvariantCulture);
+					string text = Convert.ToString(property.GetValue(this, null), CultureInfo.InvariantCulture);
+					// An empty value is written as an empty element, not as an indented blank
+					if (text.Length > 0)
+						element.InnerText = text;
 					root.AppendChild(element);
 				}
 				doc.Save(FilePath);
