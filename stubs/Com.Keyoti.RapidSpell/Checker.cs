@@ -191,7 +191,7 @@ namespace Com.Keyoti.RapidSpell
 						continue;
 					}
 				}
-				if (!char.IsLetter(c))
+				if (!char.IsLetterOrDigit(c))
 				{
 					i++;
 					continue;

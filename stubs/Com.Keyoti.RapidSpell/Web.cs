@@ -42,11 +42,10 @@ namespace Com.Keyoti.RapidSpell
 		public string LicenseKey { get { return Get("LicenseKey", ""); } set { ViewState["LicenseKey"] = value; } }
 
 		/// <summary>
-		/// The checker page opened in the popup.
+		/// The checker page opened in the popup (the app's frmSpellChecker, served from Agent/).
 		/// </summary>
-		public string RapidSpellWebPage { get { return Get("RapidSpellWebPage", "~/Agent/frmSpellChecker.aspx"); } set { ViewState["RapidSpellWebPage"] = value; } }
-
-		public string ButtonText { get { return Get("ButtonText", "Check Spelling"); } set { ViewState["ButtonText"] = value; } }
+		private const string RapidSpellWebPage = "~/Agent/frmSpellChecker.aspx";
+		private const string ButtonText = "Check Spelling";
 
 		protected override void OnPreRender(EventArgs e)
 		{
@@ -144,10 +143,10 @@ namespace Com.Keyoti.RapidSpell
 			set { checkerEngine = value ?? new RapidSpellChecker(); }
 		}
 
-		public string NoErrorsText { get; set; } = "No spelling errors were found.";
-		public string DoneText { get; set; } = "The spelling check is complete.";
-		public string NoDictionaryText { get; set; } = "The dictionary could not be found.";
-		public string ExpiredText { get; set; } = "This spelling check has expired; close the window and start it again.";
+		private const string NoErrorsText = "No spelling errors were found.";
+		private const string DoneText = "The spelling check is complete.";
+		private const string NoDictionaryText = "The dictionary could not be found.";
+		private const string ExpiredText = "This spelling check has expired; close the window and start it again.";
 
 		private SpellSettings CurrentSettings
 		{

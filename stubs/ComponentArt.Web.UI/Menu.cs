@@ -282,15 +282,20 @@ namespace ComponentArt.Web.UI
 		private const string Script =
 			"function caMenuShow(li, show) { for (var c = li.firstChild; c; c = c.nextSibling) if (c.tagName == 'UL') c.style.display = show ? 'block' : 'none'; }\n" +
 			"function caMenuHover(a, cls) { if (a.getAttribute(cls)) a.className = a.getAttribute(cls); }\n" +
-			"function caMenuContext(id, x, y) { var m = document.getElementById(id); var d = document.documentElement;\n" +
-			" m.style.left = (x + (window.pageXOffset || d.scrollLeft)) + 'px'; m.style.top = (y + (window.pageYOffset || d.scrollTop)) + 'px'; m.style.display = 'block';\n" +
+			"function caMenuContext(id, x, y) { var m = document.getElementById(id);\n" +
+			" m.style.left = x + 'px'; m.style.top = y + 'px'; m.style.display = 'block';\n" +
 			" setTimeout(function() { document.onclick = function() { m.style.display = 'none'; document.onclick = null; }; }, 0); }\n";
 
 		protected override void AddAttributesToRender(HtmlTextWriter writer)
 		{
 			base.AddAttributesToRender(writer);
 			if (ContextMenu == ContextMenuType.ContextMenuOnControlClick)
-				writer.AddStyleAttribute("position:absolute;display:none;z-index:1000", null);
+			{
+				// Placed at the pointer (window coordinates) when shown.
+				writer.AddStyleAttribute(HtmlTextWriterStyle.Position, "fixed");
+				writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+				writer.AddStyleAttribute(HtmlTextWriterStyle.ZIndex, "1000");
+			}
 		}
 
 		protected override void RenderContents(HtmlTextWriter writer)

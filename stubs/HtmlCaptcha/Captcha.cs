@@ -105,13 +105,10 @@ namespace HtmlCaptcha
 		}
 
 		/// <summary>
-		/// The URL of the image handler, which is given the picture's cache key as ?guid=.
+		/// The URL of the app's image handler (mapped in web.config), which is given the
+		/// picture's cache key as ?guid=.
 		/// </summary>
-		public string ImageHandlerUrl
-		{
-			get { return (string)ViewState["ImageHandlerUrl"] ?? "~/CaptchaImage.aspx"; }
-			set { ViewState["ImageHandlerUrl"] = value; }
-		}
+		private const string ImageHandlerUrl = "~/CaptchaImage.aspx";
 
 		public bool UserValidated
 		{
@@ -119,7 +116,7 @@ namespace HtmlCaptcha
 		}
 
 		/// <summary>
-		/// The cache key of the code shown last, carried in view state.
+		/// The cache key of the code shown last.
 		/// </summary>
 		private string Guid
 		{
@@ -127,11 +124,21 @@ namespace HtmlCaptcha
 			set { ViewState["Guid"] = value; }
 		}
 
+		/// <summary>
+		/// A new code each time the control is shown: its picture and answer go into the cache
+		/// under a new key, kept in view state for the post-back.
+		/// </summary>
 		protected override void OnPreRender(EventArgs e)
 		{
 			base.OnPreRender(e);
 			if (Page != null)
 				Page.RegisterRequiresPostBack(this);
+			CaptchaImage captcha = new CaptchaImage();
+			string guid = System.Guid.NewGuid().ToString();
+			Cache cache = HttpRuntime.Cache;
+			cache.Insert(guid, captcha, null, DateTime.UtcNow.Add(Lifetime), Cache.NoSlidingExpiration);
+			cache.Insert(AnswerPrefix + guid, captcha.Text, null, DateTime.UtcNow.Add(Lifetime), Cache.NoSlidingExpiration);
+			Guid = guid;
 		}
 
 		public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
@@ -155,16 +162,8 @@ namespace HtmlCaptcha
 
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
-			// A new code each time the control is shown.
-			CaptchaImage captcha = new CaptchaImage();
-			string guid = System.Guid.NewGuid().ToString();
-			Cache cache = HttpRuntime.Cache;
-			cache.Insert(guid, captcha, null, DateTime.UtcNow.Add(Lifetime), Cache.NoSlidingExpiration);
-			cache.Insert(AnswerPrefix + guid, captcha.Text, null, DateTime.UtcNow.Add(Lifetime), Cache.NoSlidingExpiration);
-			Guid = guid;
-
 			string url = ResolveUrl(ImageHandlerUrl);
-			url += (url.IndexOf('?') < 0 ? "?" : "&") + "guid=" + HttpUtility.UrlEncode(guid);
+			url += (url.IndexOf('?') < 0 ? "?" : "&") + "guid=" + HttpUtility.UrlEncode(Guid);
 			writer.Write("<img src=\"{0}\" width=\"180\" height=\"50\" alt=\"\" /><br />", HttpUtility.HtmlAttributeEncode(url));
 			if (Text.Length > 0)
 				writer.Write("{0}<br />", Text);
