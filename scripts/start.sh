@@ -1,6 +1,6 @@
 #!/bin/bash
 # Starts the help desk web application and prints its URL:
-#   builds the solution if a source is newer than the app's assembly (or it is missing),
+#   builds the web application if one of its sources is newer than its assembly (or it is missing),
 #   starts MariaDB (scripts/mariadb.sh), the mail servers (scripts/mail.sh) and the licence
 #   stand-in (scripts/licence-stub.sh) when those scripts are there,
 #   creates the folders the application writes to,
@@ -28,7 +28,8 @@ fail() {
 	exit 1
 }
 
-alive() { [ -f "$1" ] && kill -0 "$(cat "$1")" 2>/dev/null; }
+# A pid file whose process runs (a zombie does not count).
+alive() { [ -f "$1" ] && case "$(ps -o stat= -p "$(cat "$1")" 2>/dev/null)" in ""|Z*) false ;; esac; }
 
 listening() { (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
 
@@ -36,10 +37,16 @@ for c in dotnet mono fastcgi-mono-server4 nginx; do
 	command -v "$c" >/dev/null 2>&1 || fail "$c not found: apt-get install -y mono-complete mono-fastcgi-server4 nginx-light (and the .NET SDK)"
 done
 
-# Build when the assembly is missing or older than a source or project file.
+# Build the web application (and the projects it references) when its assembly is missing
+# or one of their source or project files changed since the last build made here.
 DLL="$APP/bin/SmarterTicket.dll"
-if [ ! -f "$DLL" ] || [ -n "$(find "$ROOT" \( -path "$ROOT/.git" -o -name bin -o -name obj -o -path "$RUN" \) -prune -o \( -name '*.cs' -o -name '*.csproj' -o -name '*.props' \) -newer "$DLL" -print -quit)" ]; then
-	(cd "$ROOT" && dotnet build EvbeDex.sln -nologo -v q) >>"$LOG" 2>&1 || fail "the build failed (see $LOG)" "$LOG"
+STAMP="$RUN/web-build.stamp"
+SRC="$ROOT/001_EvbeDexWeb $ROOT/003_EvbeDexSmarterTicket $ROOT/004_EvbeDexSmarterTicketData $ROOT/EvbeDex.Common $ROOT/stubs $ROOT/Directory.Build.props"
+if [ ! -f "$DLL" ] || [ ! -f "$STAMP" ] || [ -n "$(find $SRC \( -name bin -o -name obj \) -prune -o \( -name '*.cs' -o -name '*.csproj' -o -name '*.props' -o -name '*.sql' \) -newer "$STAMP" -print -quit)" ]; then
+	touch "$STAMP.new"
+	(cd "$ROOT" && dotnet build 003_EvbeDexSmarterTicket/SmarterTicket.csproj -nologo -v q) >>"$LOG" 2>&1 || fail "the build failed (see $LOG)" "$LOG"
+	[ -f "$DLL" ] || fail "the build made no $DLL"
+	mv "$STAMP.new" "$STAMP"
 fi
 
 # Servers of the other parts, when their scripts are there.
@@ -60,8 +67,9 @@ done
 FCGI_PID="$RUN/fastcgi.pid"
 if ! alive "$FCGI_PID"; then
 	listening "$FCGI_PORT" && fail "port $FCGI_PORT on 127.0.0.1 is taken (set FCGI_PORT)"
-	(cd "$APP" && nohup setsid fastcgi-mono-server4 --applications="/:$APP" --socket="tcp:127.0.0.1:$FCGI_PORT" \
-		--logfile="$RUN/fastcgi.log" --loglevels=Standard >"$RUN/fastcgi.out" 2>&1 </dev/null & echo $! >"$FCGI_PID")
+	(cd "$APP" && exec nohup setsid fastcgi-mono-server4 --applications="/:$APP" --socket="tcp:127.0.0.1:$FCGI_PORT" \
+		--logfile="$RUN/fastcgi.log" --loglevels=Standard >"$RUN/fastcgi.out" 2>&1 </dev/null) &
+	echo $! >"$FCGI_PID"
 	for i in $(seq 1 60); do
 		listening "$FCGI_PORT" && break
 		alive "$FCGI_PID" || fail "fastcgi-mono-server4 stopped (see $RUN/fastcgi.out)" "$RUN/fastcgi.out"

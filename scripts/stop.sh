@@ -6,10 +6,11 @@ RUN="$ROOT/.run"
 stop_pid() {
 	[ -f "$1" ] || return 0
 	pid="$(cat "$1")"
-	if kill -0 "$pid" 2>/dev/null; then
+	running() { case "$(ps -o stat= -p "$pid" 2>/dev/null)" in ""|Z*) false ;; esac; }
+	if running; then
 		kill "$pid"
-		for i in $(seq 1 20); do kill -0 "$pid" 2>/dev/null || break; sleep 0.25; done
-		kill -0 "$pid" 2>/dev/null && kill -9 "$pid"
+		for i in $(seq 1 20); do running || break; sleep 0.25; done
+		running && kill -9 "$pid"
 	fi
 	rm -f "$1"
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
+using System.Web.SessionState;
 using EvbeDex.SmarterTicket.Data;
 using EvbeDex.SmarterTicket.HelperClasses;
 
@@ -11,7 +12,8 @@ namespace SmarterTicket.Tests
 	/// <summary>
 	/// A hosted ASP.NET application domain whose bin holds the web application's assemblies, so
 	/// code that builds application paths runs as under the web server. A public static method
-	/// of a test class is called inside it, with a request context, by name; it returns a string.
+	/// of a test class is called inside it, with a request context and an empty session, by name;
+	/// it returns a string.
 	/// </summary>
 	public class HostedApp : IDisposable
 	{
@@ -42,7 +44,10 @@ namespace SmarterTicket.Tests
 		{
 			public string Call(string type, string method)
 			{
-				HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", new StringWriter()));
+				HttpContext context = new HttpContext(new SimpleWorkerRequest("default.aspx", "", new StringWriter()));
+				SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
+					new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+				HttpContext.Current = context;
 				try
 				{
 					return (string)Type.GetType(type, true).GetMethod(method, BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
@@ -56,8 +61,9 @@ namespace SmarterTicket.Tests
 	}
 
 	/// <summary>
-	/// An empty throwaway database on the MariaDB of scripts/mariadb.sh, given the application's
-	/// tables by its own setup code; dropped again on Dispose.
+	/// A throwaway database on the MariaDB of scripts/mariadb.sh, given the application's tables
+	/// and starting data (department "Support", groups "Level 1" and "Level 2") by its own setup
+	/// code; dropped again on Dispose.
 	/// </summary>
 	public class TestDatabase : IDisposable
 	{
@@ -74,7 +80,7 @@ namespace SmarterTicket.Tests
 			DataLayerGenerator_Settings.DBSTRING = ConnectionFor("smarterticket");
 			DataLayerShortcut.ExecuteNonQuery("create database " + name);
 			DataLayerGenerator_Settings.DBSTRING = ConnectionFor(name);
-			DatabaseManager.CreateOrUpgradeDatabase(false);
+			DatabaseManager.CreateOrUpgradeDatabase();
 		}
 
 		public void Dispose()

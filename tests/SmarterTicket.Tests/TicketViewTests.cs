@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Web;
 using System.Xml;
 using EvbeDex.SmarterTicket;
 using EvbeDex.SmarterTicket.Data;
@@ -174,9 +175,12 @@ namespace SmarterTicket.Tests
 				Reply second = AddReply("T-VIEW", DateTime.Now.AddHours(-1), "Restart the printer\r\nthen try again", false);
 
 				int all, one;
-				string full = frmViewTicket.GetContent("T-VIEW", false, "PRINTER", out all);
+				// A visitor may open only the messages the page has shown (frmReadMail_Body checks).
 				string latest = frmViewTicket.GetContent("T-VIEW", true, "", out one);
-				return string.Join("\n", first.ReplyID, second.ReplyID, all, full, one, latest);
+				string grantedFirst = "" + HttpContext.Current.Session["Reply" + first.ReplyID] + "," + HttpContext.Current.Session["Reply" + second.ReplyID];
+				string full = frmViewTicket.GetContent("T-VIEW", false, "PRINTER", out all);
+				string granted = "" + HttpContext.Current.Session["Reply" + first.ReplyID] + "," + HttpContext.Current.Session["Reply" + second.ReplyID];
+				return string.Join("\n", first.ReplyID, second.ReplyID, all, full, one, latest, grantedFirst, granted);
 			}
 		}
 
@@ -196,6 +200,8 @@ namespace SmarterTicket.Tests
 			Assert.Contains("replyid=" + second + "\"", latest);
 			Assert.DoesNotContain("replyid=" + first + "\"", latest);
 			Assert.Contains(">Restart the printer<br/>then try again</iframe>", latest);
+			Assert.Equal(",1", parts[6]);
+			Assert.Equal("1,1", parts[7]);
 		}
 	}
 }

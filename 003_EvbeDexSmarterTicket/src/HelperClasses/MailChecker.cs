@@ -13,7 +13,6 @@ using EvbeDex.Utility;
 using System.Web;
 using Abderaware.IO;
 using Encoder = EvbeDex.Common.Text.Encoder;
-using Message = EvbeDex.SmarterMail.Mime.Message;
 
 namespace EvbeDex.SmarterTicket.HelperClasses
 {
