@@ -166,6 +166,24 @@ namespace EvbeDex.Tests.Shared
 			return m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value;
 		}
 
+		/// <summary>
+		/// Clicks a link button, image button or other control that posts back through __doPostBack
+		/// (found by the end of its unique ID), or a submit/image input of that ID.
+		/// </summary>
+		public string Click(string id, Dictionary<string, string> changes = null)
+		{
+			Match m = Regex.Match(Html, @"__doPostBack\((?:&#39;|'|\\')([^'&\\]*" + Regex.Escape(id) + @")(?:&#39;|'|\\')");
+			if (m.Success)
+				return PostBack(changes, m.Groups[1].Value);
+			Dictionary<string, string> withButton = new Dictionary<string, string>(changes ?? new Dictionary<string, string>());
+			string name = Regex.Match(Html, @"<input[^>]*name=""([^""]*" + Regex.Escape(id) + @")""[^>]*>", RegexOptions.IgnoreCase).Groups[1].Value;
+			if (name.Length == 0) throw new InvalidOperationException("no control " + id + " to click on " + Url);
+			withButton[name] = "x";
+			withButton[name + ".x"] = "1";
+			withButton[name + ".y"] = "1";
+			return PostBack(withButton);
+		}
+
 		/// <summary>The name attribute of the form control whose id ends with the given server ID.</summary>
 		public string NameOf(string id)
 		{
