@@ -59,6 +59,7 @@ namespace EvbeDex.SmarterTicket
 			lstParentCategory.SelectedValue = c.ParentCategoryID.ToString();
 			PrivateCategoryCheckBox.Checked = c.Private;
 			txtTitle.Text = c.Title;
+			txtDisplayOrder.Text = c.DisplayOrder.ToString();
 		}
 
 		public void FillParents()

@@ -29,7 +29,7 @@ namespace EvbeDex.SmarterTicket
                 subject = string.Format("[{0}] {1}", this.TicketNumber, subject);
             txtSubject.Text = subject;
 
-            Agent agent = UserHelper.CurrentAgent;
+            Agent agent = Agent.Get(UserHelper.CurrentAgent.AgentID);
             if (Global.Settings.UseNiceBox)
                 txtBody.Text = "<br><br>" + (agent.SignatureIsHtml ? agent.Signature : agent.Signature.Replace("\r\n", "<br>"));
             else

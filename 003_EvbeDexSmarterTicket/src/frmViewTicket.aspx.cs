@@ -166,6 +166,7 @@ var DeleteConfirmation = ""{0}"";
 		/// </summary>
 		private void InitializeComponent() {    
             TakeOwnershipButton.Click += new EventHandler(TakeOwnershipButton_Click);
+            btnShowFullHistory.Click += new EventHandler(btnShowFullHistory_Click);
 			TipText = "<font color=red>[BLANK RESOURCE]</font>";
 			Title = "<font color=red>[BLANK RESOURCE]</font>";
 			Load += new EventHandler(Page_Load);

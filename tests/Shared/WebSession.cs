@@ -95,6 +95,9 @@ namespace EvbeDex.Tests.Shared
 			HttpWebRequest req = (HttpWebRequest)WebRequest.Create(Absolute(path));
 			req.Method = method;
 			req.CookieContainer = Cookies;
+			// As a browser does, the page the request comes from is named.
+			if (Url.Length > 0)
+				req.Referer = Url;
 			req.AllowAutoRedirect = true;
 			req.Timeout = 300000;
 			if (body != null)
@@ -147,7 +150,8 @@ namespace EvbeDex.Tests.Shared
 			foreach (Match m in Regex.Matches(Html, @"<textarea\b([^>]*)>(.*?)</textarea>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
 			{
 				string name = Attr(m.Groups[1].Value, "name");
-				if (name != null) Fields[name] = HttpUtility.HtmlDecode(m.Groups[2].Value);
+				// A browser drops the line break that follows the opening tag.
+				if (name != null) Fields[name] = Regex.Replace(HttpUtility.HtmlDecode(m.Groups[2].Value), @"^\r?\n", "");
 			}
 			foreach (Match m in Regex.Matches(Html, @"<select\b([^>]*)>(.*?)</select>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
 			{

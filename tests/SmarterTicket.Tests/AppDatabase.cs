@@ -54,6 +54,8 @@ namespace SmarterTicket.Tests
 
 		public void Dispose()
 		{
+			// A test may have left the data layer on another database type (SettingsTests sets SQL Server).
+			DataLayerGenerator_Settings.type = DataLayerGenerator_DatabaseType.MySQLDirect;
 			DataLayerGenerator_Settings.DBSTRING = ConnectionFor("smarterticket");
 			DataLayerShortcut.ExecuteNonQuery("drop database if exists " + Name);
 		}

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Mail;
 using System.Text;
 using System.Threading;
+using EvbeDex.SmarterTicket;
 using EvbeDex.SmarterTicket.Data;
 using EvbeDex.SmarterTicket.HelperClasses;
 using Xunit;
@@ -19,43 +21,158 @@ namespace SmarterTicket.Tests
 			this.db = db;
 		}
 
-		[Fact]
-		public void MailCheckerImportsPop3MessageAndWinmailDatAttachment()
+		// The tests' own mailboxes (scripts/mail.sh): the running app's mail checker empties "support".
+		private const string Support = "testsupport@helpdesk.test";
+		private const string Customer = "testcustomer@helpdesk.test";
+
+		/// <summary>The first department (CreateDepartmentDefaults), pointed at the tests' POP3 mailbox.</summary>
+		private Department Mailbox(bool autoRespond)
 		{
 			db.StartApp();
 			Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Attachments"));
 			Department dept = Department.GetAll(false)[0];
-			dept.EmailAddress = "support@helpdesk.test";
+			dept.EmailAddress = Support;
 			dept.EmailServer = "127.0.0.1";
-			dept.EmailUserName = "support";
-			dept.EmailPassword = "support";
+			dept.EmailSMTPServer = "127.0.0.1";
+			dept.EmailUserName = "testsupport";
+			dept.EmailPassword = "testsupport";
 			dept.VisibleToCustomers = true;
+			dept.DontAutorespond = !autoRespond;
 			dept.Save();
+			Pop3("testsupport", null);
+			Pop3("testcustomer", null);
+			return dept;
+		}
 
-			string subject = "Printer on fire " + Guid.NewGuid().ToString("N");
-			MailMessage mail = new MailMessage("customer@helpdesk.test", "support@helpdesk.test", subject, "Please help.");
-			mail.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(Winmail("REPORT~1.TXT", "Quarterly report.txt", "tnef payload")), "winmail.dat", "application/ms-tnef"));
+		/// <summary>Sends a mail to the department and runs the mail checker until it is imported.</summary>
+		private static void Import(Department dept, MailMessage mail, Func<bool> imported)
+		{
 			new SmtpClient("127.0.0.1", 25).Send(mail);
-
-			Ticket ticket = null;
-			for (int i = 0; i < 20 && ticket == null; i++)
+			for (int i = 0; i < 20 && !imported(); i++)
 			{
 				Thread.Sleep(1000);
 				int failures;
 				MailChecker.ImportFromEmail(new DuplicateEmailChecker(30, 3), dept, out failures);
-				foreach (Ticket t in Ticket.GetAll())
-					if (t.Subject == subject)
-						ticket = t;
 			}
+		}
+
+		private static Ticket Import(Department dept, MailMessage mail)
+		{
+			Import(dept, mail, () => Find(mail.Subject) != null);
+			return Find(mail.Subject);
+		}
+
+		private static Ticket Find(string subject)
+		{
+			return Ticket.GetAll().FirstOrDefault(t => t.Subject == subject);
+		}
+
+		/// <summary>Reads and deletes the messages of a local mailbox over POP3; returns the one with the subject, or null.</summary>
+		private static MimeKit.MimeMessage Pop3(string user, string subject)
+		{
+			MimeKit.MimeMessage found = null;
+			using (MailKit.Net.Pop3.Pop3Client pop = new MailKit.Net.Pop3.Pop3Client())
+			{
+				pop.Connect("127.0.0.1", 110, MailKit.Security.SecureSocketOptions.None);
+				pop.Authenticate(user, user);
+				for (int i = 0; i < pop.Count; i++)
+				{
+					MimeKit.MimeMessage m = pop.GetMessage(i);
+					if (subject != null && m.Subject == subject)
+						found = m;
+					pop.DeleteMessage(i);
+				}
+				pop.Disconnect(true);
+			}
+			return found;
+		}
+
+		private static MimeKit.MimeMessage WaitForMail(string user, string subject)
+		{
+			MimeKit.MimeMessage m = null;
+			for (int i = 0; i < 10 && m == null; i++)
+			{
+				Thread.Sleep(500);
+				m = Pop3(user, subject);
+			}
+			return m;
+		}
+
+		[Fact]
+		public void MailCheckerImportsPop3MessageAndWinmailDatAttachment()
+		{
+			Department dept = Mailbox(false);
+			string subject = "Printer on fire " + Guid.NewGuid().ToString("N");
+			MailMessage mail = new MailMessage(Customer, Support, subject, "Please help.");
+			mail.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(Winmail("REPORT~1.TXT", "Quarterly report.txt", "tnef payload")), "winmail.dat", "application/ms-tnef"));
+
+			Ticket ticket = Import(dept, mail);
 
 			Assert.NotNull(ticket);
 			Reply reply = Reply.GetByTicket(ticket.TicketNumber)[0];
-			Assert.Equal("customer@helpdesk.test", reply.FromAddress);
+			Assert.Equal(Customer, reply.FromAddress);
 			Assert.Equal("Please help.", reply.BodyText.Trim());
 			EvbeDex.SmarterTicket.Data.Attachment[] attachments = EvbeDex.SmarterTicket.Data.Attachment.GetByReply(reply.ReplyID);
 			Assert.Single(attachments);
 			Assert.Equal("Quarterly report.txt", attachments[0].FileName);
 			Assert.Equal("tnef payload", File.ReadAllText(AttachmentStore.GetFullAttachmentPath(attachments[0])));
+		}
+
+		[Fact]
+		public void ReplyWithTicketNumberInSubjectIsThreadedOntoTheTicket()
+		{
+			Department dept = Mailbox(false);
+			string subject = "Screen flickers " + Guid.NewGuid().ToString("N");
+			Ticket ticket = Import(dept, new MailMessage(Customer, Support, subject, "It flickers."));
+			Assert.NotNull(ticket);
+			Ticket.CloseTicketNow(null, ticket.TicketNumber, false);
+			int tickets = Ticket.GetAll().Length;
+
+			string replySubject = "Re: [" + ticket.TicketNumber + "] " + subject;
+			Import(dept, new MailMessage(Customer, Support, replySubject, "Still flickers."), () => Reply.GetByTicket(ticket.TicketNumber).Length > 1);
+
+			Assert.Equal(tickets, Ticket.GetAll().Length);
+			Reply[] replies = Reply.GetByTicket(ticket.TicketNumber);
+			Assert.Equal(2, replies.Length);
+			Assert.Equal("Still flickers.", replies[1].BodyText.Trim());
+			Assert.True(Ticket.Get(ticket.TicketNumber).IsOpen);
+		}
+
+		[Fact]
+		public void NewTicketIsAutoRespondedByMailUnlessTheSenderIsRestricted()
+		{
+			Department dept = Mailbox(true);
+			string subject = "Cannot log in " + Guid.NewGuid().ToString("N");
+			Ticket ticket = Import(dept, new MailMessage(Customer, Support, subject, "Password refused."));
+			Assert.NotNull(ticket);
+
+			MimeKit.MimeMessage response = WaitForMail("testcustomer", "re: [" + ticket.TicketNumber + "] " + subject);
+			Assert.NotNull(response);
+			Assert.Equal(Support, response.From.Mailboxes.First().Address);
+			Assert.Contains("Your ticket number is [" + ticket.TicketNumber + "]", response.TextBody);
+
+			// The restrictions page's list: no auto-response to a listed sender, the ticket is still made.
+			EmailRestriction.RefreshRestrictionList(EmailRestriction.Restriction.DisableAutoResponse, new string[] { Customer });
+			subject = "Cannot log out " + Guid.NewGuid().ToString("N");
+			ticket = Import(dept, new MailMessage(Customer, Support, subject, "Session stays."));
+			Assert.NotNull(ticket);
+			Assert.Null(WaitForMail("testcustomer", "re: [" + ticket.TicketNumber + "] " + subject));
+		}
+
+		[Fact]
+		public void ProblemReportIsMailedToTheAlertAddressThroughQuickMail()
+		{
+			Mailbox(false);
+			Global.Settings.EmailErrorReporting = "all";
+			Global.Settings.AlertEmailAddress = Customer;
+			string problem = "Disk full " + Guid.NewGuid().ToString("N");
+
+			ProblemHandler.ReportProblem(problem, false, true);
+
+			MimeKit.MimeMessage report = WaitForMail("testcustomer", "SmarterTicket Problem (" + ProblemHandler.DnsName + ")");
+			Assert.NotNull(report);
+			Assert.Equal(Customer, report.From.Mailboxes.First().Address);
+			Assert.Contains(problem, report.TextBody);
 		}
 
 		/// <summary>

@@ -236,7 +236,7 @@ namespace EvbeDex.Web.Controls
             get {
                 object tmpString = ViewState["_HG_StandardSettings"];
                 // Unset means true. Standard settings then overwrite border, grid lines, padding
-                // and spacing on every PreRender.
+                // and spacing at Init.
                 if (tmpString == null)
                 {
                     return(true);
@@ -294,6 +294,15 @@ namespace EvbeDex.Web.Controls
             // Attached before any items exist, so rows created from view state on postback also
             // set hasrecords and get their handlers.
             this.ItemCreated += new DataGridItemEventHandler(_grid_ItemCreated);
+            // Set before view state tracking starts: Mono's DataGrid cannot read a changed style
+            // back from view state on postback.
+            if(HG_StandardSettings)
+            {
+                BorderWidth = Unit.Pixel(0);
+                GridLines = GridLines.None;
+                this.CellPadding = 3;
+                this.CellSpacing = 0;
+            }
             base.OnInit(e);
         }
         /// <summary>
@@ -370,17 +379,10 @@ namespace EvbeDex.Web.Controls
             writer.WriteEndTag ("TABLE");
         } // Render
         /// <summary>
-        /// Apply standard settings and register the client scripts
+        /// Register the client scripts
         /// </summary>
         private void ManualRender()
         {
-            if(HG_StandardSettings)
-            {
-                BorderWidth = Unit.Pixel(0);
-                GridLines = GridLines.None;
-                this.CellPadding = 3;
-                this.CellSpacing = 0;
-            }
             bool enableAnimations = true;
             // A missing session or a non-bool value is swallowed, and animations stay on.
             try

@@ -7,7 +7,7 @@
 	<asp:Image id="imgAbout" runat="server" />
 	<asp:Literal id="ProductNameAndVersion" runat="server" />
 	<asp:Literal id="Copy1" runat="server" />
-	<EW:GlobalizedLabel id="Globalizedlabel2" runat="server" />
+	<EW:GlobalizedLabel id="Globalizedlabel2" runat="server" ResourceIDGlobal="@Copyright2" />
 	<asp:HyperLink id="SiteLink" runat="server" />
 </form>
 </body>

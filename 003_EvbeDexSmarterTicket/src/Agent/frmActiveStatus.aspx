@@ -11,9 +11,9 @@
 			<asp:BoundColumn DataField="ActionLink" />
 		</Columns>
 	</EW:HoverGrid>
-	<SMWC:SkinTextImageButton id="StartAll" runat="server" />
+	<SMWC:SkinTextImageButton id="StartAll" runat="server" ResourceIDPage="StartAll" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
-	<SMWC:SkinTextImageButton id="StopAll" runat="server" />
+	<SMWC:SkinTextImageButton id="StopAll" runat="server" ResourceIDPage="StopAll" />
 	<asp:DropDownList id="lstSendActions" runat="server" />
 	<asp:LinkButton id="btnDoAction" runat="server" />
 </form>

@@ -29,15 +29,15 @@
 			<asp:TextBox id="Subject" runat="server" />
 			<FTB:FreeTextBox id="txtBody" runat="server" />
 			<asp:TextBox id="txtBodyPlain" runat="server" TextMode="MultiLine" />
-			<SMWC:SkinImage id="SkinImage1" runat="server" />
-			<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+			<SMWC:SkinImage id="SkinImage1" runat="server" ImageFile="Icons/Sep.gif" />
+			<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 			<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
-			<SMWC:SkinTextImageButton id="SendImagebutton" runat="server" />
+			<SMWC:SkinTextImageButton id="SendImagebutton" runat="server" ResourceIDPage="SendImagebutton" />
 		</td></tr>
 	</table>
 	<SMWC:IconBarSeparator id="ViewTicketImageButtonSep" runat="server" Visible="False" />
-	<SMWC:SkinTextImageButton id="ViewTicketImageButton" runat="server" Visible="False" />
+	<SMWC:SkinTextImageButton id="ViewTicketImageButton" runat="server" ResourceIDPage="ViewTicketImageButton" Visible="False" />
 	<SMWC:IconBarSeparator id="MyTicketsImageButtonSep" runat="server" Visible="False" />
-	<SMWC:SkinTextImageButton id="MyTicketsImageButton" runat="server" Visible="False" />
+	<SMWC:SkinTextImageButton id="MyTicketsImageButton" runat="server" ResourceIDPage="MyTicketsImageButton" Visible="False" />
 	<SMWC:IconBarSeparator id="Iconbarseparator2" runat="server" />
 </form>

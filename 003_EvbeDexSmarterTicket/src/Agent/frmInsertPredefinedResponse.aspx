@@ -12,8 +12,8 @@
 		</Columns>
 	</EW:HoverGrid>
 	<asp:TextBox id="NotesBox" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" />
 	<table id="Table1" runat="server">
 	</table>
 </form>

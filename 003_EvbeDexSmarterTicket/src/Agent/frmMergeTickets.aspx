@@ -3,8 +3,8 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <%@ Register TagPrefix="mbrsc" Namespace="MetaBuilders.WebControls" Assembly="MetaBuilders.WebControls" %>
 <form id="frmMain" runat="server">
-	<SMWC:SkinTextImageButton id="btnMerge" runat="server" />
-	<SMWC:SkinTextImageButton id="btnCancel" runat="server" />
+	<SMWC:SkinTextImageButton id="btnMerge" runat="server" ResourceIDPage="btnMerge" />
+	<SMWC:SkinTextImageButton id="btnCancel" runat="server" ResourceIDPage="btnCancel" />
 	<EW:CustomPageTitle id="lblTitle" runat="server" />
 	<EW:HoverGrid id="dgMain" runat="server" AutoGenerateColumns="False">
 		<Columns>

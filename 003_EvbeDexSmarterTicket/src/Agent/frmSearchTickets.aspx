@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="SearchButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SearchButton" runat="server" ResourceIDPage="SearchButton" />
 	<asp:TextBox id="SearchText" runat="server" />
 	<EW:AutoCheckbox id="ChkIncludeTicketNumber" runat="server" />
 	<EW:AutoCheckbox id="ChkIncludeSubject" runat="server" />

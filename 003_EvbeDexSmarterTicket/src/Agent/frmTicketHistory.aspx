@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="EW" Namespace="EvbeDex.Web.Controls" Assembly="EvbeDex.Web" %>
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" />
 	<table id="Table1" runat="server">
 	</table>
 	<EW:HoverGrid id="dgMain" runat="server" AutoGenerateColumns="False">

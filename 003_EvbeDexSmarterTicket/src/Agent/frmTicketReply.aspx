@@ -35,10 +35,10 @@
 		</td></tr>
 		<tr id="predefresprow" runat="server">
 			<td>
-				<asp:DropDownList id="lstPredefinedResponses" runat="server" />
-				<SMWC:SkinTextImageButton id="InsertResponseButton" runat="server" />
+				<asp:DropDownList id="lstPredefinedResponses" runat="server" Visible="False" />
+				<SMWC:SkinTextImageButton id="InsertResponseButton" runat="server" Visible="False" />
 				<SMWC:IconBarSeparator id="Iconbarseparator3" runat="server" />
-				<SMWC:SkinTextImageButton id="InsertResponsePopupButton" runat="server" />
+				<SMWC:SkinTextImageButton id="InsertResponsePopupButton" runat="server" ResourceIDPage="InsertResponsePopupButton" />
 			</td>
 		</tr>
 		<tr id="trQuickLinks" runat="server">
@@ -57,8 +57,8 @@
 		<tr><td>
 			<FTB:FreeTextBox id="txtBody" runat="server" />
 			<asp:TextBox id="txtBodyPlain" runat="server" TextMode="MultiLine" />
-			<SMWC:SkinImage id="SkinImage1" runat="server" />
-			<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+			<SMWC:SkinImage id="SkinImage1" runat="server" ImageFile="Icons/Sep.gif" />
+			<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 			<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
 			<EW:AutoLabel id="AttachmentsLabel" runat="server" />
 		</td></tr>
@@ -71,16 +71,16 @@
 					</ItemTemplate>
 				</asp:Repeater>
 				<input type="file" id="fiUpload" runat="server" />
-				<SMWC:SkinTextImageButton id="UploadButton" runat="server" />
+				<SMWC:SkinTextImageButton id="UploadButton" runat="server" ResourceIDPage="UploadButton" />
 				<asp:ListBox id="lstUploaded" runat="server" Visible="False" />
 			</td>
 		</tr>
 		<tr><td>
-			<SMWC:SkinTextImageButton id="SendButton" runat="server" />
+			<SMWC:SkinTextImageButton id="SendButton" runat="server" Visible="False" />
 			<uc:ButtonBarMenu id="SendMenuControl" runat="server" />
 			<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
 			<SMWC:IconBarSeparator id="PopupLastButtonSep" runat="server" />
-			<SMWC:SkinTextImageButton id="PopupLastButton" runat="server" />
+			<SMWC:SkinTextImageButton id="PopupLastButton" runat="server" ResourceIDPage="PopupLastButton" />
 			<SMWC:IconBarSeparator id="Iconbarseparator2" runat="server" />
 		</td></tr>
 	</table>

@@ -9,9 +9,9 @@
 			<td>
 				<uc:ButtonBarMenu id="MultiTicketActionsMenuControl" runat="server" />
 				<SMWC:IconBarSeparator id="DoActionSeparator" runat="server" />
-				<SMWC:SkinTextImageButton id="RefreshImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="RefreshImageButton" runat="server" ResourceIDPage="RefreshImageButton" />
 				<SMWC:IconBarSeparator id="SearchButtonSep" runat="server" />
-				<SMWC:SkinTextImageButton id="SearchButton" runat="server" />
+				<SMWC:SkinTextImageButton id="SearchButton" runat="server" ResourceIDPage="SearchButton" />
 				<EW:HoverGrid id="dgMain" runat="server" AutoGenerateColumns="False" HG_EditURLField="ViewUrl" HG_ColumnExclusionIndexes="0,11" AllowPaging="True" PagerStyle-Visible="False">
 					<Columns>
 						<asp:TemplateColumn><ItemTemplate> <asp:CheckBox id="chkSelect" runat="server" /></ItemTemplate></asp:TemplateColumn>
@@ -48,8 +48,8 @@
 			<EW:CustomPageTitle id="Custompagetitle2" runat="server" />
 			<asp:Label id="lblDelConfirm" runat="server" />
 			<table><asp:Literal id="lblDelData" runat="server" /></table>
-			<SMWC:SkinTextImageButton id="DeleteTicketOK" runat="server" />
-			<SMWC:SkinTextImageButton id="DeleteTicketCancel" runat="server" />
+			<SMWC:SkinTextImageButton id="DeleteTicketOK" runat="server" ResourceIDPage="DeleteTicketOK" />
+			<SMWC:SkinTextImageButton id="DeleteTicketCancel" runat="server" ResourceIDPage="DeleteTicketCancel" />
 		</td></tr>
 	</table>
 </form>

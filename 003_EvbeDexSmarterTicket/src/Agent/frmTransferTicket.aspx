@@ -21,11 +21,11 @@
 	<asp:DropDownList id="lstStatus" runat="server" />
 	<EW:AutoLabel id="TransferToLabel" runat="server" />
 	<asp:DropDownList id="TransferToList" runat="server" />
-	<SMWC:SkinTextImageButton id="ShowAgentListButton" runat="server" />
-	<SMWC:SkinTextImageButton id="HideAgentListButton" runat="server" />
+	<SMWC:SkinTextImageButton id="ShowAgentListButton" runat="server" ResourceIDPage="ShowAgentListButton" />
+	<SMWC:SkinTextImageButton id="HideAgentListButton" runat="server" ResourceIDPage="HideAgentListButton" />
 	<asp:DropDownList id="TransferToAgentList" runat="server" />
 	<EW:AutoLabel id="TransferNoteLabel" runat="server" />
 	<asp:TextBox id="txtNote" runat="server" TextMode="MultiLine" />
-	<SMWC:SkinTextImageButton id="TransferButton" runat="server" />
-	<SMWC:SkinTextImageButton id="TransferToAgentButton" runat="server" />
+	<SMWC:SkinTextImageButton id="TransferButton" runat="server" ResourceIDPage="TransferButton" />
+	<SMWC:SkinTextImageButton id="TransferToAgentButton" runat="server" ResourceIDPage="TransferToAgentButton" />
 </form>

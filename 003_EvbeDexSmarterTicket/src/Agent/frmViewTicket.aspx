@@ -10,20 +10,20 @@
 			<td>
 				<asp:Label id="MessageTitle" runat="server" />
 				<asp:Literal id="StatusLiteral" runat="server" />
-				<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" ResourceIDPage="BackTextImageButton" />
 				<SMWC:IconBarSeparator id="Iconbarseparator1" runat="server" />
-				<SMWC:SkinTextImageButton id="ReplyButton" runat="server" />
-				<SMWC:SkinTextImageButton id="TakeOwnershipButton" runat="server" />
+				<SMWC:SkinTextImageButton id="ReplyButton" runat="server" ResourceIDPage="ReplyButton" />
+				<SMWC:SkinTextImageButton id="TakeOwnershipButton" runat="server" ResourceIDPage="TakeOwnershipButton" />
 				<SMWC:IconBarSeparator id="Iconbarseparator2" runat="server" />
-				<SMWC:SkinTextImageButton id="TransferButton" runat="server" />
+				<SMWC:SkinTextImageButton id="TransferButton" runat="server" ResourceIDPage="TransferButton" />
 				<SMWC:IconBarSeparator id="Iconbarseparator3" runat="server" />
-				<SMWC:SkinTextImageButton id="DeleteImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="DeleteImageButton" runat="server" ResourceIDPage="DeleteImageButton" />
 				<SMWC:IconBarSeparator id="Iconbarseparator4" runat="server" />
 				<uc:ButtonBarMenu id="StatusMenuControl" runat="server" />
 				<SMWC:IconBarSeparator id="Iconbarseparator5" runat="server" />
-				<SMWC:SkinTextImageButton id="PrintImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="PrintImageButton" runat="server" ResourceIDPage="PrintImageButton" />
 				<SMWC:IconBarSeparator id="Iconbarseparator6" runat="server" />
-				<SMWC:SkinTextImageButton id="BackToTicketsButton" runat="server" />
+				<SMWC:SkinTextImageButton id="BackToTicketsButton" runat="server" ResourceIDPage="BackToTicketsButton" />
 				<SMWC:IconBarSeparator id="BackToTicketsButtonSep" runat="server" />
 				<SMWC:IconBarSeparator id="Iconbarseparator7" runat="server" />
 			</td>
@@ -59,7 +59,7 @@
 					</tr>
 				</table>
 				<asp:Label id="lblContent" runat="server" />
-				<asp:LinkButton id="btnShowFullHistory" runat="server" />
+				<asp:LinkButton id="btnShowFullHistory" runat="server" Text="Show full history" />
 			</td>
 		</tr>
 	</table>

@@ -18,13 +18,13 @@
 			</td>
 		</tr>
 	</table>
-	<SMWC:SkinTextImageButton id="GetTicketsButton" runat="server" />
-	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
-	<asp:TextBox id="txtUser" runat="server" />
-	<asp:TextBox id="txtPass" runat="server" />
-	<asp:CheckBox id="chkRememberMe" runat="server" />
-	<asp:ImageButton id="btnEnterClick" runat="server" />
-	<asp:LinkButton id="btnGo" runat="server" />
-	<SMWC:SkinTextImageButton id="SearchButton" runat="server" />
-	<asp:HyperLink id="HyperLink1" runat="server" />
+	<SMWC:SkinTextImageButton id="GetTicketsButton" runat="server" ResourceIDPage="GetTicketsButton" />
+	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" ResourceIDPage="BackTextImageButton" NavigateURL="../Default.aspx" />
+	<asp:TextBox id="txtUser" runat="server" Visible="False" />
+	<asp:TextBox id="txtPass" runat="server" Visible="False" />
+	<asp:CheckBox id="chkRememberMe" runat="server" Visible="False" />
+	<asp:ImageButton id="btnEnterClick" runat="server" Visible="False" />
+	<asp:LinkButton id="btnGo" runat="server" Visible="False" />
+	<SMWC:SkinTextImageButton id="SearchButton" runat="server" Visible="False" />
+	<asp:HyperLink id="HyperLink1" runat="server" Visible="False" />
 </form>

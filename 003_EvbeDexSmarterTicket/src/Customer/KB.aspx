@@ -3,21 +3,23 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="SearchArticlesButton" runat="server" />
-	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
-	<asp:Literal id="Results" runat="server" />
-	<EW:AutoLabel id="SearchHeaderLabel" runat="server" />
-	<EW:AutoLabel id="KBWelcomeLabel" runat="server" />
-	<asp:TextBox id="txtSearch" runat="server" />
-	<SMWC:SkinTextImageButton id="DoSearchButton" runat="server" />
-	<EW:AutoLabel id="CategoriesLabel" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SearchArticlesButton" runat="server" ResourceIDPage="SearchArticlesButton" Visible="False" />
+	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" ResourceIDPage="BackTextImageButton" NavigateURL="../Default.aspx" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" Visible="False" />
 	<table id="Table1" runat="server">
+		<tr><td>
+			<EW:AutoLabel id="SearchHeaderLabel" runat="server" /><br />
+			<EW:AutoLabel id="KBWelcomeLabel" runat="server" /><br />
+			<EW:AutoLabel id="SearchPromptLabel" runat="server" />
+			<asp:TextBox id="txtSearch" runat="server" />
+			<EW:AutoLabel id="CategoryLabel" runat="server" />
+			<asp:DropDownList id="lstCategory" runat="server" />
+			<SMWC:SkinTextImageButton id="DoSearchButton" runat="server" ResourceIDPage="DoSearchButton" />
+			<asp:ImageButton id="btnEnterClick" runat="server" />
+		</td></tr>
 	</table>
-	<EW:AutoLabel id="SearchPromptLabel" runat="server" />
-	<EW:AutoLabel id="CategoryLabel" runat="server" />
-	<asp:DropDownList id="lstCategory" runat="server" />
-	<asp:ImageButton id="btnEnterClick" runat="server" />
+	<EW:AutoLabel id="CategoriesLabel" runat="server" />
+	<asp:Literal id="Results" runat="server" />
 	<table>
 		<tr id="ResultRow" runat="server">
 			<td>

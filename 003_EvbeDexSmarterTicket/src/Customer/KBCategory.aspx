@@ -2,10 +2,10 @@
 <%@ Register TagPrefix="EW" Namespace="EvbeDex.Web.Controls" Assembly="EvbeDex.Web" %>
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
-	<SMWC:SkinTextImageButton id="PrintImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="PrintImageButton" runat="server" ResourceIDPage="PrintImageButton" ClientSideScriptOnClick="window.print(); return false;" />
 	<SMWC:IconBarSeparator id="BackToTicketsButtonSep" runat="server" />
-	<SMWC:SkinTextImageButton id="AddToFavoritesButton" runat="server" />
-	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="AddToFavoritesButton" runat="server" ResourceIDPage="AddToFavoritesButton" Visible="False" />
+	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" ResourceIDPage="BackTextImageButton" NavigateURL="KB.aspx" />
 	<EW:AutoLabel id="SubCategoriesLabel" runat="server" />
 	<asp:Literal id="SubCategories" runat="server" />
 	<EW:AutoLabel id="AllArticlesLabel" runat="server" />

@@ -2,11 +2,11 @@
 <%@ Register TagPrefix="EW" Namespace="EvbeDex.Web.Controls" Assembly="EvbeDex.Web" %>
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
-	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" ResourceIDPage="BackTextImageButton" NavigateURL="KB.aspx" />
 	<EW:AutoLabel id="SearchHeaderLabel" runat="server" />
 	<EW:AutoLabel id="SearchPromptLabel" runat="server" />
 	<asp:TextBox id="txtSearch" runat="server" />
-	<SMWC:SkinTextImageButton id="DoSearchButton" runat="server" />
+	<SMWC:SkinTextImageButton id="DoSearchButton" runat="server" ResourceIDPage="DoSearchButton" />
 	<EW:AutoLabel id="CategoryLabel" runat="server" />
 	<asp:DropDownList id="lstCategory" runat="server" />
 	<asp:Literal id="Results" runat="server" />
@@ -21,7 +21,7 @@
 		</Columns>
 	</EW:HoverGrid>
 	<asp:ImageButton id="btnEnterClick" runat="server" />
-	<asp:TextBox id="Textbox1" runat="server" />
+	<asp:TextBox id="Textbox1" runat="server" Visible="False" />
 	<table id="Table1" runat="server">
 	</table>
 </form>

@@ -34,8 +34,8 @@
 				<asp:TextBox id="Subject" runat="server" />
 				<FTB:FreeTextBox id="txtBody" runat="server" />
 				<asp:TextBox id="txtBodyPlain" runat="server" TextMode="MultiLine" />
-				<SMWC:SkinImage id="SkinImage1" runat="server" />
-				<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+				<SMWC:SkinImage id="SkinImage1" runat="server" ImageFile="Icons/Search.gif" />
+				<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 				<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
 				<table>
 					<tr id="AttachmentsRow" runat="server">
@@ -50,7 +50,7 @@
 								</ItemTemplate>
 							</asp:Repeater>
 							<input type="file" id="fiUpload" runat="server" />
-							<SMWC:SkinTextImageButton id="UploadButton" runat="server" />
+							<SMWC:SkinTextImageButton id="UploadButton" runat="server" ResourceIDPage="UploadButton" />
 							<asp:ListBox id="lstUploaded" runat="server" Visible="False" />
 						</td>
 					</tr>
@@ -67,9 +67,9 @@
 		</tr>
 		<tr id="ComposeButtonRow" runat="server">
 			<td>
-				<SMWC:SkinTextImageButton id="SendTextImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="SendTextImageButton" runat="server" ResourceIDPage="SendTextImageButton" />
 				<SMWC:IconBarSeparator id="Iconbarseparator2" runat="server" />
-				<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" NavigateURL="../Default.aspx" />
 			</td>
 		</tr>
 		<tr id="ResultRow" runat="server">
@@ -79,7 +79,7 @@
 		</tr>
 		<tr id="ResultButtonRow" runat="server">
 			<td>
-				<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" ResourceIDPage="BackTextImageButton" NavigateURL="../Default.aspx" />
 			</td>
 		</tr>
 	</table>

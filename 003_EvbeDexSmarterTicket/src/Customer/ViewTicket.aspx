@@ -12,10 +12,10 @@
 			<asp:TextBox id="txtTicketNumber" runat="server" />
 			<EW:AutoLabel id="EnterEmailLabel" runat="server" />
 			<asp:TextBox id="txtEmailAddress" runat="server" />
-			<SMWC:SkinTextImageButton id="DisplayTicketButton" runat="server" />
+			<SMWC:SkinTextImageButton id="DisplayTicketButton" runat="server" ResourceIDPage="DisplayTicketButton" />
 			<EW:AutoLabel id="NoteLabel" runat="server" />
 			<EW:AutoLabel id="NoteBodyLabel" runat="server" />
-			<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" />
+			<SMWC:SkinTextImageButton id="BackTextImageButton" runat="server" ResourceIDPage="BackTextImageButton" NavigateURL="../Default.aspx" />
 		</td></tr>
 	</table>
 	<table id="ViewTable" runat="server">
@@ -31,10 +31,10 @@
 		<tr id="Tr1" runat="server">
 			<td>
 				<asp:DropDownList id="MessagesList" runat="server" />
-				<SMWC:SkinTextImageButton id="ReplyButton" runat="server" />
+				<SMWC:SkinTextImageButton id="ReplyButton" runat="server" ResourceIDPage="ReplyButton" />
 				<SMWC:IconBarSeparator id="CloseButtonSep" runat="server" />
-				<SMWC:SkinTextImageButton id="CloseButton" runat="server" />
-				<SMWC:SkinTextImageButton id="BackToSearchButton" runat="server" />
+				<SMWC:SkinTextImageButton id="CloseButton" runat="server" ResourceIDPage="CloseButton" />
+				<SMWC:SkinTextImageButton id="BackToSearchButton" runat="server" ResourceIDPage="BackToSearchButton" />
 			</td>
 		</tr>
 		<tr><td>
@@ -70,16 +70,16 @@
 				<asp:DropDownList id="TextEncodingDropDown" runat="server" />
 				<FTB:FreeTextBox id="txtBody" runat="server" />
 				<asp:TextBox id="txtBodyPlain" runat="server" TextMode="MultiLine" />
-				<SMWC:SkinImage id="SkinImage1" runat="server" />
-				<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+				<SMWC:SkinImage id="SkinImage1" runat="server" ImageFile="Icons/Search.gif" />
+				<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 				<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
 			</td>
 		</tr>
 		<tr id="ComposeButtonRow" runat="server">
 			<td>
-				<SMWC:SkinTextImageButton id="BackToViewTicket" runat="server" />
+				<SMWC:SkinTextImageButton id="BackToViewTicket" runat="server" ResourceIDPage="BackToViewTicket" />
 				<SMWC:IconBarSeparator id="Iconbarseparator2" runat="server" />
-				<SMWC:SkinTextImageButton id="SendResponseButton" runat="server" />
+				<SMWC:SkinTextImageButton id="SendResponseButton" runat="server" ResourceIDPage="SendResponseButton" />
 			</td>
 		</tr>
 	</table>

@@ -4,7 +4,7 @@
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
 	<asp:Label id="lblAltMenu" runat="server" />
-	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" />
+	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" ResourceIDPage="RefreshButton" />
 	<asp:LinkButton id="btnRefresh" runat="server" />
 	<EW:HoverGrid id="HoverGrid1" runat="server" AutoGenerateColumns="False">
 		<Columns>

@@ -5,7 +5,7 @@
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
 	<asp:Label id="lblAltMenu" runat="server" />
-	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" />
+	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" ResourceIDPage="RefreshButton" />
 	<asp:LinkButton id="btnRefresh" runat="server" />
 	<uc:CurrentStatus id="CurrentStatus1" runat="server" />
 </form>

@@ -7,7 +7,7 @@
 	<asp:Label id="lblAltMenu" runat="server" />
 	<uc:ReportSettingsControl id="ReportSettingsControl1" runat="server" />
 	<table id="ResultsTable" runat="server">
-		<tr id="chartrow" runat="server">
+		<tr id="chartrow" runat="server" visible="false">
 			<td>
 				<asp:Image id="ChartImage1" runat="server" />
 			</td>

@@ -7,8 +7,8 @@
 	<asp:Label id="lblAltMenu" runat="server" />
 	<asp:Label id="lblGroupName" runat="server" />
 	<uc:AgentControl id="ucAgent" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" />
 	<asp:LinkButton id="btnSave" runat="server" />
 	<asp:DataGrid id="dgGroups" runat="server" />
 </form>

@@ -5,13 +5,13 @@
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
 	<EW:AutoLabel id="NoteLabel" runat="server" />
 	<EW:AutoLabel id="NoteRefreshBodyLabel" runat="server" />
-	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" />
+	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" ResourceIDPage="RefreshButton" />
 	<EW:AutoLabel id="CompactLabel" runat="server" />
 	<EW:AutoLabel id="CompactDetailsLabel" runat="server" />
 	<table>
 		<tr id="CompactDatabaseButtonRow" runat="server">
 			<td>
-				<SMWC:SkinTextImageButton id="CompactDatabaseButton" runat="server" />
+				<SMWC:SkinTextImageButton id="CompactDatabaseButton" runat="server" ResourceIDPage="CompactDatabaseButton" />
 			</td>
 		</tr>
 	</table>
@@ -20,7 +20,7 @@
 			<td>
 				<EW:AutoLabel id="ProgressLabel1" runat="server" />
 				<EW:ProgressBar id="CompactDatabaseProgressBar" runat="server" />
-				<SMWC:SkinTextImageButton id="CompactDatabaseCancelButton" runat="server" />
+				<SMWC:SkinTextImageButton id="CompactDatabaseCancelButton" runat="server" ResourceIDPage="CompactDatabaseCancelButton" />
 			</td>
 		</tr>
 	</table>
@@ -40,7 +40,7 @@
 	<table id="ShrinkDatabaseTable" runat="server">
 		<tr id="ShrinkDatabaseButtonRow" runat="server">
 			<td>
-				<SMWC:SkinTextImageButton id="ShrinkDatabaseButton" runat="server" />
+				<SMWC:SkinTextImageButton id="ShrinkDatabaseButton" runat="server" ResourceIDPage="ShrinkDatabaseButton" />
 			</td>
 		</tr>
 		<tr id="ShrinkDatabaseProgressRow" runat="server">

@@ -6,7 +6,7 @@
 	<asp:Label id="lblAltMenu" runat="server" />
 	<asp:Label id="MessageBox" runat="server" />
 	<table>
-		<tr id="trAgents" runat="server">
+		<tr id="trAgents" runat="server" Visible="False">
 			<td>
 				<asp:DropDownList id="lstAgents" runat="server" />
 			</td>

@@ -72,6 +72,6 @@
 	</table>
 	<asp:TextBox id="PW1" runat="server" />
 	<asp:TextBox id="PW2" runat="server" />
-	<asp:RadioButton id="SecModeSQL" runat="server" GroupName="SecMode" Checked="True" />
+	<asp:RadioButton id="SecModeSQL" runat="server" GroupName="SecMode" />
 	<asp:RadioButton id="SecModeIntegrated" runat="server" GroupName="SecMode" />
 </form>

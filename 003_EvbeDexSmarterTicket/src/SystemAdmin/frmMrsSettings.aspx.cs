@@ -355,9 +355,8 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			Data.DataLayerGenerator_Settings.useWindowsAuthentication = useWindowsAuth;
 			HelperClasses.ConnectionString connectionString = new EvbeDex.SmarterTicket.HelperClasses.ConnectionString(
 				Data.DataLayerGenerator_Settings.type, txtDbName.Text, ds, un, pw, false);
-			// Constants.SqlConString and Global.Settings are updated before the connection test,
-			// so they already hold the new target when the test fails and the method returns
-			// early.
+			// Constants.SqlConString and Global.Settings are updated before the connection test;
+			// when the test fails, they are read back from the file.
 			EvbeDex.SmarterTicket.Data.Constants.SqlConString = connectionString.ToString();
 
 			Global.Settings.DatabaseType = dbType;
@@ -371,6 +370,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 
 			if (connectionSucceeded == false) {
 				this.ResultFailure = PageString("ErrorUnableToConnect");
+				Global.Settings.Load(EvbeDex.SmarterTicket.HelperClasses.Settings.SettingsLocation.File);
 				return;
 			}
 

@@ -25,11 +25,11 @@
 	<asp:TextBox id="txtResponseName" runat="server" />
 	<FTB:FreeTextBox id="txtResponseBody" runat="server" />
 	<asp:TextBox id="txtResponseBodyPlain" runat="server" TextMode="MultiLine" />
-	<SMWC:SkinImage id="SkinImage1" runat="server" />
-	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+	<SMWC:SkinImage id="SkinImage1" runat="server" ImageFile="Icons/Sep.gif" />
+	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 	<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 	<SMWC:IconBarSeparator id="IconBarSeparatorShow" runat="server" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelButton" runat="server" />
+	<SMWC:SkinTextImageButton id="CancelButton" runat="server" ResourceIDPage="CancelButton" />
 </form>

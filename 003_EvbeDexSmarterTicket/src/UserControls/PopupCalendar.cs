@@ -63,10 +63,10 @@ namespace EvbeDex.SmarterTicket.UserControls
 		{ 
 			get
 			{
-				// An unset or empty name falls back to "Form1"; it must match the page's form name
-				// or the script reference in Render will not resolve.
+				// An unset or empty name falls back to "frmMain", the id of the pages' form; it must
+				// match the page's form or the script reference in Render will not resolve.
 				if(ViewState["FormName"] == null || ViewState["FormName"].ToString() == "")
-					return "Form1";
+					return "frmMain";
 				return((string)ViewState["FormName"]);
 			}
 			set{ ViewState["FormName"] = value; }

@@ -66,7 +66,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
                             {
                                 // For example, 30 gives a TimeSpan of 30 days.
                                 TimeSpan expire = new System.TimeSpan(delDays, 0, 0, 0);
-                                Ticket.DeleteExpiredTickets(expire, false);
+                                Ticket.DeleteExpiredTickets(expire, Global.Settings.DB_AutoDelete_ExcludeTixWithResolutions.ToLower(CultureInfo.InvariantCulture) != "false");
                             }
                         }
                     }
@@ -96,7 +96,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Threads
                                 if (delDays >= 7)
                                 {
                                     TimeSpan expire = new System.TimeSpan(delDays, 0, 0, 0);
-                                    Ticket.DeleteExpiredTickets(expire, false);
+                                    Ticket.DeleteExpiredTickets(expire, Global.Settings.DB_AutoDelete_ExcludeTixWithResolutions.ToLower(CultureInfo.InvariantCulture) != "false");
                                 }
                             }
                         }

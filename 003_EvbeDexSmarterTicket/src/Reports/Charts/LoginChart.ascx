@@ -7,6 +7,5 @@
 		<asp:BoundColumn DataField="GroupName" />
 		<asp:BoundColumn DataField="HoursActiveFormatted" />
 		<asp:BoundColumn DataField="HoursLoggedInFormatted" />
-		<asp:BoundColumn DataField="TicketsHandledFormatted" />
 	</Columns>
 </EW:HoverGrid>

@@ -38,7 +38,7 @@ namespace SMWeb.Skins._controls
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			this.RegisterClientScriptBlock("calscript", "<SCRIPT language=\"javascript\">\r\nfunction close_calendar(caldate)\r\n{\r\n\tself.opener.document." + FormLocation + ".value = caldate;\r\n\twindow.close();\r\n}\r\n</SCRIPT>");
+			this.RegisterClientScriptBlock("calscript", "<SCRIPT language=\"javascript\">\r\nfunction close_calendar(caldate)\r\n{\r\n\tself.opener." + FormLocation + ".value = caldate;\r\n\twindow.close();\r\n}\r\n</SCRIPT>");
 			this.Title = EvbeDex.Web.ResourceManager.GetGlobalResourceString("Skins._controls.PopupCalendar_TITLE");
 			CreateCalendar();
 		}
