@@ -3,8 +3,9 @@
 # helpdesk.test into the Maildirs of the local users support, customer and admin (password = user name);
 # dovecot (POP3, port 110) serves those Maildirs. The tests use their own mailboxes, testsupport and
 # testcustomer, so that the running app's mail checker (which empties its department's mailbox) and
-# the tests do not take each other's mail. Mail for any other domain is not sent out: it lands in the
-# Maildir of the local user outside (a bounce would come back to the help desk's mailbox as a ticket).
+# the tests do not take each other's mail. Mail for any other domain or an unknown user is not sent out
+# or bounced: it lands in the Maildir of the local user outside (a bounce would come back to the help
+# desk's mailbox as a ticket).
 # Idempotent; run as root.
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"
@@ -41,6 +42,12 @@ helpdesk_outside:
   domains = ! +local_domains
   data = outside@helpdesk.test
 CONF
+cat > /etc/exim4/conf.d/router/950_helpdesk_unknown <<'CONF'
+helpdesk_unknown:
+  driver = redirect
+  local_parts = ! root
+  data = outside@helpdesk.test
+CONF
 update-exim4.conf
 if ! (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null; then
 	/usr/sbin/exim4 -bd -q1m
@@ -54,4 +61,4 @@ for i in $(seq 1 20); do
 	(exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null && (exec 3<>/dev/tcp/127.0.0.1/110) 2>/dev/null && break
 	sleep 0.5
 done
-echo "Mail is running on 127.0.0.1: SMTP 25, POP3 110 (users support, customer, admin, testsupport, testcustomer @helpdesk.test; other domains to outside)"
+echo "Mail is running on 127.0.0.1: SMTP 25, POP3 110 (users support, customer, admin, testsupport, testcustomer @helpdesk.test; other domains and unknown users to outside)"

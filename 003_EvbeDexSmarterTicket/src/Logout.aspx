@@ -22,5 +22,5 @@
 	</table>
 	<asp:Label id="LogoutWebLabel" runat="server" />
 	<asp:CheckBox id="chkLogout" runat="server" />
-	<SMWC:SkinTextImageButton id="OKButton" runat="server" />
+	<SMWC:SkinTextImageButton id="OKButton" runat="server" ResourceIDPage="OKButton" />
 </form>

@@ -93,12 +93,14 @@ namespace Agent.Tests
 			// An attachment sent with a reply from the reply page.
 			admin.Get("Agent/frmTicketReply.aspx?ticketnum=" + a);
 			admin.PostBackWithFile(Form("__EVENTTARGET", "UploadButton"), "fiUpload", "view-note.txt", Encoding.ASCII.GetBytes("attached " + site.Run));
+			Assert.True(admin.Html.Contains("view-note.txt"), AgentSite.Text(admin.Html));
 			admin.PostBack(Form("txtBody", "second message of view-a"), "SendMenuControl$PulldownMenu", "SendLeaveOpen");
+			Assert.True(admin.Url.Contains("frmViewTicket.aspx"), AgentSite.Text(admin.Html));
 
 			admin.Get("Agent/frmViewTicket.aspx?ticketnum=" + a);
 			Assert.Equal(1, Regex.Matches(admin.Html, "<iframe").Count);
 			admin.Click("btnShowFullHistory");
-			Assert.Equal(2, Regex.Matches(admin.Html, "<iframe").Count);
+			Assert.True(2 == Regex.Matches(admin.Html, "<iframe").Count, admin.Status + admin.Url + AgentSite.Text(admin.Html));
 
 			long first = Convert.ToInt64(Db.Scalar("select min(ReplyID) from smarterticket_reply where TicketNumber = @t", "@t", a));
 			long second = Convert.ToInt64(Db.Scalar("select max(ReplyID) from smarterticket_reply where TicketNumber = @t", "@t", a));
@@ -118,7 +120,7 @@ namespace Agent.Tests
 			Assert.Contains("view-note.txt", admin.Html);
 			string type;
 			byte[] file = admin.GetBytes("Agent/" + link, out type);
-			Assert.Equal("attached " + site.Run, Encoding.ASCII.GetString(file));
+			Assert.True("attached " + site.Run == Encoding.ASCII.GetString(file), link + " " + Encoding.ASCII.GetString(file));
 			// Without a session that was shown the message, the file is refused.
 			byte[] refused = new WebSession().GetBytes("Agent/" + link, out type);
 			Assert.DoesNotContain(site.Run, Encoding.ASCII.GetString(refused));

@@ -28,6 +28,9 @@ namespace Agent.Tests
 			// Replies go out from the first department through the local SMTP server.
 			Db.Execute("update smarterticket_department set EmailAddress = @a, EmailSMTPServer = @s where DepartmentID = 1",
 				"@a", "support@helpdesk.test", "@s", "127.0.0.1");
+			// The admin replies from that department as a member of its first group, one that
+			// gets no tickets assigned (the admin pages' job, here a precondition).
+			Db.Execute("insert ignore into smarterticket_groupagentrelation (AgentID, GroupID, Weight, IsActive, IdleLogoffMinutes, IdleShouldHandoff, IdleShouldAlertAdmin) values (1, 1, 1, 0, 0, 0, 0)");
 			AgentName = "agent-" + Run;
 		}
 

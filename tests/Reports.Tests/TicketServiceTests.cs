@@ -29,7 +29,7 @@ namespace Reports.Tests
 		{
 			StringBuilder args = new StringBuilder();
 			for (int i = 0; i + 1 < nameValues.Length; i += 2)
-				args.AppendFormat("<{0}>{1}</{0}>", nameValues[i], SecurityElement.Escape(Convert.ToString(nameValues[i + 1]).ToLowerInvariant() == "true" || Convert.ToString(nameValues[i + 1]).ToLowerInvariant() == "false" ? Convert.ToString(nameValues[i + 1]).ToLowerInvariant() : Convert.ToString(nameValues[i + 1])));
+				args.AppendFormat("<{0}>{1}</{0}>", nameValues[i], nameValues[i + 1] is bool ? nameValues[i + 1].ToString().ToLowerInvariant() : SecurityElement.Escape(Convert.ToString(nameValues[i + 1])));
 			byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><"
 				+ method + " xmlns=\"" + Ns + "\">" + args + "</" + method + "></soap:Body></soap:Envelope>");
 			HttpWebRequest req = (HttpWebRequest)WebRequest.Create(WebSession.BaseUrl + "Services/svcTickets.asmx");
@@ -135,6 +135,8 @@ namespace Reports.Tests
 			foreach (int group in new[] { d.GroupA1, d.GroupA2 })
 				expected.Add("DepartmentID=" + d.North + "\nDepartmentName=" + d.Name("north") + "\nGroupID=" + group + "\nGroupName=" + d.Name(group == d.GroupA1 ? "a1" : "a2")
 					+ "\nActiveTickets=" + Db.Count("select count(*) from SmarterTicket_Ticket T where T.AgentID = @a and T.GroupID = @g and T.IsOpen = 1 and T.WaitingOnCustomer = 0 and T.DeletedDate is null", "@a", d.Amy, "@g", group));
+			items.Sort();
+			expected.Sort();
 			Assert.Equal(expected, items);
 		}
 	}

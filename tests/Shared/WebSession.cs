@@ -180,7 +180,7 @@ namespace EvbeDex.Tests.Shared
 			if (m.Success)
 				return PostBack(changes, m.Groups[1].Value);
 			Dictionary<string, string> withButton = new Dictionary<string, string>(changes ?? new Dictionary<string, string>());
-			string name = Regex.Match(Html, @"<input[^>]*name=""([^""]*" + Regex.Escape(id) + @")""[^>]*>", RegexOptions.IgnoreCase).Groups[1].Value;
+			string name = Regex.Match(Html, @"<input\b[^>]*\bname=""([^""]*" + Regex.Escape(id) + @")""[^>]*>", RegexOptions.IgnoreCase).Groups[1].Value;
 			if (name.Length == 0) throw new InvalidOperationException("no control " + id + " to click on " + Url);
 			withButton[name] = "x";
 			withButton[name + ".x"] = "1";

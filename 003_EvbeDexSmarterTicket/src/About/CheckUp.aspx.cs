@@ -408,7 +408,7 @@ namespace EvbeDex.SmarterTicket.About
 					}
 					try
 					{
-						WebRequest req = WebRequest.Create("http://www.vendor-activation.example/Billing/Services/Activation.asmx");
+						WebRequest req = WebRequest.Create(UrlHelper.ActivationUrl);
 						WebResponse resp = req.GetResponse();
 						resp.Close();
 						sb.AppendFormat("<li>Web test (EvbeDex Activation): <font color=green>pass</font></li>");

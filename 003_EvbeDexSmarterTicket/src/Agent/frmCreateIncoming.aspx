@@ -16,7 +16,7 @@
 		</td></tr>
 		<tr id="trManualAssign" runat="server">
 			<td>
-				<EW:AutoRadioButton id="rbAutoAssign" runat="server" GroupName="AssignTo" />
+				<EW:AutoRadioButton id="rbAutoAssign" runat="server" GroupName="AssignTo" Checked="True" />
 				<EW:AutoRadioButton id="rbSendToMe" runat="server" GroupName="AssignTo" />
 				<asp:DropDownList id="lstGroups" runat="server" />
 			</td>

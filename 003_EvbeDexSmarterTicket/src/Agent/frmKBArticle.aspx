@@ -33,7 +33,7 @@
 	<SMWC:SkinImage id="SkinImage1" runat="server" />
 	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
 	<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelButton" runat="server" />
+	<SMWC:SkinTextImageButton id="CancelButton" runat="server" ResourceIDPage="CancelButton" />
 </form>

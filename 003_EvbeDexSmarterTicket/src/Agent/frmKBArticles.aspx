@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="AddButton" runat="server" />
+	<SMWC:SkinTextImageButton id="AddButton" runat="server" ResourceIDPage="AddButton" />
 	<EW:AutoLabel id="SelectedCategoryLabel" runat="server" />
 	<asp:Label id="SelectedCategory" runat="server" />
 	<EW:HoverGrid id="HoverGridResults" runat="server" AutoGenerateColumns="False" HG_EditURLField="editurl" HG_ColumnExclusionIndexes="5">
@@ -16,5 +16,5 @@
 			<asp:BoundColumn DataField="deletelink" />
 		</Columns>
 	</EW:HoverGrid>
-	<SMWC:SkinTextImageButton id="BackButton" runat="server" />
+	<SMWC:SkinTextImageButton id="BackButton" runat="server" ResourceIDPage="BackButton" NavigateURL="frmKBCategories.aspx" />
 </form>

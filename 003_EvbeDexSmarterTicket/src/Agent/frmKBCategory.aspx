@@ -3,8 +3,8 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
+	<SMWC:SkinTextImageButton id="CancelButton" runat="server" ResourceIDPage="CancelButton" NavigateURL="frmKBCategories.aspx" />
 	<EW:AutoLabel id="ParentCategoryLabel" runat="server" />
 	<asp:DropDownList id="lstParentCategory" runat="server" />
 	<EW:AutoLabel id="TitleLabel" runat="server" />

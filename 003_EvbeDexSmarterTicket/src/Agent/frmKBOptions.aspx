@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 	<EW:AutoLabel id="NumberOfSearchResultsLabel" runat="server" />
 	<EW:AutoLabel id="NumberOfRecentlyEditedLabel" runat="server" />
 	<asp:TextBox id="txtNumRecentlyEdited" runat="server" />

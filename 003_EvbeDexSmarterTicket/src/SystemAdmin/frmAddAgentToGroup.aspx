@@ -35,6 +35,6 @@
 	<uc:AgentControl id="ucAgentControl" runat="server" />
 	<EW:GlobalizedLabel id="Globalizedlabel2" runat="server" />
 	<EW:GlobalizedLabel id="Globalizedlabel3" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" />
 </form>

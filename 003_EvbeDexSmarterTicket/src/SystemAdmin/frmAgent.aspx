@@ -5,8 +5,8 @@
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
 	<uc:AgentControl id="ucAgent" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
-	<SMWC:SkinTextImageButton id="AddAgent" runat="server" />
-	<SMWC:SkinTextImageButton id="RefreshImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" NavigateURL="frmAgents.aspx" />
+	<SMWC:SkinTextImageButton id="AddAgent" runat="server" ResourceIDPage="AddAgent" NavigateURL="frmAgent.aspx" />
+	<SMWC:SkinTextImageButton id="RefreshImageButton" runat="server" ResourceIDPage="RefreshImageButton" NavigateURL="frmAgents.aspx" />
 </form>

@@ -15,5 +15,5 @@
 	<EW:AutoCheckbox id="chkSubmitTicketsRequireCaptcha" runat="server" />
 	<EW:AutoLabel id="AttachmentsLabel" runat="server" />
 	<EW:AutoCheckbox id="chkSubmitTicketsAllowAttachments" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 </form>

@@ -5,7 +5,7 @@
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
 	<EW:AutoLabel id="NoteLabel" runat="server" />
 	<EW:AutoLabel id="NoteRefreshBodyLabel" runat="server" />
-	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" ResourceIDPage="RefreshButton" />
+	<SMWC:SkinTextImageButton id="RefreshButton" runat="server" NavigateURL="frmDatabaseUtilities.aspx" ResourceIDPage="RefreshButton" />
 	<EW:AutoLabel id="CompactLabel" runat="server" />
 	<EW:AutoLabel id="CompactDetailsLabel" runat="server" />
 	<table>

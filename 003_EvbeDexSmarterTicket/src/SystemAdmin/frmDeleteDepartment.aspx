@@ -4,6 +4,6 @@
 <form id="frmMain" runat="server">
 	<asp:Label id="MessageBox" runat="server" />
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" NavigateURL="frmDepartments.aspx" />
 </form>

@@ -56,7 +56,7 @@
 	<asp:TextBox id="txtEmailPassword" runat="server" />
 	<EW:AutoLabel id="SMTPAuthenticationLabel" runat="server" />
 	<EW:AutoCheckbox id="chkSmtpAuth" runat="server" />
-	<SMWC:SkinTextImageButton id="TestPOPButton" runat="server" />
+	<SMWC:SkinTextImageButton id="TestPOPButton" runat="server" ResourceIDPage="TestPOPButton" />
 	<EW:AutoLabel id="AutoResponderLabel" runat="server" />
 	<EW:AutoLabel id="AutoResponderLabel2" runat="server" />
 	<EW:AutoCheckbox id="EnableAutoResponder" runat="server" />
@@ -69,8 +69,8 @@
 	<SMWC:SkinImage id="SkinImage1" runat="server" />
 	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
 	<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelButton" runat="server" />
+	<SMWC:SkinTextImageButton id="CancelButton" runat="server" ResourceIDPage="CancelButton" NavigateURL="frmDepartments.aspx" />
 	<SMWC:IconBarSeparator id="Iconbarseparator2" runat="server" />
 </form>

@@ -13,7 +13,7 @@
 				<asp:TextBox id="txtEmailPatternList" runat="server" TextMode="MultiLine" />
 			</td></tr>
 		</table>
-		<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
+		<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 	</asp:Panel>
 	<asp:Panel id="pnlWarning" runat="server" Visible="False">
 		<EW:CustomPageTitle id="CUSTOMPAGETITLE2" runat="server" />
@@ -21,12 +21,12 @@
 		<asp:Label id="lblInputWarning" runat="server" />
 		<EW:AutoLabel id="AffectedEntries" runat="server" />
 		<asp:Label id="lblSuspectEntries" runat="server" />
-		<SMWC:SkinTextImageButton id="SaveAnywayButton" runat="server" />
-		<SMWC:SkinTextImageButton id="CancelButton" runat="server" />
+		<SMWC:SkinTextImageButton id="SaveAnywayButton" runat="server" ResourceIDPage="SaveAnywayButton" />
+		<SMWC:SkinTextImageButton id="CancelButton" runat="server" ResourceIDPage="CancelButton" />
 	</asp:Panel>
 	<asp:Label id="CompactDatabaseStatusText" runat="server" />
 	<asp:Label id="ShrinkDatabaseStatusText" runat="server" />
-	<SMWC:SkinTextImageButton id="SKINTEXTIMAGEBUTTON1" runat="server" />
+	<SMWC:SkinTextImageButton id="SKINTEXTIMAGEBUTTON1" runat="server" ResourceIDPage="SKINTEXTIMAGEBUTTON1" />
 	<table id="Table4" runat="server">
 	</table>
 	<EW:AutoLabel id="Note" runat="server" />

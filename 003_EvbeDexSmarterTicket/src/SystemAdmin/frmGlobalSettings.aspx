@@ -71,7 +71,7 @@
 	<table>
 		<tr id="SettingsButtonRow" runat="server">
 			<td>
-				<SMWC:SkinTextImageButton id="SaveButton" runat="server" />
+				<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 			</td>
 		</tr>
 	</table>

@@ -15,6 +15,6 @@
 	<asp:TextBox id="txtDescription" runat="server" />
 	<asp:DropDownList id="AlertOption" runat="server" />
 	<asp:TextBox id="AlertAddress" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" />
 </form>

@@ -4,8 +4,8 @@
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
 	<asp:Label id="DepartmentNameLabel" runat="server" />
-	<SMWC:SkinTextImageButton id="AddGroup" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="AddGroup" runat="server" ResourceIDPage="AddGroup" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" />
 	<EW:HoverGrid id="HoverGridResults" runat="server" AutoGenerateColumns="False" HG_EditURLField="editurl" HG_ColumnExclusionIndexes="2" ShowFooter="True">
 		<Columns>
 			<asp:BoundColumn DataField="UserName" />

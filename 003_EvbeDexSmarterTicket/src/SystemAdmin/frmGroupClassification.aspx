@@ -3,8 +3,8 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
-	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
+	<SMWC:SkinTextImageButton id="CancelTextImageButton" runat="server" ResourceIDPage="CancelTextImageButton" />
 	<EW:AutoLabel id="DescriptionLabel" runat="server" />
 	<EW:AutoLabel id="GroupLabel" runat="server" />
 	<asp:DropDownList id="GroupOption" runat="server" />

@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
-	<SMWC:SkinTextImageButton id="AddGroup" runat="server" />
+	<SMWC:SkinTextImageButton id="AddGroup" runat="server" ResourceIDPage="AddGroup" />
 	<asp:Label id="DepartmentNameLabel" runat="server" />
 	<EW:HoverGrid id="HoverGridResults" runat="server" AutoGenerateColumns="False" HG_EditURLField="editurl" HG_ColumnExclusionIndexes="3,4">
 		<Columns>

@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="SMWC" Namespace="EvbeDex.SmarterTicket.UserControls" Assembly="SmarterTicket" %>
 <form id="frmMain" runat="server">
 	<asp:Label id="lblAltMenu" runat="server" />
-	<SMWC:SkinTextImageButton id="RefreshImageButton" runat="server" />
+	<SMWC:SkinTextImageButton id="RefreshImageButton" runat="server" ResourceIDPage="RefreshImageButton" />
 	<EW:CustomPageTitle id="Custompagetitle1" runat="server" />
 	<asp:DataGrid id="dgMain" runat="server" AutoGenerateColumns="False">
 		<Columns>

@@ -62,11 +62,11 @@
 	<table>
 		<tr id="SettingsButtonRow" runat="server">
 			<td>
-				<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" />
-				<SMWC:SkinTextImageButton id="BackButton" runat="server" />
-				<SMWC:SkinTextImageButton id="NextImageButton" runat="server" />
-				<SMWC:SkinTextImageButton id="NextInitButton" runat="server" />
-				<SMWC:SkinTextImageButton id="BackToBeginningImageButton" runat="server" />
+				<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
+				<SMWC:SkinTextImageButton id="BackButton" runat="server" ResourceIDPage="BackButton" />
+				<SMWC:SkinTextImageButton id="NextImageButton" runat="server" ResourceIDPage="NextImageButton" />
+				<SMWC:SkinTextImageButton id="NextInitButton" runat="server" ResourceIDPage="NextInitButton" />
+				<SMWC:SkinTextImageButton id="BackToBeginningImageButton" runat="server" ResourceIDPage="BackToBeginningImageButton" />
 			</td>
 		</tr>
 	</table>

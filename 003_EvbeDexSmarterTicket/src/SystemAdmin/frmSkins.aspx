@@ -14,9 +14,9 @@
 					<asp:BoundColumn DataField="deleteLink" />
 				</Columns>
 			</EW:HoverGrid>
-			<SMWC:SkinTextImageButton id="UploadSkinButton" runat="server" />
+			<SMWC:SkinTextImageButton id="UploadSkinButton" runat="server" ResourceIDPage="UploadSkinButton" />
 			<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
-			<SMWC:SkinTextImageButton id="SkinOptions" runat="server" />
+			<SMWC:SkinTextImageButton id="SkinOptions" runat="server" ResourceIDPage="SkinOptions" />
 		</td></tr>
 	</table>
 	<table id="UploadSkinTable" runat="server" Visible="False">
@@ -25,8 +25,8 @@
 			<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
 			<input type="file" id="File1" runat="server" />
 			<EW:GlobalizedLabel id="Globalizedlabel8" runat="server" />
-			<SMWC:SkinTextImageButton id="Skintextimagebutton1" runat="server" />
-			<SMWC:SkinTextImageButton id="Skintextimagebutton2" runat="server" />
+			<SMWC:SkinTextImageButton id="Skintextimagebutton1" runat="server" ResourceIDPage="Skintextimagebutton1" />
+			<SMWC:SkinTextImageButton id="Skintextimagebutton2" runat="server" ResourceIDPage="Skintextimagebutton2" NavigateURL="frmSkins.aspx" />
 		</td></tr>
 	</table>
 </form>
