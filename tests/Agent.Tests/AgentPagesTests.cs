@@ -66,8 +66,8 @@ namespace Agent.Tests
 
 			admin.Get("Agent/frmTickets.aspx?mode=allopen&ticketnum=" + a + "&action=p75");
 			Assert.Equal(75, Convert.ToInt32(AgentSite.TicketField(a, "PriorityLevel")));
-			admin.Get("Agent/frmTickets.aspx?mode=allwaiting&ticketnum=" + b + "&action=setwaitingtrue");
-			Assert.True(Convert.ToBoolean(AgentSite.TicketField(b, "WaitingOnCustomer")));
+			admin.Get("Agent/frmTickets.aspx?mode=allwaiting&ticketnum=" + a + "&action=setwaitingtrue");
+			Assert.True(Convert.ToBoolean(AgentSite.TicketField(a, "WaitingOnCustomer")));
 			admin.Get("Agent/frmTickets.aspx?mode=allopen&ticketnum=" + a + "&action=close");
 			Assert.False(Convert.ToBoolean(AgentSite.TicketField(a, "IsOpen")));
 
@@ -77,12 +77,12 @@ namespace Agent.Tests
 			agent.Click("TakeOwnershipButton");
 			Assert.Equal(site.AgentId, Convert.ToInt32(AgentSite.TicketField(b, "AgentID")));
 			agent.Get("Agent/frmTickets.aspx");
-			Assert.Contains(Name("list-b"), agent.Html);
+			Assert.Contains("Ticket='" + b + "'", agent.Html);
 
 			BulkAction(agent, "MultiTicketActionDelete", b);
 			agent.Click("DeleteTicketOK");
 			Assert.NotNull(AgentSite.TicketField(b, "DeletedDate"));
-			Assert.DoesNotContain(Name("list-b"), agent.Html);
+			Assert.DoesNotContain("Ticket='" + b + "'", agent.Html);
 		}
 
 		[Fact]
@@ -172,6 +172,7 @@ namespace Agent.Tests
 		[Fact]
 		public void Transfer_SingleToAgentAndBulkToGroup()
 		{
+			int agentId = site.AgentId;
 			string a = site.CreateTicket(admin, Name("transfer-a"));
 			string b = site.CreateTicket(admin, Name("transfer-b"));
 			admin.Get("Agent/frmTransferTicket.aspx?mode=allopen&ticketnum=" + a);
@@ -179,9 +180,9 @@ namespace Agent.Tests
 			Assert.Contains("Error: select group.", admin.Html);
 
 			admin.Click("ShowAgentListButton", Form("TransferToList", "G2"));
-			admin.Click("TransferToAgentButton", Form("TransferToAgentList", "G2_A" + site.AgentId, "txtNote", "to the agent " + site.Run));
+			admin.Click("TransferToAgentButton", Form("TransferToAgentList", "G2_A" + agentId, "txtNote", "to the agent " + site.Run));
 			Assert.Equal(2, Convert.ToInt32(AgentSite.TicketField(a, "GroupID")));
-			Assert.Equal(site.AgentId, Convert.ToInt32(AgentSite.TicketField(a, "AgentID")));
+			Assert.Equal(agentId, Convert.ToInt32(AgentSite.TicketField(a, "AgentID")));
 			Assert.Equal(1L, Db.Count("select count(*) from smarterticket_ticketlog where TicketNumber = @t and Transfer_Note = @n", "@t", a, "@n", "to the agent " + site.Run));
 
 			AgentSite.Find(admin, Name("transfer"));
@@ -310,22 +311,23 @@ namespace Agent.Tests
 			agent.Get("Agent/frmActiveStatus.aspx");
 			Assert.Contains("Level 1", agent.Html);
 			Assert.Contains("Level 2", agent.Html);
-			agent.Get("Agent/frmActiveStatus.aspx?agentid=" + site.AgentId + "&action=stop&groupid=1");
-			Assert.Equal(0, GroupActive(1));
-			Assert.Equal(1, GroupActive(2));
-			agent.Click("StopAll");
-			Assert.Equal(0, GroupActive(2));
 			agent.Click("StartAll");
 			Assert.Equal(1, GroupActive(1));
 			Assert.Equal(1, GroupActive(2));
-			// An agent cannot act for another one: the agent ID is taken from the session.
-			agent.Get("Agent/frmActiveStatus.aspx?agentid=1&action=stop&groupid=2");
-			Assert.Equal(0, GroupActive(2));
-			agent.Get("Agent/frmActiveStatus.aspx?agentid=" + site.AgentId + "&action=start&groupid=2");
-
+			agent.Get("Agent/frmActiveStatus.aspx?agentid=" + site.AgentId + "&action=stop&groupid=1");
+			Assert.Equal(0, GroupActive(1));
+			Assert.Equal(1, GroupActive(2));
 			admin.Get("Agent/frmActiveStatus.aspx?agentid=" + site.AgentId);
-			Assert.Contains(site.AgentName, admin.Html);
+			Assert.Contains("agentid=" + site.AgentId + "&action=start&groupid=1", admin.Html);
 			Assert.Contains("agentid=" + site.AgentId + "&action=stop&groupid=2", admin.Html);
+			agent.Click("StopAll");
+			Assert.Equal(0, GroupActive(2));
+			// An agent cannot act for another one: the agent ID is taken from the session.
+			agent.Get("Agent/frmActiveStatus.aspx?agentid=1&action=start&groupid=2");
+			Assert.Equal(1, GroupActive(2));
+			Assert.Contains("agentid=" + site.AgentId + "&action=stop&groupid=2", agent.Html);
+			agent.Get("Agent/frmActiveStatus.aspx?action=stop&groupid=2");
+			Assert.Equal(0, GroupActive(2));
 		}
 
 		[Fact]

@@ -34,7 +34,7 @@ namespace Agent.Tests
 			AgentName = "agent-" + Run;
 		}
 
-		/// <summary>The agent, created through SystemAdmin/frmAgent when first asked for, in groups 1 and 2.</summary>
+		/// <summary>The agent, created through SystemAdmin/frmAgent when first asked for, in groups 1 and 2 (not receiving).</summary>
 		public int AgentId
 		{
 			get
@@ -51,9 +51,10 @@ namespace Agent.Tests
 					throw new InvalidOperationException("the agent could not be created; the free edition allows one besides the primary admin, and "
 						+ Db.Count("select count(*) from smarterticket_agent where IsDeleted = 0 and IsPrimaryAdmin = 0") + " are there");
 				agentId = Convert.ToInt32(id);
-				// Group membership is the admin pages' job; here it is a precondition.
+				// Group membership is the admin pages' job; here it is a precondition. Not receiving,
+				// the agent gets no tickets assigned but those given to him.
 				foreach (int group in new[] { 1, 2 })
-					Db.Execute("insert ignore into smarterticket_groupagentrelation (AgentID, GroupID, Weight, IsActive, IdleLogoffMinutes, IdleShouldHandoff, IdleShouldAlertAdmin) values (@a, @g, 1, 1, 0, 0, 0)",
+					Db.Execute("insert ignore into smarterticket_groupagentrelation (AgentID, GroupID, Weight, IsActive, IdleLogoffMinutes, IdleShouldHandoff, IdleShouldAlertAdmin) values (@a, @g, 1, 0, 0, 0, 0)",
 						"@a", agentId, "@g", group);
 				return agentId;
 			}
@@ -61,8 +62,8 @@ namespace Agent.Tests
 
 		public WebSession AgentSession()
 		{
-			GC.KeepAlive(AgentId);
-			return AppSetup.Login(AgentName, AgentPassword);
+			// The agent is made when first needed.
+			return AgentId > 0 ? AppSetup.Login(AgentName, AgentPassword) : null;
 		}
 
 		/// <summary>The agent is deleted as the admin pages do it, which frees the free edition's agent slot.</summary>
@@ -101,7 +102,7 @@ namespace Agent.Tests
 		public static string RowCheckBox(string html, string ticketNumber)
 		{
 			foreach (Match m in Regex.Matches(html, @"<tr\b.*?</tr>", RegexOptions.Singleline))
-				if (m.Value.Contains("ticketnum=" + ticketNumber))
+				if (m.Value.Contains("Ticket='" + ticketNumber + "'"))
 					return Regex.Match(m.Value, @"name=""([^""]*chkSelect)""").Groups[1].Value;
 			throw new InvalidOperationException("ticket " + ticketNumber + " is not listed");
 		}

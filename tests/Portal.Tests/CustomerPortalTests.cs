@@ -28,19 +28,19 @@ namespace Portal.Tests
 			s.Get("Default.aspx");
 			Assert.Contains("Submit a Ticket", s.Html);
 			Assert.Contains("Search the Knowledge Base", s.Html);
-			Assert.Contains("Agent Login", s.Html);
+			Assert.Contains("id=\"LoginRow\"", s.Html);
 			s.Click("SubmitTicketImage");
 			Assert.EndsWith("/Customer/SubmitTicket.aspx", s.Url);
 
 			s.Get("DefaultNL.aspx");
 			Assert.Contains("Submit a Ticket", s.Html);
-			Assert.DoesNotContain("Agent Login", s.Html);
+			Assert.DoesNotContain("id=\"LoginRow\"", s.Html);
 			s.Get("Default.aspx");
-			Assert.DoesNotContain("Agent Login", s.Html);
+			Assert.DoesNotContain("id=\"LoginRow\"", s.Html);
 		}
 
 		[Fact]
-		public void SubmitTicketWithAttachmentStoresAssignsAndMails()
+		public void SubmitTicketWithIssueTypeAndAttachmentStoresAssignsAndMails()
 		{
 			string subject = "portal-submit " + Guid.NewGuid().ToString("N").Substring(0, 8), agentName = "portal-agent-" + subject.Substring(14);
 			Db.Execute("insert into SmarterTicket_Agent (IsAdministrator, UserName, Password, RealName, Signature, AlertAddress, ShowSidebarHelp, RefreshRate_minutes, WebActive, IsPrimaryAdmin, IsDeleted, SignatureIsHtml, MonitorEnabled, MonitorEmailAddress, ForwardingEnabled, IsLDAPAuthenticated)"
@@ -52,12 +52,14 @@ namespace Portal.Tests
 				WebSession s = new WebSession();
 				s.Get(portal.Hosted.Url + "Customer/SubmitTicket.aspx");
 				Assert.Contains("Check Spelling", s.Html);
+				s.PostBack(new Dictionary<string, string> { { "lstDepartments", portal.DepartmentId.ToString() } }, "lstDepartments");
+				Assert.Contains("<option value=\"" + portal.IssueTypeId + "\">portal-printer problem</option>", s.Html);
 				s.PostBackWithFile(new Dictionary<string, string> { { "__EVENTTARGET", "UploadButton" } }, "fiUpload", "portal-note.txt", Encoding.ASCII.GetBytes("printer log"));
 				Assert.Contains("portal-note.txt", s.Html);
 
 				Dictionary<string, string> form = new Dictionary<string, string> {
 					{ "EmailAddress", Portal.Customer }, { "lstDepartments", portal.DepartmentId.ToString() }, { "Subject", subject },
-					{ "txtBody", "<p>The printer jams.</p>" }, { "CaptchaControl1$answer", "WRONG" } };
+					{ "IssueType", portal.IssueTypeId.ToString() }, { "txtBody", "<p>The printer jams.</p>" }, { "CaptchaControl1$answer", "WRONG" } };
 				s.Click("SendTextImageButton", form);
 				Assert.Contains("do not match the picture", s.Html);
 				Assert.Equal(0, Db.Count("select count(*) from SmarterTicket_Ticket where Subject = @s", "@s", subject));
@@ -66,7 +68,7 @@ namespace Portal.Tests
 				s.Click("SendTextImageButton", form);
 				string number = Portal.TicketNumber(s.Html);
 
-				Assert.Equal(1, Db.Count("select count(*) from SmarterTicket_Ticket where TicketNumber = @t and Subject = @s and FromAddress = @f and IsOpen = 1 and GroupID = @g and AgentID = @a and OriginalGroupID = @g",
+				Assert.Equal(1, Db.Count("select count(*) from SmarterTicket_Ticket where TicketNumber = @t and Subject = @s and FromAddress = @f and IsOpen = 1 and GroupID = @g and AgentID = @a and OriginalGroupID = @g and PriorityLevel = 75",
 					"@t", number, "@s", subject, "@f", Portal.Customer, "@g", portal.GroupId, "@a", agent));
 				Assert.Equal("<p>The printer jams.</p>", Db.Scalar("select BodyHtml from SmarterTicket_Reply where TicketNumber = @t and FromCustomer = 1", "@t", number));
 				WebSession customer = new WebSession();
@@ -145,42 +147,56 @@ namespace Portal.Tests
 		public void KnowledgeBaseShowsCategoriesAndPublicArticles()
 		{
 			string tag = "portal" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			object article = AddArticle(tag, " toner smudges", "<p>Replace the toner.</p>", false);
-			AddArticle(tag, " staff notes", "<p>internal</p>", true);
-			object category = Db.Scalar("select CategoryID from SmarterTicket_KBArticle where ArticleID = @a", "@a", article);
+			try
+			{
+				object article = AddArticle(tag, " toner smudges", "<p>Replace the toner.</p>", false);
+				AddArticle(tag, " staff notes", "<p>internal</p>", true);
+				object category = Db.Scalar("select CategoryID from SmarterTicket_KBArticle where ArticleID = @a", "@a", article);
 
-			WebSession s = new WebSession();
-			s.Get("Customer/KB.aspx");
-			Assert.Contains(tag + "-printers", s.Html);
-			Assert.Contains(tag + " toner smudges", s.Html);
-			Assert.DoesNotContain(tag + " staff notes", s.Html);
+				WebSession s = new WebSession();
+				s.Get("Customer/KB.aspx");
+				Assert.Contains(tag + "-printers", s.Html);
+				Assert.Contains(tag + " toner smudges", s.Html);
+				Assert.DoesNotContain(tag + " staff notes", s.Html);
 
-			s.Get("Customer/KBCategory.aspx?categoryid=" + category);
-			Assert.Contains("KBArticle.aspx?articleid=" + article, s.Html);
-			Assert.DoesNotContain(tag + " staff notes", s.Html);
+				s.Get("Customer/KBCategory.aspx?categoryid=" + category);
+				Assert.Contains("KBArticle.aspx?articleid=" + article, s.Html);
+				Assert.DoesNotContain(tag + " staff notes", s.Html);
 
-			s.Get("Customer/KBArticle.aspx?articleid=" + article);
-			Assert.Contains("Replace the toner.", s.Html);
-			Assert.Equal(1L, Db.Count("select Views from SmarterTicket_KBArticle where ArticleID = @a", "@a", article));
+				s.Get("Customer/KBArticle.aspx?articleid=" + article);
+				Assert.Contains("Replace the toner.", s.Html);
+				Assert.Equal(1L, Db.Count("select Views from SmarterTicket_KBArticle where ArticleID = @a", "@a", article));
+			}
+			finally
+			{
+				RemoveArticles(tag);
+			}
 		}
 
 		[Fact]
 		public void KnowledgeBaseSearchFindsArticlesAndRecordsTheClick()
 		{
 			string tag = "portal" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			object article = AddArticle(tag, " reset the router", "<p>Hold the reset button.</p>", false);
+			try
+			{
+				object article = AddArticle(tag, " reset the router", "<p>Hold the reset button.</p>", false);
 
-			WebSession s = new WebSession();
-			s.Get("Customer/KB.aspx");
-			s.Click("DoSearchButton", new Dictionary<string, string> { { "txtSearch", tag } });
-			Assert.Contains("/Customer/KBSearch.aspx?search=" + tag, s.Url);
-			Match link = Regex.Match(s.Html, @"KBArticle\.aspx\?articleid=" + article + @"&amp;KBSearchID=(\d+)");
-			Assert.True(link.Success, "the article is not among the results");
-			Assert.Equal(1L, Db.Count("select ResultCount from SmarterTicket_KBSearch where KBSearchID = @k and SearchString = @t", "@k", link.Groups[1].Value, "@t", tag));
+				WebSession s = new WebSession();
+				s.Get("Customer/KB.aspx");
+				s.Click("DoSearchButton", new Dictionary<string, string> { { "txtSearch", tag } });
+				Assert.Contains("/Customer/KBSearch.aspx?search=" + tag, s.Url);
+				Match link = Regex.Match(s.Html, @"KBArticle\.aspx\?articleid=" + article + @"&amp;KBSearchID=(\d+)");
+				Assert.True(link.Success, "the article is not among the results");
+				Assert.Equal(1L, Db.Count("select ResultCount from SmarterTicket_KBSearch where KBSearchID = @k and SearchString = @t", "@k", link.Groups[1].Value, "@t", tag));
 
-			s.Get("Customer/KBArticle.aspx?articleid=" + article + "&KBSearchID=" + link.Groups[1].Value);
-			Assert.Contains("Hold the reset button.", s.Html);
-			Assert.Equal(Convert.ToInt64(article), Db.Count("select ArticleIDClicked from SmarterTicket_KBSearch where KBSearchID = @k", "@k", link.Groups[1].Value));
+				s.Get("Customer/KBArticle.aspx?articleid=" + article + "&KBSearchID=" + link.Groups[1].Value);
+				Assert.Contains("Hold the reset button.", s.Html);
+				Assert.Equal(Convert.ToInt64(article), Db.Count("select ArticleIDClicked from SmarterTicket_KBSearch where KBSearchID = @k", "@k", link.Groups[1].Value));
+			}
+			finally
+			{
+				RemoveArticles(tag);
+			}
 		}
 
 		/// <summary>An article in the category "tag-printers" (made when missing); returns its ID.</summary>
@@ -192,6 +208,12 @@ namespace Portal.Tests
 				+ " select CategoryID, 1, @s, 'Portal', @b, 0, now(), now(), @p, '' from SmarterTicket_KBCategory where Title = @t",
 				"@t", tag + "-printers", "@s", tag + subject, "@b", body, "@p", isPrivate);
 			return Db.Scalar("select ArticleID from SmarterTicket_KBArticle where Subject = @s", "@s", tag + subject);
+		}
+
+		private static void RemoveArticles(string tag)
+		{
+			Db.Execute("delete from SmarterTicket_KBArticle where Subject like @t", "@t", tag + " %");
+			Db.Execute("delete from SmarterTicket_KBCategory where Title = @t", "@t", tag + "-printers");
 		}
 
 		[Fact]

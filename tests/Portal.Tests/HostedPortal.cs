@@ -14,7 +14,8 @@ namespace Portal.Tests
 	/// <summary>
 	/// A second copy of the web application served over HTTP from this test process, on the same
 	/// database, settings and mail server as the started app: its folder's files are linked into a
-	/// temporary application folder, without Global.asax, so none of the background threads starts.
+	/// temporary application folder (bin/ copied, so a rebuild does not restart it), without
+	/// Global.asax, so none of the background threads starts.
 	/// Its captcha codes can be read from its cache (CaptchaCode), where the image handler reads
 	/// the pictures.
 	/// </summary>
@@ -27,12 +28,12 @@ namespace Portal.Tests
 		public HostedPortal()
 		{
 			string app = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../003_EvbeDexSmarterTicket/src"));
-			dir = Path.Combine(Path.GetTempPath(), "portal-tests-" + Guid.NewGuid().ToString("N"));
+			dir = Path.Combine(Path.GetTempPath(), "portal-tests-site");
+			Run("rm", "-rf", dir);
 			Directory.CreateDirectory(Path.Combine(dir, "bin"));
-			Link(Directory.GetFileSystemEntries(app).Where(e => Path.GetFileName(e) != "bin" && Path.GetFileName(e) != "Global.asax"), dir);
-			Link(Directory.GetFiles(Path.Combine(app, "bin")), Path.Combine(dir, "bin"));
-			string self = typeof(HostedPortal).Assembly.Location;
-			File.Copy(self, Path.Combine(dir, "bin", Path.GetFileName(self)));
+			Run("ln", new[] { "-s" }.Concat(Directory.GetFileSystemEntries(app).Where(e => Path.GetFileName(e) != "bin" && Path.GetFileName(e) != "Global.asax")).Concat(new[] { dir }).ToArray());
+			foreach (string file in Directory.GetFiles(Path.Combine(app, "bin")).Concat(new[] { typeof(HostedPortal).Assembly.Location }))
+				File.Copy(file, Path.Combine(dir, "bin", Path.GetFileName(file)));
 
 			host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", dir);
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -48,17 +49,23 @@ namespace Portal.Tests
 			return host.CaptchaCode(guid);
 		}
 
+		/// <summary>Sets one of this copy's settings in memory only (the started app keeps its own).</summary>
+		public void SetSetting(string name, object value)
+		{
+			host.SetSetting(name, value);
+		}
+
 		public void Dispose()
 		{
 			host.Stop();
-			try { Directory.Delete(dir, true); } catch (IOException) { }
+			Run("rm", "-rf", dir);
 		}
 
-		private static void Link(System.Collections.Generic.IEnumerable<string> targets, string folder)
+		private static void Run(string program, params string[] args)
 		{
-			ProcessStartInfo ln = new ProcessStartInfo("ln", "-s " + string.Join(" ", targets.Select(t => "\"" + t + "\"")) + " \"" + folder + "\"");
-			ln.UseShellExecute = false;
-			using (Process p = Process.Start(ln))
+			ProcessStartInfo start = new ProcessStartInfo(program, string.Join(" ", args.Select(a => "\"" + a + "\"")));
+			start.UseShellExecute = false;
+			using (Process p = Process.Start(start))
 				p.WaitForExit();
 		}
 
@@ -101,6 +108,12 @@ namespace Portal.Tests
 						request.Done.WaitOne(300000);
 					}
 				}) { IsBackground = true }.Start();
+			}
+
+			public void SetSetting(string name, object value)
+			{
+				object settings = Assembly.Load("SmarterTicket").GetType("EvbeDex.SmarterTicket.Global").GetField("Settings").GetValue(null);
+				settings.GetType().GetProperty(name).SetValue(settings, value, null);
 			}
 
 			/// <summary>The code of the captcha picture cached under the guid the page's image names.</summary>

@@ -19,14 +19,16 @@ namespace Portal.Tests
 	/// <summary>
 	/// What the portal's jobs need: the database, alert mail through the local SMTP server (set on
 	/// the admin's e-mail settings page), a department "portal-desk" shown on the portal with its
-	/// front line group "portal-group", and the hosted copy of the app whose captcha codes can be
-	/// read. The department is marked deleted again at the end, so the mail checker leaves it alone.
+	/// front line group "portal-group" and an issue type of that group, and the hosted copy of the
+	/// app whose captcha codes can be read, with issue types switched on. The department is marked
+	/// deleted again at the end, so the mail checker leaves it alone.
 	/// </summary>
 	public class Portal : IDisposable
 	{
 		public const string Customer = "customer@helpdesk.test";
 		public readonly int GroupId;
 		public readonly int DepartmentId;
+		public readonly int IssueTypeId;
 		public readonly HostedPortal Hosted;
 
 		public Portal()
@@ -51,7 +53,11 @@ namespace Portal.Tests
 			GroupId = Convert.ToInt32(group);
 			DepartmentId = Convert.ToInt32(Db.Scalar("select DepartmentID from SmarterTicket_Department where DepartmentName = 'portal-desk'"));
 			Db.Execute("update SmarterTicket_Department set IsDeleted = 0 where DepartmentID = @d", "@d", DepartmentId);
+			if (Db.Scalar("select IssueClassID from SmarterTicket_IssueClass where Description = 'portal-printer problem'") == null)
+				Db.Execute("insert into SmarterTicket_IssueClass (Description, GroupID, PriorityLevel) values ('portal-printer problem', @g, 75)", "@g", GroupId);
+			IssueTypeId = Convert.ToInt32(Db.Scalar("select IssueClassID from SmarterTicket_IssueClass where Description = 'portal-printer problem'"));
 			Hosted = new HostedPortal();
+			Hosted.SetSetting("DB_EnableIssueClassifications", true);
 		}
 
 		public void Dispose()

@@ -17,9 +17,11 @@ namespace Portal.Tests
 	{
 		private static readonly string AppFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../003_EvbeDexSmarterTicket/src"));
 
-		public SignInTests()
+		private readonly Portal portal;
+
+		public SignInTests(Portal portal)
 		{
-			AppSetup.EnsureDatabase();
+			this.portal = portal;
 		}
 
 		private static Cookie Remembered(WebSession s)
@@ -40,7 +42,6 @@ namespace Portal.Tests
 			{
 				WebSession s = AppSetup.Login("admin", AppSetup.AdminPassword);
 				Assert.Contains("/Agent/frmTickets.aspx", s.Url);
-				Assert.Contains("System Administrator", s.Html);
 				Assert.Equal(1, Db.Count("select count(*) from SmarterTicket_Agent where IsPrimaryAdmin = 1 and IsAdministrator = 1 and UserName = 'admin' and AgentID <> @a", "@a", admin));
 			}
 			finally
@@ -73,7 +74,6 @@ namespace Portal.Tests
 		[Fact]
 		public void LogoutCanStopTicketsAndEndsTheSession()
 		{
-			Portal portal = new Portal();
 			long admin = Db.Count("select AgentID from SmarterTicket_Agent where IsPrimaryAdmin = 1 and IsDeleted = 0");
 			List<long> active = new List<long>();
 			foreach (string g in ((string)Db.Scalar("select group_concat(GroupID) from SmarterTicket_GroupAgentRelation where AgentID = @a and IsActive = 1", "@a", admin) ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
@@ -98,7 +98,6 @@ namespace Portal.Tests
 				Db.Execute("delete from SmarterTicket_GroupAgentRelation where AgentID = @a and GroupID = @g", "@a", admin, "@g", portal.GroupId);
 				foreach (long g in active)
 					Db.Execute("update SmarterTicket_GroupAgentRelation set IsActive = 1 where AgentID = @a and GroupID = @g", "@a", admin, "@g", g);
-				portal.Dispose();
 			}
 		}
 

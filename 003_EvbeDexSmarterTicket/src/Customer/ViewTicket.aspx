@@ -30,7 +30,7 @@
 		</td></tr>
 		<tr id="Tr1" runat="server">
 			<td>
-				<asp:DropDownList id="MessagesList" runat="server" />
+				<asp:DropDownList id="MessagesList" runat="server" Visible="False" />
 				<SMWC:SkinTextImageButton id="ReplyButton" runat="server" ResourceIDPage="ReplyButton" />
 				<SMWC:IconBarSeparator id="CloseButtonSep" runat="server" />
 				<SMWC:SkinTextImageButton id="CloseButton" runat="server" ResourceIDPage="CloseButton" />
