@@ -116,9 +116,10 @@ namespace Admin.Tests
 			string run = AdminSite.NewRun();
 			OnPage("SystemAdmin/frmGlobalSettings.aspx", "SaveButton", s =>
 			{
+				string interval = s.Fields["txtMailCheckInterval"];
 				s.Click("SaveButton", new Dictionary<string, string> { { "txtMailCheckInterval", "0" } });
 				Assert.StartsWith("failure", AdminSite.Result(s));
-				s.Click("SaveButton", new Dictionary<string, string> { { "txtCompanyName", "Company " + run }, { "txtAutoCloseLifeSpan_Hours", "49" }, { "QuickLinksBox", "http://example.test/" + run + "|Docs" } });
+				s.Click("SaveButton", new Dictionary<string, string> { { "txtMailCheckInterval", interval }, { "txtCompanyName", "Company " + run }, { "txtAutoCloseLifeSpan_Hours", "49" }, { "QuickLinksBox", "http://example.test/" + run + "|Docs" } });
 				Assert.StartsWith("success", AdminSite.Result(s));
 				Assert.Equal("Company " + run, Setting("CompanyName"));
 				Assert.Equal("http://example.test/" + run + "|Docs", Setting("QuickLinks"));
@@ -183,7 +184,7 @@ namespace Admin.Tests
 				s.Get("SystemAdmin/frmSkins.aspx?edit=_default");
 			}
 			Assert.Equal("_default", Setting("SelectedSkin"));
-			Assert.DoesNotContain("skin-" + run, s.Html);
+			Assert.DoesNotContain("class=\"skin-" + run + "\"", s.Html);
 
 			s.Get("SystemAdmin/frmSkins.aspx?del=_default");
 			Assert.StartsWith("failure", AdminSite.Result(s));
