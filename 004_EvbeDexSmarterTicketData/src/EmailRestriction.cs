@@ -88,11 +88,11 @@ namespace EvbeDex.SmarterTicket.Data
 
 			foreach(string p in patterns)
 			{
-				// Entries are saved untrimmed and with their original case; only whitespace-only
+				// Entries are saved trimmed and with their original case; whitespace-only
 				// entries are skipped. A null entry throws here.
 				if(p.Trim().Length > 0)
 				{
-					patternList.Add(p);
+					patternList.Add(p.Trim());
 				}
 			}
 

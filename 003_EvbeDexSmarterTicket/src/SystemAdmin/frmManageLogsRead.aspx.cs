@@ -31,7 +31,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				if (Request.QueryString["last10"] == "true" && oInfo.Length > 10240)
 				{
 					Response.Write("<html><head><title>" + sTitle + " (last 10K)</title></head><body><h3>" + sTitle + " (last 10K only)</h3><pre>");
-					Response.WriteFile(sPath,oInfo.Length - 10240,10239); 
+					Response.WriteFile(sPath,oInfo.Length - 10240,10240); 
 					Response.Write("</pre></body></html>");
 				}
 				else {

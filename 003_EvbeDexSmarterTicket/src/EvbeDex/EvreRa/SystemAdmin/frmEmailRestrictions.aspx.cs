@@ -108,10 +108,10 @@ namespace EvbeDex.EvreRa.SystemAdmin
 
 		private void SaveButton_Click(object sender, System.EventArgs e)
 		{
-			// Lowercased before the split. Splitting on "\r\n" breaks at every
+			// Lowercased before the split. Splitting on the characters of NewLine breaks at every
 			// CR and every LF, so "a\r\nb" gives "a", "", "b". The empty pieces are skipped by the
 			// length test below.
-			string[] splitRecords = StringUtilities.GlobalToLower(txtEmailPatternList.Text).Split("\r\n".ToCharArray());
+			string[] splitRecords = StringUtilities.GlobalToLower(txtEmailPatternList.Text).Split(System.Environment.NewLine.ToCharArray());
 
 			ArrayList alSuspectEntries = new ArrayList();
 			foreach (string record in splitRecords)
@@ -154,7 +154,7 @@ namespace EvbeDex.EvreRa.SystemAdmin
 
 			// Same split as SaveButton_Click but with no '@' check, so flagged entries are stored
 			// lowercased as typed.
-			string[] splitRecords = StringUtilities.GlobalToLower(txtEmailPatternList.Text).Split("\r\n".ToCharArray());
+			string[] splitRecords = StringUtilities.GlobalToLower(txtEmailPatternList.Text).Split(System.Environment.NewLine.ToCharArray());
 
 			splitRecords = EvbeDex.SmarterTicket.Data.EmailRestriction.RefreshRestrictionList(EvbeDex.SmarterTicket.Data.EmailRestriction.Restriction.DisableAutoResponse, splitRecords);
 
