@@ -131,6 +131,10 @@ namespace Admin.Tests
 						Assert.Contains("admin-member-" + run, s.Html);
 						s.Get("SystemAdmin/frmGroupAgentAdmin.aspx?groupid=" + group + "&delagentid=" + agent);
 						Assert.Equal(0L, Db.Count("select count(*) from smarterticket_groupagentrelation where GroupID = @g", "@g", group));
+						// An agent without tickets is deleted without a choice of heir.
+						s.Get("SystemAdmin/frmDeleteAgent.aspx?agentid=" + agent);
+						s.Click("SaveTextImageButton");
+						Assert.Equal(1L, Db.Count("select IsDeleted from smarterticket_agent where AgentID = @a", "@a", agent));
 					}
 					finally
 					{

@@ -104,6 +104,7 @@ namespace SmarterTicket.Tests
 			Department dept = Mailbox(false);
 			string subject = "Printer on fire " + Guid.NewGuid().ToString("N");
 			MailMessage mail = new MailMessage(Customer, Support, subject, "Please help.");
+			mail.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(Encoding.ASCII.GetBytes("paper jam at 10:02")), "printer.log", "text/plain"));
 			mail.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(Winmail("REPORT~1.TXT", "Quarterly report.txt", "tnef payload")), "winmail.dat", "application/ms-tnef"));
 
 			Ticket ticket = Import(dept, mail);
@@ -113,9 +114,9 @@ namespace SmarterTicket.Tests
 			Assert.Equal(Customer, reply.FromAddress);
 			Assert.Equal("Please help.", reply.BodyText.Trim());
 			EvbeDex.SmarterTicket.Data.Attachment[] attachments = EvbeDex.SmarterTicket.Data.Attachment.GetByReply(reply.ReplyID);
-			Assert.Single(attachments);
-			Assert.Equal("Quarterly report.txt", attachments[0].FileName);
-			Assert.Equal("tnef payload", File.ReadAllText(AttachmentStore.GetFullAttachmentPath(attachments[0])));
+			Assert.Equal(new[] { "printer.log", "Quarterly report.txt" }, attachments.Select(a => a.FileName));
+			Assert.Equal("paper jam at 10:02", File.ReadAllText(AttachmentStore.GetFullAttachmentPath(attachments[0])));
+			Assert.Equal("tnef payload", File.ReadAllText(AttachmentStore.GetFullAttachmentPath(attachments[1])));
 		}
 
 		[Fact]
@@ -157,6 +158,32 @@ namespace SmarterTicket.Tests
 			ticket = Import(dept, new MailMessage(Customer, Support, subject, "Session stays."));
 			Assert.NotNull(ticket);
 			Assert.Null(WaitForMail("testcustomer", "re: [" + ticket.TicketNumber + "] " + subject));
+		}
+
+		[Fact]
+		public void AgentGetsAlertMailForATicketAssignedToHimWhileAway()
+		{
+			Department dept = Mailbox(false);
+			GlobalSetting.SetSetting(GlobalSettingKeys.Alert_SMTPServer, "127.0.0.1");
+			GlobalSetting.SetSetting(GlobalSettingKeys.Alert_FromAddress, Support);
+			Agent agent = new Agent();
+			agent.UserName = "mail-alerted";
+			agent.AlertAddress = Customer;
+			agent.Save();
+			GroupAgentRelation relation = new GroupAgentRelation();
+			relation.AgentID = agent.AgentID;
+			relation.GroupID = dept.FrontLineGroupID;
+			relation.Weight = 1;
+			relation.IsActive = true;
+			relation.Save();
+
+			string subject = "Monitor dark " + Guid.NewGuid().ToString("N");
+			Ticket ticket = Import(dept, new MailMessage(Customer, Support, subject, "No picture."));
+
+			Assert.Equal(agent.AgentID, ticket.AgentID);
+			MimeKit.MimeMessage alert = WaitForMail("testcustomer", "Ticket received for 'mail-alerted'");
+			Assert.NotNull(alert);
+			Assert.Contains("[" + ticket.TicketNumber + "]", alert.TextBody);
 		}
 
 		[Fact]
