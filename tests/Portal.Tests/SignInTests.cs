@@ -30,6 +30,17 @@ namespace Portal.Tests
 		}
 
 		[Fact]
+		public void LoginPageRendersItsFormInTheDefaultSkin()
+		{
+			WebSession s = new WebSession();
+			s.Get("Login.aspx");
+			Assert.Equal(200, s.Status);
+			Assert.Contains("<form method=\"post\" action=\"Login.aspx\" id=\"frmMain\">", s.Html);
+			Assert.Contains("Skins/_default/Style.css", s.Html);
+			Assert.True(s.Fields.ContainsKey("txtUserName") && s.Fields.ContainsKey("txtPassword"));
+		}
+
+		[Fact]
 		public void FirstAdminLoginCreatesThePrimaryAdminAndAWrongPasswordIsRefused()
 		{
 			WebSession wrong = AppSetup.Login("admin", AppSetup.AdminPassword + "x");
