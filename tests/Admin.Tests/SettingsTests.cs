@@ -40,6 +40,9 @@ namespace Admin.Tests
 				s.Get(page);
 				s.Fields = before;
 				s.Click(saveButton);
+				// The restrictions page asks again about entries that are no address.
+				if (s.Html.IndexOf("SaveAnywayButton") >= 0 && s.Html.IndexOf("txtEmailPatternList") < 0)
+					s.Click("SaveAnywayButton");
 			}
 		}
 
@@ -132,18 +135,20 @@ namespace Admin.Tests
 		public void CustomerPortalSettingsShowOnThePortal()
 		{
 			string run = AdminSite.NewRun();
+			string attachments = Setting("SubmitTickets_AllowAttachments");
 			OnPage("SystemAdmin/frmCustomerSettings.aspx", "SaveButton", s =>
 			{
 				string news = s.Fields.ContainsKey("txtNewsBody") ? "txtNewsBody" : "txtNewsBodyPlain";
 				string header = s.Fields.ContainsKey("txtHeaderBody") ? "txtHeaderBody" : "txtHeaderBodyPlain";
-				s.Click("SaveButton", new Dictionary<string, string> { { news, "<b>News " + run + "</b>" }, { header, "Header " + run }, { "chkSubmitTicketsAllowAttachments", null } });
+				s.Click("SaveButton", new Dictionary<string, string> { { news, "<b>News " + run + "</b>" }, { header, "Header " + run },
+					{ "chkSubmitTicketsAllowAttachments", attachments == "True" ? null : "on" } });
 				Assert.StartsWith("success", AdminSite.Result(s));
-				Assert.Equal("False", Setting("SubmitTickets_AllowAttachments"));
+				Assert.NotEqual(attachments, Setting("SubmitTickets_AllowAttachments"));
 				string portal = new WebSession().Get("Default.aspx");
 				Assert.Contains("<b>News " + run + "</b>", portal);
 				Assert.Contains("Header " + run, portal);
 			});
-			Assert.Equal("True", Setting("SubmitTickets_AllowAttachments"));
+			Assert.Equal(attachments, Setting("SubmitTickets_AllowAttachments"));
 		}
 
 		[Fact]
@@ -163,33 +168,53 @@ namespace Admin.Tests
 					add(part + ".htm", "<html><head><title>[PAGETITLE]</title>[HEADITEMS]</head><body class=\"skin-" + run + "\">[BODY]</body></html>");
 				add("Style.css", "body { color: #123456; }");
 			}
+			string folder = AdminSite.AppPath(Path.Combine("Skins", skin));
 			WebSession s = AdminSite.Admin();
 			try
 			{
-				s.Get("SystemAdmin/frmSkins.aspx");
-				s.Click("UploadSkinButton");
-				Dictionary<string, string> upload = new Dictionary<string, string> { { "__EVENTTARGET", "Skintextimagebutton1" } };
-				s.PostBackWithFile(upload, "File1", "notes.txt", Encoding.UTF8.GetBytes("not a skin"));
-				Assert.StartsWith("failure", AdminSite.Result(s));
-				s.PostBackWithFile(upload, "File1", skin + ".zip", zip.ToArray());
-				Assert.Contains("Skin " + run, AdminSite.Text(s.Html));
-				Assert.True(File.Exists(AdminSite.AppPath(Path.Combine("Skins", skin, "Standard-OuterHeader.ascx"))));
+				try
+				{
+					s.Get("SystemAdmin/frmSkins.aspx");
+					s.Click("UploadSkinButton");
+					Dictionary<string, string> upload = new Dictionary<string, string> { { "__EVENTTARGET", "Skintextimagebutton1" } };
+					s.PostBackWithFile(upload, "File1", "notes.txt", Encoding.UTF8.GetBytes("not a skin"));
+					Assert.StartsWith("failure", AdminSite.Result(s));
+					s.PostBackWithFile(upload, "File1", skin + ".zip", zip.ToArray());
+					Assert.Contains("Skin " + run, AdminSite.Text(s.Html));
+					Assert.True(File.Exists(Path.Combine(folder, "Standard-OuterHeader.ascx")));
 
-				s.Get("SystemAdmin/frmSkins.aspx?edit=" + skin);
-				Assert.Equal(skin, Setting("SelectedSkin"));
-				Assert.Contains("class=\"skin-" + run + "\"", s.Html);
+					s.Get("SystemAdmin/frmSkins.aspx?edit=" + skin);
+					Assert.Equal(skin, Setting("SelectedSkin"));
+					Assert.Contains("class=\"skin-" + run + "\"", s.Html);
+				}
+				finally
+				{
+					s.Get("SystemAdmin/frmSkins.aspx?edit=_default");
+				}
+				Assert.Equal("_default", Setting("SelectedSkin"));
+				Assert.DoesNotContain("class=\"skin-" + run + "\"", s.Html);
+
+				s.Get("SystemAdmin/frmSkins.aspx?del=_default");
+				Assert.StartsWith("failure", AdminSite.Result(s));
+				s.Get("SystemAdmin/frmSkins.aspx?del=" + skin);
+				Assert.False(Directory.Exists(folder));
 			}
 			finally
 			{
-				s.Get("SystemAdmin/frmSkins.aspx?edit=_default");
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+				// A folder deleted under the application restarts it (sessions end): the next test waits for that.
+				bool restarting = false;
+				for (int i = 0; i < 180; i++)
+				{
+					System.Threading.Thread.Sleep(500);
+					s.Get("SystemAdmin/frmSkins.aspx");
+					if (s.Status != 200)
+						restarting = true;
+					else if (restarting || s.Url.IndexOf("Login.aspx", StringComparison.OrdinalIgnoreCase) >= 0)
+						break;
+				}
 			}
-			Assert.Equal("_default", Setting("SelectedSkin"));
-			Assert.DoesNotContain("class=\"skin-" + run + "\"", s.Html);
-
-			s.Get("SystemAdmin/frmSkins.aspx?del=_default");
-			Assert.StartsWith("failure", AdminSite.Result(s));
-			s.Get("SystemAdmin/frmSkins.aspx?del=" + skin);
-			Assert.False(Directory.Exists(AdminSite.AppPath(Path.Combine("Skins", skin))));
 		}
 
 		[Fact]
@@ -212,7 +237,7 @@ namespace Admin.Tests
 			// Saving an empty list removes the file, which the checkout holds (empty).
 			if (hadFile && !File.Exists(userDictionary))
 				File.WriteAllText(userDictionary, "");
-			Assert.DoesNotContain("adminword" + run, File.ReadAllText(userDictionary));
+			Assert.False(File.Exists(userDictionary) && File.ReadAllText(userDictionary).Contains("adminword" + run));
 		}
 	}
 }

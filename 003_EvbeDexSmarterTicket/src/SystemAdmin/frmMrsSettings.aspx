@@ -26,7 +26,7 @@
 					<tr id="trPassword" runat="server">
 						<td>
 							<EW:AutoLabel id="PasswordLabel" runat="server" />
-							<asp:TextBox id="txtSqlPassword" runat="server" />
+							<asp:TextBox id="txtSqlPassword" runat="server" TextMode="Password" />
 						</td>
 					</tr>
 				</table>
