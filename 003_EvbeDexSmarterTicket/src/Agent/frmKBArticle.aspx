@@ -31,7 +31,7 @@
 	<FTB:FreeTextBox id="txtResponseBody" runat="server" />
 	<asp:TextBox id="txtResponseBodyPlain" runat="server" TextMode="MultiLine" />
 	<SMWC:SkinImage id="SkinImage1" runat="server" />
-	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 	<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
 	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
