@@ -132,6 +132,10 @@ namespace EvbeDex.SmarterTicket
 		
 		protected void Application_EndRequest(Object sender, EventArgs e)
 		{
+			// Pages catch Response.Redirect's thread abort in catch (Exception); Mono does not always
+			// raise it again after the catch, and a pending abort would end a later request on this thread.
+			if ((System.Threading.Thread.CurrentThread.ThreadState & System.Threading.ThreadState.AbortRequested) != 0)
+				System.Threading.Thread.ResetAbort();
 		}
 		
 		protected void Application_AuthenticateRequest(Object sender, EventArgs e)
