@@ -41,6 +41,16 @@ namespace Portal.Tests
 		}
 
 		[Fact]
+		public void MenuShowsThePrimaryAdminsItemsAndHidesTheSwitchedOffArchives()
+		{
+			WebSession s = AppSetup.Admin();
+			s.Get("Agent/frmTickets.aspx");
+			Assert.Contains("SystemAdmin/frmMrsSettings.aspx", s.Html);
+			Assert.Contains("Reports/CustomTrendReport.aspx?groupBy=department", s.Html);
+			Assert.DoesNotContain("frmArchives.aspx", s.Html);
+		}
+
+		[Fact]
 		public void FirstAdminLoginCreatesThePrimaryAdminAndAWrongPasswordIsRefused()
 		{
 			WebSession wrong = AppSetup.Login("admin", AppSetup.AdminPassword + "x");
