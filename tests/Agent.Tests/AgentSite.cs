@@ -125,34 +125,7 @@ namespace Agent.Tests
 		/// </summary>
 		public static string Mail(string user, string marker)
 		{
-			for (int attempt = 0; attempt < 30; attempt++)
-			{
-				using (TcpClient client = new TcpClient("127.0.0.1", 110))
-				using (StreamReader r = new StreamReader(client.GetStream(), Encoding.ASCII))
-				using (StreamWriter w = new StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
-				{
-					Func<string, string> cmd = c => { w.WriteLine(c); return r.ReadLine(); };
-					r.ReadLine();
-					cmd("USER " + user);
-					cmd("PASS " + user);
-					int count = int.Parse(cmd("STAT").Split(' ')[1]);
-					for (int i = count; i >= 1; i--)
-					{
-						cmd("RETR " + i);
-						StringBuilder sb = new StringBuilder();
-						for (string line = r.ReadLine(); line != "."; line = r.ReadLine())
-							sb.AppendLine(line);
-						if (sb.ToString().Contains(marker))
-						{
-							cmd("QUIT");
-							return sb.ToString();
-						}
-					}
-					cmd("QUIT");
-				}
-				Thread.Sleep(1000);
-			}
-			return null;
+			return Mailbox.Find(user, raw => raw.Contains(marker), 30);
 		}
 	}
 }

@@ -99,36 +99,15 @@ namespace Portal.Tests
 		/// </summary>
 		public static string Mail(string user, params string[] texts)
 		{
-			Encoding latin1 = Encoding.GetEncoding(28591);
-			for (DateTime end = DateTime.Now.AddSeconds(60); ; Thread.Sleep(2000))
-			{
-				using (TcpClient tcp = new TcpClient("127.0.0.1", 110))
-				{
-					StreamReader r = new StreamReader(tcp.GetStream(), latin1);
-					StreamWriter w = new StreamWriter(tcp.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true };
-					Func<string, string> command = c => { w.WriteLine(c); return r.ReadLine(); };
-					r.ReadLine();
-					command("USER " + user);
-					command("PASS " + user);
-					int count = int.Parse(command("STAT").Split(' ')[1]);
-					for (int i = count; i >= 1; i--)
-					{
-						command("RETR " + i);
-						StringBuilder raw = new StringBuilder();
-						for (string line = r.ReadLine(); line != "."; line = r.ReadLine())
-							raw.Append(line.StartsWith(".") ? line.Substring(1) : line).Append("\r\n");
-						MimeMessage message = MimeMessage.Load(new MemoryStream(latin1.GetBytes(raw.ToString())));
-						string text = message.Subject + "\n" + message.TextBody + "\n" + message.HtmlBody;
-						if (Array.TrueForAll(texts, t => text.Contains(t)))
-						{
-							command("QUIT");
-							return text;
-						}
-					}
-					command("QUIT");
-				}
-				Assert.True(DateTime.Now < end, "no mail for " + user + " with " + string.Join(", ", texts));
-			}
+			string raw = Mailbox.Find(user, r => Array.TrueForAll(texts, t => Text(r).Contains(t)), 60);
+			Assert.True(raw != null, "no mail for " + user + " with " + string.Join(", ", texts));
+			return Text(raw);
+		}
+
+		private static string Text(string raw)
+		{
+			MimeMessage message = MimeMessage.Load(new MemoryStream(Encoding.GetEncoding(28591).GetBytes(raw)));
+			return message.Subject + "\n" + message.TextBody + "\n" + message.HtmlBody;
 		}
 	}
 }

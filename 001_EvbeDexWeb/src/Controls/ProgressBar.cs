@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -45,33 +46,71 @@ namespace EvbeDex.Web.Controls
 			writer.Write(RenderHtml());
 		}
 
+		/// <summary>
+		/// The bar's HTML; the designer shows the same.
+		/// </summary>
 		internal string RenderHtml()
 		{
-			System.Text.StringBuilder b = new System.Text.StringBuilder();
-			if (BorderColor != Color.Empty)
-				b.AppendFormat("<table border='0' cellspacing='0' cellpadding='1' bgColor='{0}'><tr><td>", ColorTranslator.ToHtml(BorderColor));
-			if (BarImageUrl.Length == 0)
+			StringBuilder b = new StringBuilder();
+
+			ProgressBar ctrl = this;
+
+			// The border is a wrapper table with 1-pixel padding in the border color. It is closed
+			// by the matching check at the end.
+			if(ctrl.BorderColor != Color.Empty)
 			{
-				b.AppendFormat("<table border='0' cellspacing='0' cellpadding='0' height='{0}' bgColor='{1}'><tr>", Height, ColorTranslator.ToHtml(BackColor));
-				int sectionsize = (int)(Width.Value / CellCount);
+				b.AppendFormat("<table border='0' cellspacing='0' cellpadding='1' bgColor='{0}'><tr><td>", System.Drawing.ColorTranslator.ToHtml(ctrl.BorderColor));
+			}
+
+			if(ctrl.BarImageUrl.Length == 0)
+			{
+				b.AppendFormat("<table border='0' cellspacing='0' cellpadding='0' height='{0}' bgColor='{1}'><tr>", ctrl.Height, System.Drawing.ColorTranslator.ToHtml(ctrl.BackColor));
+				// Truncated, so a width of 205 with 10 cells gives 20.
+				int sectionsize = (int)(ctrl.Width.Value / ctrl.CellCount);
 				int fillamount = 0;
-				for (int i = 0; i < CellCount; i++)
+				int step = ctrl.PercentageStep;
+				string bgcolor;
+				for(int i=0; i < ctrl.CellCount; i++)
 				{
-					string bgcolor = fillamount < Percentage ? " bgColor='" + ColorTranslator.ToHtml(ForeColor) + "'" : "";
-					b.Append("<td width='" + sectionsize + (Width.Type == UnitType.Percentage ? "%" : "") + "'" + bgcolor + "></td>");
-					fillamount += PercentageStep;
+					
+					// A cell is filled while the running total is below Percentage. With step 10
+					// and 35%, the cells at 0, 10, 20 and 30 are filled.
+					if(fillamount < ctrl.Percentage)
+					{
+						bgcolor = " bgColor='" + System.Drawing.ColorTranslator.ToHtml(ctrl.ForeColor) + "'";
+					}
+					else
+					{
+						bgcolor = "";
+					}
+					if(i == 0)
+					{
+						// Only the first cell carries the height and the percent unit.
+						b.Append("<td height='" + ctrl.Height + "' width='" + sectionsize + (ctrl.Width.Type == UnitType.Percentage ? "%" : "") + "'" + bgcolor + ">" + "</td>");
+					}
+					else
+					{
+						b.Append("<td width='" + sectionsize + "'" + bgcolor + ">" + "</td>");
+					}
+					fillamount += step;
 				}
 				b.Append("</tr></table>");
 			}
 			else
 			{
-				int realval = (int)(((double)Percentage) / 100 * Width.Value);
-				b.Append("<table border='0' cellpadding='0' cellSpacing='0' bgColor='" + ColorTranslator.ToHtml(BackColor) + "'><tr><td width='" + Width + "'>");
-				b.Append("<img src='" + BarImageUrl + "' width='" + realval + "' height='" + Height + "'>");
+				double calc = ((double)ctrl.Percentage)/100;
+				// Image width is the share of Width. For example, 35% of 200 gives 70.
+				int realval = (int)(calc * ctrl.Width.Value);
+				b.Append("<table border='0' cellpadding='0' cellSpacing='0' bgColor='" +
+					System.Drawing.ColorTranslator.ToHtml(ctrl.BackColor) + "'><tr><td width='" + ctrl.Width + "'>");
+				b.Append("<img src='" + ctrl.BarImageUrl + "' width='" + realval + "' height='" + ctrl.Height + "'>");
 				b.Append("</td></tr></table>");
 			}
-			if (BorderColor != Color.Empty)
+
+			if(ctrl.BorderColor != Color.Empty)
+			{
 				b.Append("</td></tr></table>");
+			}
 			return b.ToString();
 		}
 	}

@@ -16,67 +16,8 @@ namespace EvbeDex.Web.Controls
 	{
 		public override string GetDesignTimeHtml()
 		{
-			StringBuilder b = new StringBuilder();
-
-			ProgressBar ctrl = (ProgressBar) Component;
-
-			// The border is a wrapper table with 1-pixel padding in the border color. It is closed
-			// by the matching check at the end.
-			if(ctrl.BorderColor != Color.Empty)
-			{
-				b.AppendFormat("<table border='0' cellspacing='0' cellpadding='1' bgColor='{0}'><tr><td>", System.Drawing.ColorTranslator.ToHtml(ctrl.BorderColor));
-			}
-
-			if(ctrl.BarImageUrl.Length == 0)
-			{
-				b.AppendFormat("<table border='0' cellspacing='0' cellpadding='0' height='{0}' bgColor='{1}'><tr>", ctrl.Height, System.Drawing.ColorTranslator.ToHtml(ctrl.BackColor));
-				// Truncated, so a width of 205 with 10 cells gives 20.
-				int sectionsize = (int)(ctrl.Width.Value / ctrl.CellCount);
-				int fillamount = 0;
-				int step = ctrl.PercentageStep;
-				string bgcolor;
-				for(int i=0; i < ctrl.CellCount; i++)
-				{
-					
-					// A cell is filled while the running total is below Percentage. With step 10
-					// and 35%, the cells at 0, 10, 20 and 30 are filled.
-					if(fillamount < ctrl.Percentage)
-					{
-						bgcolor = " bgColor='" + System.Drawing.ColorTranslator.ToHtml(ctrl.ForeColor) + "'";
-					}
-					else
-					{
-						bgcolor = "";
-					}
-					if(i == 0)
-					{
-						// Only the first cell carries the height and the percent unit.
-						b.Append("<td height='" + ctrl.Height + "' width='" + sectionsize + (ctrl.Width.Type == UnitType.Percentage ? "%" : "") + "'" + bgcolor + ">" + "</td>");
-					}
-					else
-					{
-						b.Append("<td width='" + sectionsize + "'" + bgcolor + ">" + "</td>");
-					}
-					fillamount += step;
-				}
-				b.Append("</tr></table>");
-			}
-			else
-			{
-				double calc = ((double)ctrl.Percentage)/100;
-				// Image width is the share of Width. For example, 35% of 200 gives 70.
-				int realval = (int)(calc * ctrl.Width.Value);
-				b.Append("<table border='0' cellpadding='0' cellSpacing='0' bgColor='" +
-					System.Drawing.ColorTranslator.ToHtml(ctrl.BackColor) + "'><tr><td width='" + ctrl.Width + "'>");
-				b.Append("<img src='" + ctrl.BarImageUrl + "' width='" + realval + "' height='" + ctrl.Height + "'>");
-				b.Append("</td></tr></table>");
-			}
-
-			if(ctrl.BorderColor != Color.Empty)
-			{
-				b.Append("</td></tr></table>");
-			}
-			return b.ToString();
+			// The control renders the same HTML at run time.
+			return ((ProgressBar) Component).RenderHtml();
 		}
 	}
 }
