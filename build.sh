@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build EvbeDex.sln -nologo -v q
 if [ "$1" = "test" ]; then
-	for s in scripts/mariadb.sh scripts/mail.sh scripts/licence-stub.sh scripts/start.sh; do
+	for s in scripts/mariadb.sh scripts/mail.sh scripts/licence-stub.sh scripts/ldap-stub.sh scripts/start.sh; do
 		[ -f "$s" ] && bash "$s"
 	done
 	failed=""

@@ -2,7 +2,7 @@
 # Starts the help desk web application and prints its URL:
 #   builds the web application if one of its sources is newer than its assembly (or it is missing),
 #   starts MariaDB (scripts/mariadb.sh), the mail servers (scripts/mail.sh) and the licence
-#   stand-in (scripts/licence-stub.sh) when those scripts are there,
+#   stand-in (scripts/licence-stub.sh) and the directory stand-in (scripts/ldap-stub.sh) when those scripts are there,
 #   creates the folders the application writes to,
 #   starts fastcgi-mono-server4 (MONO_IOMAP=all) for 003_EvbeDexSmarterTicket/src and nginx in front of it,
 #   and requests the login page once, so that Application_Start has run when this returns.
@@ -50,7 +50,7 @@ if [ ! -f "$DLL" ] || [ ! -f "$STAMP" ] || [ -n "$(find $SRC \( -name bin -o -na
 fi
 
 # Servers of the other parts, when their scripts are there.
-for s in mariadb.sh mail.sh licence-stub.sh; do
+for s in mariadb.sh mail.sh licence-stub.sh ldap-stub.sh; do
 	if [ -f "$ROOT/scripts/$s" ]; then
 		bash "$ROOT/scripts/$s" >>"$LOG" 2>&1 || fail "scripts/$s failed (see $LOG)" "$LOG"
 	fi

@@ -31,8 +31,8 @@ namespace EvbeDex.SmarterTicket.Data
 			{
 				using (DirectoryEntry entry = new DirectoryEntry("LDAP://" + domain.Trim(), domain.Trim() + "\\" + userName, password, AuthenticationTypes.Secure))
 				{
-					object bound = entry.NativeObject;
-					return bound != null ? LoginResult.Success : LoginResult.Failure;
+					entry.RefreshCache();
+					return LoginResult.Success;
 				}
 			}
 			catch

@@ -93,6 +93,30 @@ namespace Portal.Tests
 		}
 
 		[Fact]
+		public void DirectoryAgentSignsInWithTheDirectorysPasswordOnly()
+		{
+			// testdiragent's password is held by the directory stand-in (stubs/LdapServer/users.txt).
+			WebSession admin = AppSetup.Admin();
+			admin.Get("SystemAdmin/frmAgent.aspx");
+			admin.Click("SaveTextImageButton", new Dictionary<string, string> {
+				{ "ucAgent$txtName", "testdiragent" }, { "ucAgent$txtPassword", "not-the-directorys" }, { "ucAgent$txtRealName", "Directory agent" },
+				{ "ucAgent$txtRowsPerPage", "14" }, { "ucAgent$AuthMode", "AuthModeAD" }, { "ucAgent$txtAuthModeADDomain", "localhost" } });
+			object id = Db.Scalar("select AgentID from SmarterTicket_Agent where UserName = 'testdiragent' and IsDeleted = 0 and IsLDAPAuthenticated = 1");
+			Assert.NotNull(id);
+			try
+			{
+				WebSession wrong = AppSetup.Login("testdiragent", "not-the-directorys");
+				Assert.EndsWith("/Login.aspx", wrong.Url);
+				WebSession s = AppSetup.Login("testdiragent", "testdiragent");
+				Assert.Contains("/Agent/frmTickets.aspx", s.Url);
+			}
+			finally
+			{
+				Db.Execute("update SmarterTicket_Agent set UserName = concat(UserName, ' (deleted)'), IsDeleted = 1, DeletionDate = now() where AgentID = @a", "@a", id);
+			}
+		}
+
+		[Fact]
 		public void LogoutCanStopTicketsAndEndsTheSession()
 		{
 			long admin = Db.Count("select AgentID from SmarterTicket_Agent where IsPrimaryAdmin = 1 and IsDeleted = 0");
