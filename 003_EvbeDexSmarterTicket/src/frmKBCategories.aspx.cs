@@ -64,8 +64,9 @@ var DeleteConfirmation = ""{0}"";
 					{
 						// move the articles to the parent so they don't get deleted too
 						Data.KBArticle[] articles = SmarterTicket.Data.KBArticle.GetAllQuick(cat.CategoryID, UserHelper.CurrentAgent != null);
-						foreach(Data.KBArticle art in articles)
+						foreach(Data.KBArticle quick in articles)
 						{
+							Data.KBArticle art = Data.KBArticle.Get(quick.ArticleID);
 							art.CategoryID = cat.ParentCategoryID;
 							art.Save();
 						}

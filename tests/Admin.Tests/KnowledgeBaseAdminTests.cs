@@ -29,10 +29,14 @@ namespace Admin.Tests
 			s.Click("SaveButton", new Dictionary<string, string> { { "lstParentCategory", "0" }, { "txtTitle", "admin-kb-edited-" + run } });
 			Assert.Equal(7L, Db.Count("select DisplayOrder from smarterticket_kbcategory where CategoryID = @c and Title = @t", "@c", parent, "@t", "admin-kb-edited-" + run));
 
-			// Deleting the parent moves its child up to the top level.
+			// Deleting the parent moves its child and its articles, whole, up to the top level.
+			Db.Execute("insert into smarterticket_kbarticle (CategoryID, DisplayOrder, Subject, Author, Body, Views, DateCreated, DateModified, Private, OtherKeywords) values (@c, 1, @s, 'admin', 'Kept body', 0, now(), now(), 0, 'kept keywords')",
+				"@c", parent, "@s", "admin-kb-moved-" + run);
 			s.Get("Agent/frmKBCategories.aspx?categoryid=" + parent + "&action=delete");
 			Assert.Equal(0L, Db.Count("select count(*) from smarterticket_kbcategory where CategoryID = @c", "@c", parent));
 			Assert.Null(Db.Scalar("select ParentCategoryID from smarterticket_kbcategory where CategoryID = @c", "@c", child));
+			Assert.Equal(1L, Db.Count("select count(*) from smarterticket_kbarticle where Subject = @s and CategoryID is null and Body = 'Kept body' and OtherKeywords = 'kept keywords'", "@s", "admin-kb-moved-" + run));
+			Db.Execute("delete from smarterticket_kbarticle where Subject = @s", "@s", "admin-kb-moved-" + run);
 			s.Get("Agent/frmKBCategories.aspx?categoryid=" + child + "&action=delete");
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -73,6 +74,24 @@ namespace Admin.Tests
 			Assert.Equal(before, Failed(s.Get("SystemAdmin/frmDbStatus.aspx"), reference));
 		}
 
+		/// <summary>A page's body as it arrives over one HTTP/1.0 connection (read until the server closes it or 30 s pass), and its Content-Length.</summary>
+		private static string Arrived(WebSession s, string path, out int contentLength)
+		{
+			Uri uri = new Uri(new Uri(WebSession.BaseUrl), path);
+			using (TcpClient tcp = new TcpClient(uri.Host, uri.Port))
+			using (MemoryStream got = new MemoryStream())
+			{
+				tcp.ReceiveTimeout = 30000;
+				byte[] request = Encoding.ASCII.GetBytes("GET " + uri.PathAndQuery + " HTTP/1.0\r\nHost: " + uri.Authority + "\r\nCookie: " + s.Cookies.GetCookieHeader(uri) + "\r\n\r\n");
+				tcp.GetStream().Write(request, 0, request.Length);
+				try { tcp.GetStream().CopyTo(got); } catch (IOException) { }
+				string response = Encoding.ASCII.GetString(got.ToArray());
+				int split = response.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+				contentLength = int.Parse(Regex.Match(response.Substring(0, split), @"Content-Length: *(\d+)", RegexOptions.IgnoreCase).Groups[1].Value);
+				return response.Substring(split + 4);
+			}
+		}
+
 		[Fact]
 		public void LogsAreListedReadAndDeleted()
 		{
@@ -91,6 +110,11 @@ namespace Admin.Tests
 				string whole = s.Get("SystemAdmin/frmManageLogsRead.aspx?filename=" + name);
 				Assert.Contains("FIRST-" + run, whole);
 				Assert.Contains("LAST-" + run, whole);
+				// The whole page arrives: as many bytes as its Content-Length says, ending after the file's last line.
+				int contentLength;
+				string arrived = Arrived(s, "SystemAdmin/frmManageLogsRead.aspx?filename=" + name, out contentLength);
+				Assert.Equal(contentLength, arrived.Length);
+				Assert.EndsWith("LAST-" + run + "</pre></body></html>", arrived);
 				string last = s.Get("SystemAdmin/frmManageLogsRead.aspx?filename=" + name + "&last10=true");
 				Assert.Contains("LAST-" + run, last);
 				Assert.DoesNotContain("FIRST-" + run, last);

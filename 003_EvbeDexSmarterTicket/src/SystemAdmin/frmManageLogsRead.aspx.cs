@@ -36,7 +36,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				}
 				else {
 					Response.Write("<html><head><title>" + sTitle + "</title></head><body><h3>" + sTitle + "</h3><pre>");
-					Response.WriteFile(sPath,false); 
+					Response.WriteFile(sPath,0,oInfo.Length); 
 					Response.Write("</pre></body></html>");
 				}
 			}
