@@ -1,7 +1,8 @@
 #!/bin/bash
 # Local mail servers for the help desk, on 127.0.0.1: exim4 (SMTP, port 25) delivers mail for the domain
 # helpdesk.test into the Maildirs of the local users support, customer and admin (password = user name);
-# dovecot (POP3, port 110) serves those Maildirs. The tests use their own mailboxes, testsupport and
+# dovecot (POP3, port 110) serves those Maildirs; exim also takes AUTH PLAIN and LOGIN (no TLS) with the
+# same users and passwords, and mail without a login as before. The tests use their own mailboxes, testsupport and
 # testcustomer, so that the running app's mail checker (which empties its department's mailbox) and
 # the tests do not take each other's mail. Mail for any other domain or an unknown user is not sent out
 # or bounced: it lands in the Maildir of the local user outside (a bounce would come back to the help
@@ -47,6 +48,23 @@ helpdesk_unknown:
   driver = redirect
   local_parts = ! root
   data = outside@helpdesk.test
+CONF
+# AUTH PLAIN and LOGIN without TLS, checked against the POP3 users and passwords (dovecot's passwd file);
+# sending without a login stays allowed.
+cat > /etc/exim4/conf.d/auth/20_helpdesk_auth <<'CONF'
+helpdesk_plain:
+  driver = plaintext
+  public_name = PLAIN
+  server_prompts = :
+  server_condition = ${if eq{\{PLAIN\}$auth3}{${lookup{$auth2}lsearch{/etc/dovecot/helpdesk.passwd}}}}
+  server_set_id = $auth2
+
+helpdesk_login:
+  driver = plaintext
+  public_name = LOGIN
+  server_prompts = Username:: : Password::
+  server_condition = ${if eq{\{PLAIN\}$auth2}{${lookup{$auth1}lsearch{/etc/dovecot/helpdesk.passwd}}}}
+  server_set_id = $auth1
 CONF
 update-exim4.conf
 if ! (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null; then

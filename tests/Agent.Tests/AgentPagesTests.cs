@@ -155,6 +155,33 @@ namespace Agent.Tests
 		}
 
 		[Fact]
+		public void Reply_WithSmtpAuthentication_IsDeliveredOnlyWithTheRightPassword()
+		{
+			// The first department logs in to the SMTP server with its POP user and password.
+			Db.Execute("update smarterticket_department set UseSmtpAuth = 1, EmailUserName = 'testsupport' where DepartmentID = 1");
+			try
+			{
+				foreach (string password in new[] { "testsupport", "wrong-password" })
+				{
+					Db.Execute("update smarterticket_department set EmailPassword = @p where DepartmentID = 1", "@p", password);
+					string ticket = site.CreateTicket(admin, Name("smtp-auth-" + password));
+					string marker = "smtp-auth-marker-" + password + "-" + site.Run;
+					admin.Get("Agent/frmTicketReply.aspx?mode=allopen&ticketnum=" + ticket);
+					admin.PostBack(Form("txtBody", "<p>" + marker + "</p>"), "SendMenuControl$PulldownMenu", "SendLeaveOpen");
+					string mail = Mailbox.Find("customer", raw => raw.Contains(marker), password == "testsupport" ? 30 : 10);
+					if (password == "testsupport")
+						Assert.NotNull(mail);
+					else
+						Assert.Null(mail);
+				}
+			}
+			finally
+			{
+				Db.Execute("update smarterticket_department set UseSmtpAuth = 0 where DepartmentID = 1");
+			}
+		}
+
+		[Fact]
 		public void CreateIncoming_StoresTicketsForTheCustomer()
 		{
 			string a = site.CreateTicket(admin, Name("incoming-a"), "incoming body a");
