@@ -60,7 +60,7 @@ namespace Admin.Tests
 			s.Click("ActivateImageButton");
 			s.Click("btnActivationStep1", new Dictionary<string, string> { { "txtLKey", key } });
 			// The stand-in answered the lookup (a lost connection gives another message) and said no.
-			Assert.Equal("failure: Error: key does not exist.", AdminSite.Result(s));
+			Assert.Equal("failure: This license key does not exist.", AdminSite.Result(s));
 			Assert.Contains("GetLicenseInformation " + key + ": unknown key", File.ReadAllText(AdminSite.AppPath(Path.Combine("Config", "ActivationLog.txt"))));
 			s.Get("SystemAdmin/frmActivation.aspx");
 			Assert.Contains("free edition", AdminSite.Text(s.Html));

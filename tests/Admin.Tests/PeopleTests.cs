@@ -25,7 +25,7 @@ namespace Admin.Tests
 				// The free edition has room for one agent besides the primary admin.
 				s.Get("SystemAdmin/frmAgent.aspx");
 				s.Click("SaveTextImageButton", new Dictionary<string, string> { { "ucAgent$txtName", "admin-second-" + run }, { "ucAgent$txtPassword", "pw" }, { "ucAgent$AuthMode", "AuthModePW" } });
-				Assert.Contains("license limit", AdminSite.Result(s));
+				Assert.Contains("does not allow any more agents", AdminSite.Result(s));
 				Assert.Equal(0L, Db.Count("select count(*) from smarterticket_agent where UserName = @u", "@u", "admin-second-" + run));
 
 				s.Get("SystemAdmin/frmAgent.aspx?edit=" + agent);

@@ -55,7 +55,7 @@ namespace Agent.Tests
 			Assert.Contains(Name("list-b"), admin.Html);
 
 			admin.PostBack(null, "MultiTicketActionsMenuControl$PulldownMenu", "MultiTicketActionMarkWaiting");
-			Assert.Contains("Error: need selection.", admin.Html);
+			Assert.Contains("Please select at least one ticket.", admin.Html);
 
 			BulkAction(admin, "MultiTicketActionMarkWaiting", a, b);
 			Assert.Equal(200, admin.Status);
@@ -134,7 +134,7 @@ namespace Agent.Tests
 			Assert.Equal(AgentSite.Customer, admin.Fields["txtTo"]);
 			Assert.Contains(a, admin.Fields["txtSubject"]);
 			admin.PostBackWithFile(Form("__EVENTTARGET", "UploadButton"), "fiUpload", "empty.txt", new byte[0]);
-			Assert.Contains("zero length file", admin.Html);
+			Assert.Contains("The file is empty.", admin.Html);
 			string marker = "reply-marker-" + site.Run;
 			admin.PostBack(Form("txtBody", "<p>" + marker + "</p>"), "SendMenuControl$PulldownMenu", "SendLeaveOpen");
 			Assert.Contains("frmViewTicket.aspx", admin.Url);
@@ -192,7 +192,7 @@ namespace Agent.Tests
 
 			admin.Get("Agent/frmCreateIncoming.aspx");
 			admin.Click("SendImagebutton", Form("lstDepartments", "1", "EmailAddress", AgentSite.Customer, "Subject", "", "txtBody", "<p>no subject " + site.Run + "</p>"));
-			Assert.Contains("Error: subject required.", admin.Html);
+			Assert.Contains("Please enter a subject.", admin.Html);
 			Assert.Equal(0L, Db.Count("select count(*) from smarterticket_reply where BodyText like @m", "@m", "%no subject " + site.Run + "%"));
 		}
 
@@ -204,7 +204,7 @@ namespace Agent.Tests
 			string b = site.CreateTicket(admin, Name("transfer-b"));
 			admin.Get("Agent/frmTransferTicket.aspx?mode=allopen&ticketnum=" + a);
 			admin.Click("TransferButton", Form("TransferToList", ""));
-			Assert.Contains("Error: select group.", admin.Html);
+			Assert.Contains("Please choose a group to transfer to.", admin.Html);
 
 			admin.Click("ShowAgentListButton", Form("TransferToList", "G2"));
 			admin.Click("TransferToAgentButton", Form("TransferToAgentList", "G2_A" + agentId, "txtNote", "to the agent " + site.Run));
@@ -230,12 +230,12 @@ namespace Agent.Tests
 			string b = site.CreateTicket(admin, Name("merge-b"));
 			AgentSite.Find(admin, Name("merge"));
 			BulkAction(admin, "MultiTicketActionMergeTickets", a);
-			Assert.Contains("Insufficient items selected", admin.Html);
+			Assert.Contains("Please select at least two tickets to merge.", admin.Html);
 
 			BulkAction(admin, "MultiTicketActionMergeTickets", a, b);
 			Assert.Contains("frmMergeTickets.aspx", admin.Url);
 			admin.Click("btnMerge");
-			Assert.Contains("No primary ticket selection", admin.Html);
+			Assert.Contains("Please choose the ticket that the other tickets are merged into.", admin.Html);
 			string radio = Regex.Match(admin.Html, @"<tr\b(?:(?!</tr>).)*>" + a + "<", RegexOptions.Singleline).Value;
 			Match selector = Regex.Match(radio, @"name=""([^""]*RowSelector\d*)"" value=""(\d+)""");
 			admin.Click("btnMerge", Form(selector.Groups[1].Value, selector.Groups[2].Value));
@@ -281,7 +281,7 @@ namespace Agent.Tests
 			string b = site.CreateTicket(admin, Name("search") + " beta");
 			admin.Get("Agent/frmSearchTickets.aspx");
 			admin.Click("SearchButton", Form("SearchText", Name("search"), "ChkOpen", "on", "ChkWaiting", "on"));
-			Assert.Contains("Error: check a field to search.", admin.Html);
+			Assert.Contains("Please check at least one field to search in.", admin.Html);
 			Assert.Contains("frmSearchTickets.aspx", admin.Url);
 
 			admin.Click("SearchButton", Form("SearchText", Name("search"), "ChkIncludeSubject", "on", "ChkOpen", "on", "ChkWaiting", "on"));
@@ -301,7 +301,7 @@ namespace Agent.Tests
 			string name = Name("response");
 			admin.Get("SystemAdmin/frmPredefinedResponse.aspx");
 			admin.Click("SaveButton", Form("Owner", "rbDept", "lstDepartments", "0", "txtResponseName", name, "txtResponseBody", "<p>x</p>"));
-			Assert.Contains("Error: no dept.", admin.Html);
+			Assert.Contains("Please choose the department this response belongs to.", admin.Html);
 			admin.Click("SaveButton", Form("Owner", "rbDept", "lstDepartments", "1", "txtCategory", "agent-cat", "txtResponseName", name, "txtResponseBody", "<p>Thanks " + site.Run + "</p>"));
 			Assert.Contains("frmPredefinedResponses.aspx", admin.Url);
 			Assert.Contains(name, admin.Html);

@@ -219,7 +219,7 @@ namespace Reports.Tests
 			ReportData.GetReport(s, new Dictionary<string, string> { { "FilterList", "" } }, 2, 16);
 			ReportData.AssertChart(s, "ChartImage1");
 			List<string[]> rows = ReportData.Grid(s.Html, "HoverGrid1");
-			Assert.Equal(new[] { "Name", "Emails received", "New tickets in" }, rows[0]);
+			Assert.Equal(new[] { "Name", "E-mails received", "New tickets received" }, rows[0]);
 			foreach (int dept in new[] { d.North, d.South })
 			{
 				string[] row = ReportData.Row(rows, (string)Db.Scalar("select DepartmentName from SmarterTicket_Department where DepartmentID = @d", "@d", dept));
@@ -237,7 +237,7 @@ namespace Reports.Tests
 			ReportData.GetReport(s, new Dictionary<string, string> { { "FilterList", "A" + d.Amy }, { "GroupByTimeList", "daily" }, { "TotalOrAverageList", "total" } }, 2, 11, 13);
 			ReportData.AssertChart(s, "ChartImage1");
 			List<string[]> rows = ReportData.Grid(s.Html, "HoverGrid1");
-			Assert.Equal(new[] { "Name", "Emails received", "Emails sent", "Notes" }, rows[0]);
+			Assert.Equal(new[] { "Period", "E-mails received", "E-mails sent", "Notes" }, rows[0]);
 			Assert.Equal(9, rows.Count);
 			int[] codes = { 2, 11, 13 };
 			for (DateTime day = DateTime.Today.AddDays(-7); day <= DateTime.Today; day = day.AddDays(1))

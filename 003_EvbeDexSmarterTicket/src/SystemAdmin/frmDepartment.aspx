@@ -67,7 +67,7 @@
 	<FTB:FreeTextBox id="txtAutoResponse" runat="server" />
 	<asp:TextBox id="txtAutoResponsePlain" runat="server" TextMode="MultiLine" />
 	<SMWC:SkinImage id="SkinImage1" runat="server" />
-	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 	<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
 	<SMWC:SkinTextImageButton id="SaveTextImageButton" runat="server" ResourceIDPage="SaveTextImageButton" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />

@@ -13,7 +13,7 @@
 	<asp:TextBox id="txtResponseBodyPlain" runat="server" TextMode="MultiLine" />
 	<asp:Label id="TemplateVariablesLabel" runat="server" />
 	<SMWC:SkinImage id="SkinImage1" runat="server" />
-	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 	<RS:RapidSpellWebLauncher id="RapidSpellWebLauncher2" runat="server" />
 	<SMWC:SkinTextImageButton id="SaveButton" runat="server" ResourceIDPage="SaveButton" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />

@@ -34,9 +34,9 @@
 				<EW:AutoLabel id="CompanyNameLabel" runat="server" />
 				<asp:TextBox id="txtCompanyName" runat="server" />
 				<EW:AutoLabel id="CompositionSettingsLabel" runat="server" />
-				<EW:GlobalizedLabel id="Globalizedlabel21" runat="server" />
+				<EW:GlobalizedLabel id="Globalizedlabel21" runat="server" Auto="true" />
 				<asp:DropDownList id="ComposeMethodDropDown" runat="server" />
-				<EW:GlobalizedLabel id="Globalizedlabel4" runat="server" />
+				<EW:GlobalizedLabel id="Globalizedlabel4" runat="server" Auto="true" />
 				<asp:DropDownList id="TextEncodingDropDown" runat="server" />
 				<EW:AutoLabel id="ReplyPrefixLabel" runat="server" />
 				<asp:TextBox id="txtReplyPadding" runat="server" />

@@ -20,12 +20,12 @@
 		<tr id="trFrontLine" runat="server">
 		</tr>
 	</table>
-	<SMWC:SkinTextImageButton id="CancelButton" runat="server" />
+	<SMWC:SkinTextImageButton id="CancelButton" runat="server" ResourceIDPage="CancelButton" />
 	<SMWC:IconBarSeparator id="IconBarSeparator1" runat="server" />
 	<SMWC:SkinImage id="SkinImage1" runat="server" />
-	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" />
+	<EW:GlobalizedLabel id="Globalizedlabel6" runat="server" ResourceIDGlobal="@SpellCheck" />
 	<SMWC:IconBarSeparator id="Iconbarseparator2" runat="server" />
-	<SMWC:SkinTextImageButton id="TestPOPButton" runat="server" />
+	<SMWC:SkinTextImageButton id="TestPOPButton" runat="server" ResourceIDPage="TestPOPButton" />
 	<EW:AutoLabel id="DepartmentSettingsLabel" runat="server" />
 	<EW:AutoLabel id="FrontLineGroupNameLabel" runat="server" />
 	<EW:AutoLabel id="FrontLineGroupNameExLabel" runat="server" />
@@ -80,6 +80,6 @@
 			<EW:AutoLabel id="WaitingTicketsWithoutActivityLabel" runat="server" />
 			<SMWC:PopupCalendar id="cdWaitingTicketsActivity" runat="server" />
 		</asp:Panel>
-		<SMWC:SkinTextImageButton id="CreateButton" runat="server" />
+		<SMWC:SkinTextImageButton id="CreateButton" runat="server" ResourceIDPage="CreateButton" />
 	</asp:Panel>
 </form>
