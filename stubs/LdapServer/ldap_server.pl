@@ -18,6 +18,18 @@ use Net::LDAP::Entry;
 
 my $users_file = File::Basename::dirname(__FILE__) . '/users.txt';
 
+# The client (Mono's DirectoryEntry) only binds and reads the root DSE. After a refused bind or that search
+# the stand-in hangs up, so that the client's reader thread ends on the end of the stream before the client
+# closes the connection (Mono's LDAP client ends the process when it closes a stream that its reader still reads).
+my $hang_up = 0;
+
+sub handle {
+	my $self = shift;
+	$hang_up = 0;
+	my $done = $self->SUPER::handle(@_);
+	return $hang_up || $done;
+}
+
 sub bind {
 	my ($self, $request) = @_;
 	my $name = lc($request->{name} // '');
@@ -31,11 +43,13 @@ sub bind {
 			return { matchedDN => '', errorMessage => '', resultCode => LDAP_SUCCESS };
 		}
 	}
+	$hang_up = 1;
 	return { matchedDN => '', errorMessage => 'invalid credentials', resultCode => LDAP_INVALID_CREDENTIALS };
 }
 
 sub search {
 	my ($self, $request) = @_;
+	$hang_up = 1;
 	my $root = Net::LDAP::Entry->new;
 	$root->dn('');
 	$root->add(objectClass => ['top'], namingContexts => [''], supportedLDAPVersion => ['3']);
