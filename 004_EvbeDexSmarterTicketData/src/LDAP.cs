@@ -32,10 +32,8 @@ namespace EvbeDex.SmarterTicket.Data
 				// Not disposed: Mono's LDAP client ends the process when it closes a connection that its reader
 				// thread still reads; the connection is left for the directory to close.
 				DirectoryEntry entry = new DirectoryEntry("LDAP://" + domain.Trim(), domain.Trim() + "\\" + userName, password, AuthenticationTypes.Secure);
-				{
-					entry.RefreshCache();
-					return LoginResult.Success;
-				}
+				entry.RefreshCache();
+				return LoginResult.Success;
 			}
 			catch
 			{
