@@ -475,7 +475,7 @@ namespace EvbeDex.Web.Controls
                        "\r\n\tfunction navout2_{0}(node) {{ window.status=''; }}" +
                        "\r\n\tfunction navover{0}(node) {{ window.status='{1}'; }} \r\n" +
                        "{2}\t// --> </script>", this.HG_InstanceName, 
-                       ResourceManager.GetGlobalResourceString(this.HG_HoverMessageResourceKey), tmpscript));
+                       EncodeScriptString(ResourceManager.GetGlobalResourceString(this.HG_HoverMessageResourceKey) ?? ""), tmpscript));
                 }
                 else // use animations
                 {
@@ -488,7 +488,7 @@ namespace EvbeDex.Web.Controls
                        "\r\n\tfunction navout2_{0}(node) {{ window.status=''; SetClasses(node, '{1}altitem'); }}" +
                        "\r\n\tfunction navover{0}(node) {{ window.status='{2}'; SetClasses(node, '{1}{3}'); }} \r\n" + 
                        "{4}\t// --> </script>", this.HG_InstanceName, HG_ClassSetName,
-                       ResourceManager.GetGlobalResourceString(this.HG_HoverMessageResourceKey),
+                       EncodeScriptString(ResourceManager.GetGlobalResourceString(this.HG_HoverMessageResourceKey) ?? ""),
                        HG_EditURLField.Length > 0 ? "itemhover" : "itemhovernoclick", tmpscript));
                 }
             }
