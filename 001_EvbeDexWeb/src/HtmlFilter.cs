@@ -19,8 +19,8 @@ namespace EvbeDex.Web
 		private static Regex expScript1 = new Regex(@"<script([^<])*<([ ])*/([ ])*script([ ])*>",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 		private static Regex expScript2 = new Regex(@"<script([^<])*/([ ])*>",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 		private static Regex expScript3 = new Regex(@"<script([^<])*>",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
-		private static Regex expEventHandler1 = new Regex(@"(<([^>])*)\son([^ |^=)*([ |=])*=([ |=])*([^ |^>])*(([^>])*>)",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
-		private static Regex expURL1 = new Regex(@"(<([^>])*)([ |=])*=([ |=])*([^ |^>])*javascript:([^ |^>])*(([^>])*>)",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
+		private static Regex expEventHandler1 = new Regex(@"(<([^>])*)(?:\s|(?<=[/""']))on[^ |^=]*([ |=])*=([ |=])*([^ |^>])*(([^>])*>)",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
+		private static Regex expURL1 = new Regex(@"(<([^>])*)([ |=])*=([ |=])*([^ |^>])*(?:java|vb|live)script:([^ |^>])*(([^>])*>)",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 		private static Regex expBehaviour1 = new Regex(@"<PUBLIC([ ])*:([^<])*<([ ])*/PUBLIC([ ])*>",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 		private static Regex expBehaviour2 = new Regex(@"<PUBLIC([ ])*:([^<])*/([ ])*>",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 		private static Regex expBehaviour3 = new Regex(@"<PUBLIC([ ])*:([^<])*>",RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
