@@ -209,7 +209,7 @@ namespace EvbeDex.Web
 		{
 			get
 			{
-				return VirtualAppPathNS + "Attachments";
+				return VirtualAppPath + "Attachments";
 			}
 		}
     
