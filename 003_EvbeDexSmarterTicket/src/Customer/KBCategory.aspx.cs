@@ -58,6 +58,8 @@ namespace EvbeDex.SmarterTicket.Customer
 			try
 			{
 				EvbeDex.SmarterTicket.Data.KBCategory c = EvbeDex.SmarterTicket.Data.KBCategory.Get(categoryid);
+				if(c.Private && !KB.IsLocalAgent)
+					throw new InvalidOperationException();
 
 				#region Page title
 				title = c.Title;
