@@ -406,7 +406,7 @@ namespace EvbeDex.SmarterTicket.Customer
 			}
 			else
 			{
-				r.BodyHtml = txtBodyPlain.Text.Replace("\r\n", "<br>\r\n");
+				r.BodyHtml = HttpUtility.HtmlEncode(txtBodyPlain.Text).Replace("\r\n", "<br>\r\n");
 				r.BodyText = txtBodyPlain.Text;
 			}
 			r.ReceiveTime = t.OpenDate;
