@@ -29,9 +29,9 @@ namespace DORRERIA.Web.Utils
                 {
                     Color c;
                     c = b.GetPixel(x, y);
-                    // A pixel colour's Name is ARGB hex; dropping two digits leaves RRGGBB, e.g.
+                    // The low three bytes of the ARGB value give RRGGBB as six hex digits, e.g.
                     // ff1a2b3c becomes 1a2b3c.
-                    tmpColor=c.Name.Substring(2);
+                    tmpColor=(c.ToArgb() & 0xFFFFFF).ToString("x6");
 
                     if (string.Compare(tmpColor,curColor)!=0)
                     {
