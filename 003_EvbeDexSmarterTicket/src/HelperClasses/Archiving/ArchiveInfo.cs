@@ -265,15 +265,15 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Archiving
 		}
 
 		/// <summary>
-		/// Group and department searches read ti.Group, which is null for tickets whose group is no
-		/// longer defined.
+		/// Group and department searches skip tickets whose group is no longer defined (ti.Group is
+		/// null).
 		/// </summary>
 		public TicketInfo[] SearchByGroup(int groupID)
 		{
 			ArrayList al = new ArrayList();
 			foreach(TicketInfo ti in _tickets)
 			{
-				if(ti.Group.GroupID == groupID)
+				if(ti.Group != null && ti.Group.GroupID == groupID)
 					al.Add(ti);
 			}
 			return al.ToArray(typeof(TicketInfo)) as TicketInfo[];
@@ -284,7 +284,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Archiving
 			ArrayList al = new ArrayList();
 			foreach(TicketInfo ti in _tickets)
 			{
-				if(String.Compare(ti.Group.GroupName, groupName, true) == 0)
+				if(ti.Group != null && String.Compare(ti.Group.GroupName, groupName, true) == 0)
 					al.Add(ti);
 			}
 			return al.ToArray(typeof(TicketInfo)) as TicketInfo[];
@@ -295,7 +295,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Archiving
 			ArrayList al = new ArrayList();
 			foreach(TicketInfo ti in _tickets)
 			{
-				if(ti.Group.DepartmentID == deptID)
+				if(ti.Group != null && ti.Group.DepartmentID == deptID)
 					al.Add(ti);
 			}
 			return al.ToArray(typeof(TicketInfo)) as TicketInfo[];
@@ -306,7 +306,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Archiving
 			ArrayList al = new ArrayList();
 			foreach(TicketInfo ti in _tickets)
 			{
-				if(String.Compare(ti.Group.DepartmentName, deptName, true) == 0)
+				if(ti.Group != null && String.Compare(ti.Group.DepartmentName, deptName, true) == 0)
 					al.Add(ti);
 			}
 			return al.ToArray(typeof(TicketInfo)) as TicketInfo[];
