@@ -82,7 +82,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses.Archiving
         private string RebuildQuerystring(string ticketNumber,string emailAddress,string archiveName,string zipFilename, int groupID)
         {
             // Keys and order match what the querystring constructor reads back.
-            return String.Format("tn={0}&ea={1}&an={2}&zf={3}&gr={4}", ticketNumber, emailAddress, archiveName, zipFilename, groupID);
+            return String.Format("tn={0}&ea={1}&an={2}&zf={3}&gr={4}", HttpUtility.UrlEncode(ticketNumber), HttpUtility.UrlEncode(emailAddress), HttpUtility.UrlEncode(archiveName), HttpUtility.UrlEncode(zipFilename), groupID);
         }
     }
 }
