@@ -143,8 +143,11 @@ namespace EvbeDex.SmarterTicket.HelperClasses
                 }
 
                 // Detach the pie with the max value
-                int nMaxIndex = ps.Values.FindMaxValue();
-                ps.Detachments[nMaxIndex] = 10f;
+                if (ps.Values.Count > 0)
+                {
+                    int nMaxIndex = ps.Values.FindMaxValue();
+                    ps.Detachments[nMaxIndex] = 10f;
+                }
 
                 // Assign some custom properties if any
                 if (propfunc != null)
