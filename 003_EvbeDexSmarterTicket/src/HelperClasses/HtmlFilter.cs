@@ -62,12 +62,12 @@ namespace EvbeDex.SmarterTicket.HelperClasses
         private static Regex expScript3 = new Regex("<script([^<])*>", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         //Now Event handlers on tags
-        //Regex for partial enclosing tag's: <[^>]* on[something]="[something else (anything that isnt a ' ' or '>')]" ([^>]*>)
-        private static Regex expEventHandler1 = new Regex("(<([^>])*)\\son([^ |^=)*([ |=])*=([ |=])*([^ |^>])*(([^>])*>)", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
+        //Regex for partial enclosing tag's: <[^>]*[whitespace, / or quote]on[something]="[something else (anything that isnt a ' ' or '>')]" ([^>]*>)
+        private static Regex expEventHandler1 = new Regex("(<([^>])*)(?<=[\\s/\"'])on([a-z]*)\\s*=([ |=])*([^ |^>])*(([^>])*>)", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         //Now URLs
-        //Regex for javascript: URLs in attributes: <[^>]* (=|=)( |=)*javascript:[^ >]* ([^>]*>)
-        private static Regex expURL1 = new Regex("(<([^>])*)([ |=])*=([ |=])*([^ |^>])*javascript:([^ |^>])*(([^>])*>)", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
+        //Regex for script URLs in attributes: <[^>]* (=|=)( |=)*(java|vb|live)script:[^ >]* ([^>]*>)
+        private static Regex expURL1 = new Regex("(<([^>])*)([ |=])*=([ |=])*([^ |^>])*(?:java|vb|live)script:([^ |^>])*(([^>])*>)", RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         //Now Behaviours
         //Regex for <PUBLIC.....</PUBLIC>
