@@ -24,8 +24,8 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		/// </summary>
 		private static object FileLocker = new object();
 		/// <summary>
-		/// Maps a stamped error text to the time its email was last sent. It is case-insensitive,
-		/// so texts that differ only in case share one entry.
+		/// Maps an error text, taken before it is stamped, to the time its email was last sent. It is
+		/// case-insensitive, so texts that differ only in case share one entry.
 		/// </summary>
 		public static Hashtable htExceptions = CollectionsUtil.CreateCaseInsensitiveHashtable();
 		private static string _IP = string.Empty;
@@ -118,8 +118,9 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 				agentName = string.Format("{0} ({1})", currentAgent.UserName, currentAgent.RealName);
 			}
 
-			// Everything below uses the stamped text, so the 15-minute suppression key includes
-			// the timestamp and the agent line.
+			// The 15-minute suppression key is the text before the timestamp and the agent line
+			// are added; everything else below uses the stamped text.
+			string errorKey = ErrorText;
 			ErrorText = string.Format("[{0}]\r\nAgent: {1}\r\n\r\n{2}\r\n\r\n", DateTime.Now.ToString("yyyy-MM-dd h:mm:ss tt", DateTimeFormatInfo.InvariantInfo), agentName, ErrorText);
 
 			if (log)
@@ -141,7 +142,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 						// We failed to write the message to the log.  We should still email the information...
 						email = true;
 						// A failed log write forces an email even if a filter above cleared it.
-						// The prefix also changes the suppression key.
+						// The prefix does not change the suppression key.
 						ErrorText = "FAILED TO WRITE THE FOLLOWING MESSAGE TO THE LOG FILE:\r\n\r\n" + ErrorText;
 					}
 				}
@@ -153,7 +154,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 				object lastTime = null;
 				lock(htExceptions.SyncRoot)
 				{
-					lastTime = htExceptions[ErrorText];
+					lastTime = htExceptions[errorKey];
 				}
 				if (lastTime != null)
 				{
@@ -169,7 +170,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 				{
 					// The time is recorded before sending, so a failed send still suppresses the
 					// same text for 15 minutes.
-					htExceptions[ErrorText] = DateTime.Now;
+					htExceptions[errorKey] = DateTime.Now;
 				}
 
 				// Email the error message to the administrator
