@@ -78,7 +78,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 						}
 					}
 				}
-				return null;
+				return ret;
 			}
 			catch
 			{
