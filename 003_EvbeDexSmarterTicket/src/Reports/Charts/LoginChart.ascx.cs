@@ -175,9 +175,9 @@ namespace EvbeDex.SmarterTicket.Reports.Charts
 							if (l.GroupID == g.GroupID || l.IsWeb)
 							{
 								// A log whose OutTime is DateTime.MinValue is still open. It
-								// matches every day from its start and is measured up to the
-								// current time.
-								if (l.InTime.Date <= d.Date && (l.OutTime.Date >= d.Date || l.OutTime == DateTime.MinValue))
+								// matches every day from its start through today and is measured
+								// up to the current time.
+								if (l.InTime.Date <= d.Date && (l.OutTime.Date >= d.Date || (l.OutTime == DateTime.MinValue && d.Date <= DateTime.Now.Date)))
 								{
 									DateTime itime = l.InTime;
 									if (itime.Date < d.Date)
