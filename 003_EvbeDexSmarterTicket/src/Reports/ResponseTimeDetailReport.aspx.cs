@@ -395,6 +395,11 @@ order by MS.TicketID, EventTime";
             }
 
             ArrayList recordList = new ArrayList(records.Values);
+            for (int i = recordList.Count - 1; i >= 0; i--)
+            {
+                if (((DetailRecord)recordList[i]).MinutesOpenMax == long.MinValue)
+                    recordList.RemoveAt(i);
+            }
             recordList.Sort();
 
             // A maxRows of 0 means no limit. Trimming follows the sort, so the rows kept are the
