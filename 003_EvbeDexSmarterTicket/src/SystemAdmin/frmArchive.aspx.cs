@@ -354,12 +354,13 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		}
 		
 		/// <summary>
-		/// The dropdown is rebuilt on every call, which drops any current selection. When clearForm
-		/// is true the fields are left as they are. When it is false they are refilled from the
-		/// saved search, if one exists.
+		/// The dropdown is rebuilt on every call, keeping the current selection when its value still
+		/// exists. When clearForm is true the fields are left as they are. When it is false they are
+		/// refilled from the saved search, if one exists.
 		/// </summary>
 		private void GetSearchFormReady(string archiveName, bool clearForm)
 		{
+			string previousGroupValue = ddGroups.SelectedValue;
 			ddGroups.Items.Clear();
 
 			Department[] depts = Department.GetAll(true);
@@ -378,6 +379,12 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				{
 					ddGroups.Items.Add(new ListItem(string.Format("{0} / {1}", dept.DepartmentName, group.GroupName), string.Format("{0}/{1}", dept.DepartmentID, group.GroupID)));
 				}
+			}
+			
+			ListItem previousGroup = ddGroups.Items.FindByValue(previousGroupValue);
+			if (previousGroup != null)
+			{
+				ddGroups.SelectedIndex = ddGroups.Items.IndexOf(previousGroup);
 			}
 			
 			SearchThisArchiveLabel.Text = String.Format(PageString("SearchThisArchiveLabel"), archiveName);
