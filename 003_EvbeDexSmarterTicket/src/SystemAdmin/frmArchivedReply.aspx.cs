@@ -159,7 +159,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 						}
 					}
 					else
-						pnlAttachmentLinks.Controls.Add(BuildHtml(string.Format("<u>{0}</u> ({1})", filename, msgAttachments[x].Attributes["Details"].Value)));
+						pnlAttachmentLinks.Controls.Add(new LiteralControl(string.Format("<u>{0}</u> ({1})", HttpUtility.HtmlEncode(filename), HttpUtility.HtmlEncode(msgAttachments[x].Attributes["Details"].Value))));
 				}
 			}
 		}
