@@ -204,7 +204,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 		{
 			string url = "frmArchivedReply.aspx?r=" + replyIndex.ToString();
 
-			string content = HttpUtility.HtmlDecode(GetReplyValue(replyIndex, "Reply/Body/@Html"));
+			string content = GetReplyValue(replyIndex, "Reply/Body/@Html");
 			content = content.Length > 0 ? content : EvbeDex.Web.HtmlConverter.PlainTextToHtml(GetReplyValue(replyIndex, "Reply/Body/@Text"));
 
 			string scroll, htmlClass, htmlStyle;
