@@ -54,7 +54,8 @@ namespace EvbeDex.SmarterTicket.SystemAdmin {
                     int ticketCount = Ticket.GetQueuedTickets(groupId, false).Length;
                     if (ticketCount > 0) {
                         trGroups.Visible = true;
-                        PopulateGroups(groupId);
+                        if (!IsPostBack)
+                            PopulateGroups(groupId);
                         lblQueueCount.Text = string.Format(PageString("SelectGroupToTransferTo"), ticketCount);
                     }
                 }
