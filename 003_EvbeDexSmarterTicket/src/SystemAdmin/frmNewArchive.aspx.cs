@@ -190,7 +190,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			try
 			{
 				if (includeWaitingTickets)
-					waitTicketsOpenEndDate = dtEnd;
+					waitTicketsOpenEndDate = DateTime.Parse(this.cdWaitingTicketsOpen.DateValue);
 			}
 			catch
 			{
