@@ -75,6 +75,8 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				if (s != null && s.Length > 0)
 				{
 					PredefinedResponse resp = PredefinedResponse.Get(int.Parse(s));
+					if (!UserHelper.CurrentAgent.IsAdministrator && resp.AgentID != UserHelper.CurrentAgent.AgentID)
+						Response.Redirect("frmPredefinedResponses.aspx");
 					this.PredefinedResponseID = resp.PredefinedResponseID;
 					ShowResponse(resp);
 				}
