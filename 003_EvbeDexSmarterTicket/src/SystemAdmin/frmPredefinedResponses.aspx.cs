@@ -41,7 +41,20 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			{
 				try
 				{
-					Data.PredefinedResponse.Delete(Convert.ToInt32(ID));
+					int respID = Convert.ToInt32(ID);
+					bool allowed = HelperClasses.UserHelper.CurrentAgent != null && HelperClasses.UserHelper.CurrentAgent.IsAdministrator;
+					if(!allowed && HelperClasses.UserHelper.CurrentAgent != null)
+					{
+						foreach(Data.PredefinedResponse r in Data.PredefinedResponse.GetByAgent(HelperClasses.UserHelper.CurrentAgent.AgentID, true))
+						{
+							if(r.PredefinedResponseID == respID)
+								allowed = true;
+						}
+					}
+					if(allowed)
+						Data.PredefinedResponse.Delete(respID);
+					else
+						ResultFailure = PageString("ErrorFailedToDelete");
 				}
 				catch(Exception x) 
 				{
@@ -123,7 +136,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 				row["description"] = response.Name;
 
 				row["deletelink"] = string.Format("<a href=\"#\" onclick=\"ConfirmDeleteText='{0}'; ConfirmDeleteUrl='{1}'; ConfirmDelete(); return false;\">" + GlobalString("@deleteLower") + "</a>",
-					string.Format(PageString("Owner") + ": {0}\\r\\" + PageString("Description") + ": {1}", owner.Replace("\\", "\\\\").Replace("'", "\\'"), response.Name.Replace("\\", "\\\\").Replace("'", "\\'")),                    
+					Server.HtmlEncode(string.Format(PageString("Owner") + ": {0}\\r\\" + PageString("Description") + ": {1}", owner.Replace("\\", "\\\\").Replace("'", "\\'"), response.Name.Replace("\\", "\\\\").Replace("'", "\\'"))),                    
 					string.Format("frmPredefinedResponses.aspx?respID={0}&action=delete", response.PredefinedResponseID));
 				
 				row["editurl"] = "frmPredefinedResponse.aspx?edit=" + response.PredefinedResponseID.ToString();
