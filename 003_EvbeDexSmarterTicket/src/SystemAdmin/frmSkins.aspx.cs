@@ -320,7 +320,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
                     {
                         stmIn = new StreamReader(fi.FullName);
                         string test = stmIn.ReadToEnd();
-                        if (test.IndexOf("<%") != -1 || test.IndexOf("<#") != -1 || test.ToLower(CultureInfo.InvariantCulture).IndexOf(" runat=server") != -1)
+                        if (test.IndexOf("<%") != -1 || test.IndexOf("<#") != -1 || System.Text.RegularExpressions.Regex.IsMatch(test, @"\brunat\s*=", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                         {
                             try
                             {
@@ -472,9 +472,10 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
             DirectoryInfo di = new DirectoryInfo(path);
             foreach (FileInfo fi in di.GetFiles())
             {
-                if (fi.Extension != ".gif" && fi.Extension != ".jpg" && fi.Extension != ".bmp" && fi.Extension != ".png" &&
-                    fi.Extension != ".htm" && fi.Extension != ".html" && fi.Extension != ".css" && fi.Extension != ".txt" &&
-                    fi.Extension != ".pdf" && fi.Extension != ".js" && fi.Extension != ".vb" && fi.Extension != ".xml")
+                string ext = fi.Extension.ToLower(CultureInfo.InvariantCulture);
+                if (ext != ".gif" && ext != ".jpg" && ext != ".bmp" && ext != ".png" &&
+                    ext != ".htm" && ext != ".html" && ext != ".css" && ext != ".txt" &&
+                    ext != ".pdf" && ext != ".js" && ext != ".vb" && ext != ".xml")
                 {
                     fi.Delete();
                 }
