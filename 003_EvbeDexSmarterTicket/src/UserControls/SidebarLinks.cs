@@ -70,9 +70,9 @@ namespace EvbeDex.SmarterTicket.UserControls
 			}
 			else
 			{
-				// Visitors always get task links below, so their header is opened even when
-				// knowledge base links are off.
-				if(UserHelper.CurrentAgent == null)
+				// Visitors always get task links below, and agents get quick links when configured,
+				// so the header is opened even when knowledge base links are off.
+				if(UserHelper.CurrentAgent == null || Global.Settings.DB_QuickLinks.Trim().Length > 0)
 				{
 					output.Write(
 						String.Format(@"
