@@ -32,7 +32,7 @@ namespace EvbeDex.SmarterTicket
 					// They better have a session setup with permission for the attachment!
 					if (Session["Att"+attachmentid] == null || Session["Att"+attachmentid].ToString() != "1")
 					{
-						Response.Write(string.Format(ResourceManager.GetGlobalResourceString("frmAttachment_MissingFile"), attachmentid));
+						Response.Write(string.Format(ResourceManager.GetGlobalResourceString("frmAttachment_MissingFile"), HttpUtility.HtmlEncode(attachmentid)));
 						return;
 					}
 				}
@@ -45,10 +45,10 @@ namespace EvbeDex.SmarterTicket
 					if(System.IO.File.Exists(fullFilePath))
 						SendFile(fullFilePath, att.FileName);
 					else
-						Response.Write(string.Format(ResourceManager.GetGlobalResourceString("frmAttachment_MissingFile"), att.FileName) + "<br>" + fullFilePath);
+						Response.Write(string.Format(ResourceManager.GetGlobalResourceString("frmAttachment_MissingFile"), HttpUtility.HtmlEncode(att.FileName)));
 				} 
 				catch 
-				{Response.Write(string.Format(ResourceManager.GetGlobalResourceString("frmAttachment_MissingFile"), attachmentid));}
+				{Response.Write(string.Format(ResourceManager.GetGlobalResourceString("frmAttachment_MissingFile"), HttpUtility.HtmlEncode(attachmentid)));}
 			}
 		}
 		protected override void OnInit(EventArgs e)
