@@ -312,7 +312,7 @@ namespace EvbeDex.SmarterTicket
 			}
 			else
 			{
-				reply.BodyHtml = txtBodyPlain.Text.Trim().Replace("\r\n", "<br>\r\n");
+				reply.BodyHtml = HttpUtility.HtmlEncode(txtBodyPlain.Text.Trim()).Replace("\r\n", "<br>\r\n");
 				reply.BodyText = txtBodyPlain.Text.Trim();
 			}
 			
