@@ -37,7 +37,7 @@ namespace EvbeDex.SmarterTicket
 			this.Title = "Error Page";
 			try
 			{
-				this.lblPageName.Text = Request.QueryString["aspxerrorpath"];
+				this.lblPageName.Text = HttpUtility.HtmlEncode(Request.QueryString["aspxerrorpath"]);
 				string key = Request.QueryString["aspxerrorpath"];
 				key = key.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 				string file = Server.MapPath(key);
