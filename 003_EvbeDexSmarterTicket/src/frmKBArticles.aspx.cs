@@ -89,6 +89,7 @@ var DeleteConfirmation = ""{0}"";
 		public bool GetCategoryNameRecurse(int catid, KBCategoryWithChildren cat, ref string text, int level)
 		{
 			string title = "";
+			string priorText = text;
 			// Create the level indicator (if any)
 			if (level > 0)
 			{
@@ -106,6 +107,7 @@ var DeleteConfirmation = ""{0}"";
 				if (GetCategoryNameRecurse(catid, subcat, ref text, level + 1))
 					return true;
 			}
+			text = priorText;
 			return false;
 		}
 
@@ -162,7 +164,7 @@ var DeleteConfirmation = ""{0}"";
 				row["views"] = atl.Views;
 				row["displayorder"] = atl.DisplayOrder;
 				row["deletelink"] = string.Format("<a href=\"#\" onclick=\"ConfirmDeleteText='{0}'; ConfirmDeleteUrl='{1}'; ConfirmDelete(); return false;\">" + GlobalString("@deleteLower") + "</a>",
-					string.Format(PageString("Article") + ": {0}", atl.Subject.Replace(@"\","\\\\").Replace("'","&apos;").Replace("\r\n","\\r\\n").Replace("\"","&quot;")), string.Format("frmKBArticles.aspx?articleid={0}&action=delete&categoryid={1}", atl.ArticleID, Request.QueryString["categoryid"]));
+					string.Format(PageString("Article") + ": {0}", atl.Subject.Replace(@"\","\\\\").Replace("&","&amp;").Replace("'","\\'").Replace("\r\n","\\r\\n").Replace("\"","&quot;")), string.Format("frmKBArticles.aspx?articleid={0}&action=delete&categoryid={1}", atl.ArticleID, Request.QueryString["categoryid"]));
 				row["editurl"] = "frmKBArticle.aspx?edit=" + atl.ArticleID.ToString() + "&categoryid=" + Request.QueryString["categoryid"];
 				
 				BDataList.Rows.Add(row);
