@@ -124,7 +124,7 @@ var DeleteConfirmation = ""{0}"";
 
 			dr["displayorder"] = dt.Rows.Count;
 
-			dr["deletelink"] = string.Format(@"<a href=""#"" onclick=""ConfirmDeleteText='{0}'; ConfirmDeleteUrl='{1}'; ConfirmDelete(); return false;"">" + GlobalString("@deleteLower") + "</a>", string.Format(PageString("Category")+": {0}", item.Title.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r\n","\\r\\n").Replace("\"", "\\\"") ), string.Format("frmKBCategories.aspx?categoryid={0}&action=delete", item.CategoryID));
+			dr["deletelink"] = string.Format(@"<a href=""#"" onclick=""ConfirmDeleteText='{0}'; ConfirmDeleteUrl='{1}'; ConfirmDelete(); return false;"">" + GlobalString("@deleteLower") + "</a>", HttpUtility.HtmlEncode(string.Format(PageString("Category")+": {0}", item.Title.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r\n","\\r\\n").Replace("\"", "\\\"") )), string.Format("frmKBCategories.aspx?categoryid={0}&action=delete", item.CategoryID));
 			dr["articleslink"] = @"<a href=""frmKBArticles.aspx?categoryid=" + item.CategoryID.ToString() + @""">" + PageString("ViewArticles") + @"</a>";
 
 			dr["editurl"] = "frmKBCategory.aspx?edit=" + item.CategoryID.ToString();
