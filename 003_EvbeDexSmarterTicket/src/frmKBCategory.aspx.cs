@@ -90,6 +90,25 @@ namespace EvbeDex.SmarterTicket
 				this.FillParentRecursive(child, level+1);
 		}
 
+		private bool ParentIsDescendant(SmarterTicket.Data.KBCategory cat)
+		{
+			foreach(SmarterTicket.Data.KBCategoryWithChildren root in SmarterTicket.Data.KBCategoryWithChildren.GetHeirarchy())
+				if(IsUnder(root, cat.CategoryID, cat.ParentCategoryID, false))
+					return true;
+			return false;
+		}
+
+		private bool IsUnder(SmarterTicket.Data.KBCategoryWithChildren node, int ancestorID, int targetID, bool inside)
+		{
+			if(inside && node.CategoryID == targetID)
+				return true;
+			inside = inside || node.CategoryID == ancestorID;
+			foreach(SmarterTicket.Data.KBCategoryWithChildren child in node.Children)
+				if(IsUnder(child, ancestorID, targetID, inside))
+					return true;
+			return false;
+		}
+
 		#region Web Form Designer generated code
 		override protected void OnInit(EventArgs e)
 		{
@@ -132,7 +151,7 @@ namespace EvbeDex.SmarterTicket
 			cat.Private = this.PrivateCategoryCheckBox.Checked;
 			cat.Title = this.txtTitle.Text.Trim();
 
-			if(cat.CategoryID == cat.ParentCategoryID && cat.ParentCategoryID != 0)
+			if((cat.CategoryID == cat.ParentCategoryID || ParentIsDescendant(cat)) && cat.ParentCategoryID != 0)
 			{
 				ResultFailure = PageString("ErrorSameCategoryID");
 				return;
