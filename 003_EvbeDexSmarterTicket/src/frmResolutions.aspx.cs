@@ -60,7 +60,7 @@ namespace EvbeDex.SmarterTicket
 				{
 					ResolutionsBox.Text = "";
 				}
-				TicketNumLabel.Text = tnum;
+				TicketNumLabel.Text = HttpUtility.HtmlEncode(tnum);
 			}
 		}
 
