@@ -482,14 +482,14 @@ namespace EvbeDex.SmarterTicket
 
             QuickLinkBox.Text = string.Format("{0}: [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenNotes('{4}')\">{2}</a>]   [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenResolutions('{4}')\">{3}</a>]   [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenHistory('{4}')\">{1}</a>]   [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenTransferNotes('{4}')\">{5}</a>] ", 
                                         PageString("RelatedLinks"), sHistory, sNotes, sResolutions, TicketNumber, sTransferNotes);
-            QuickLinkBox.Text += string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", email, showCustText);
+            QuickLinkBox.Text += string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", Encode(System.Web.HttpUtility.UrlEncode(email)), showCustText);
 
             if (email != null && email.Length > 0 && email.IndexOf("@") != -1)
             {
                 try
                 {
                     // The domain search uses the address from '@' onward, including the '@'.
-                    QuickLinkBox.Text += string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", email.Substring(email.IndexOf("@")), PageString("ShowDomainsTickets"));
+                    QuickLinkBox.Text += string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", Encode(System.Web.HttpUtility.UrlEncode(email.Substring(email.IndexOf("@")))), PageString("ShowDomainsTickets"));
                 }
                 catch { }
             }
@@ -734,7 +734,8 @@ namespace EvbeDex.SmarterTicket
                 msg = null;
             }
             catch (Exception)
-            {                
+            {
+                throw;
             }
         }
 
