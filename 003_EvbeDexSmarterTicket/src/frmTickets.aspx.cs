@@ -824,6 +824,8 @@ var DeleteConfirmation = ""{0}"";
 						foreach(string number in tickets)
 						{
 							Ticket.CloseTicketNow(UserHelper.CurrentAgent, number, false);
+							if(Global.Settings.SendOnManualClose)
+								MailHelper.SendClosingEmail(number);
 						}
 						LoadTickets();
 						break;
