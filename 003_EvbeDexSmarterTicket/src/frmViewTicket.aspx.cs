@@ -203,7 +203,7 @@ var DeleteConfirmation = ""{0}"";
 					} catch (Exception) {}
 					if (agName.Length > 0)
 						agName = " - " + agName;
-					this.LastTicketNoteBox.Text = "<br>" + System.String.Format(PageString("LastTransferNote"), tl.Transfer_Note.Trim(), agName, this.ShortDateTimeString(tl.DateTime));
+					this.LastTicketNoteBox.Text = "<br>" + System.String.Format(PageString("LastTransferNote"), HttpUtility.HtmlEncode(tl.Transfer_Note.Trim()), HttpUtility.HtmlEncode(agName), this.ShortDateTimeString(tl.DateTime));
 					this.QuickLinksCell.Attributes["class"] = "innerpagedatagridareabottomborder";
 					this.QuickLinksTable.Attributes["class"] = "settingscontenthilight";
 					if (!foundTransferNote) {
@@ -240,10 +240,10 @@ var DeleteConfirmation = ""{0}"";
 			if (strEmail == null || strEmail.Trim().Length == 0)
 				strLinkText = PageString("SimilarTickets");
 			QuickLinkBox.Text = string.Format("{0}: [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenNotes('{4}')\">{2}</a>]   [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenResolutions('{4}')\">{3}</a>]   [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenHistory('{4}')\">{1}</a>]   [<a class=quickbarlink href=\"javascript:SidebarLinksScriptsOpenTransferNotes('{4}')\">{5}</a>] ", PageString("RelatedLinks"), TheHistory, TheNotes, TheResolutions, TicketNumber, TheTransferNotes);
-			QuickLinkBox.Text += string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", strEmail, strLinkText);
+			QuickLinkBox.Text += string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", HttpUtility.UrlEncode(strEmail), strLinkText);
 			if (strEmail != null && strEmail.Length > 0 && strEmail.IndexOf("@") != -1) {
 				try {
-					QuickLinkBox.Text	+= string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", strEmail.Substring(strEmail.IndexOf("@")), PageString("ShowDomainsTickets"));
+					QuickLinkBox.Text	+= string.Format("  [<a class=quickbarlink target=_blank href=\"frmTickets.aspx?mode=esearch&sort=ElapsedTimeSeconds&email={0}\">{1}</a>] ", HttpUtility.UrlEncode(strEmail.Substring(strEmail.IndexOf("@"))), PageString("ShowDomainsTickets"));
 				} 
 				catch {}
 			}
