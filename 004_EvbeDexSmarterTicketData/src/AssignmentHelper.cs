@@ -26,9 +26,13 @@ namespace EvbeDex.SmarterTicket.Data
             double agentWeight = GetAgentWeight(agentID, groupID);
             double totalWeight = GetTotalLoggedInGroupWeight(groupID);
 
-            // Any zero here would divide by zero, so zero is returned instead; since lower is
-            // better, such an agent wins the lowest-ratio search in GetBestAgent.
-            if (totalOpenTickets == 0 || agentWeight == 0 || totalWeight == 0)
+            // A zero agent weight gets the highest ratio so the agent is only picked when no
+            // weighted agent is available. Any other zero would divide by zero, so zero is
+            // returned instead; since lower is better, such an agent wins the lowest-ratio search
+            // in GetBestAgent.
+            if (agentWeight == 0)
+                return double.MaxValue;
+            if (totalOpenTickets == 0 || totalWeight == 0)
                 return 0; //An invalid ratio
             else
                 return (agentOpenTickets/totalOpenTickets)/(agentWeight/totalWeight);
