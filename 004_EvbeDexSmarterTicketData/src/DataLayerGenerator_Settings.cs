@@ -43,7 +43,7 @@ namespace EvbeDex.SmarterTicket.Data
 				MySqlParameter myParam;
 
 				// A null value is sent as DBNull.
-				if (p.Value == null)
+				if (p.Value == null || p.Value == DBNull.Value)
 				{
 					myParam = new MySqlParameter(p.ParameterName, DBNull.Value);
 				}
