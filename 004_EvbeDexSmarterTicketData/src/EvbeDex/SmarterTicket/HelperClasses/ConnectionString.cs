@@ -151,7 +151,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		public static ConnectionString Parse(string connString)
 		{
 			// A null connString makes the Hashtable lookup throw, which IsValid reports as false.
-			// A cache hit returns a copy of the stored entry.
+			// Every call returns a copy of the stored entry.
 			ConnectionString result = connectionStringCache[connString] as ConnectionString;
 
 			if (result == null)
@@ -184,8 +184,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 						result.IntegratedSecurity = String.Empty;
 				}
 			}
-			else
-				result = result.Clone() as ConnectionString;
+			result = result.Clone() as ConnectionString;
 
 			if (result.InitialCatalog.Length > 0 && result.DataSource.Length > 0 && result.UserID.Length > 0)
 				return result;
