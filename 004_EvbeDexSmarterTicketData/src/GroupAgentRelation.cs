@@ -17,8 +17,8 @@ namespace EvbeDex.SmarterTicket.Data
 			GroupAgentRelation current = null;
 			try
 			{
-				// Any exception from the lookup or the update is swallowed by the empty catch
-				// below, and control falls through to the insert path.
+				// Any exception from the lookup or the update is passed on to the caller by the
+				// catch below, and the insert path does not run.
 				current = GroupAgentRelation.Get(AgentID, GroupID);
 				//Update
 				if (current != null)
@@ -44,8 +44,9 @@ namespace EvbeDex.SmarterTicket.Data
 			}
 			catch (System.Exception)
 			{
+				throw;
 			}
-			// Reached when no row exists for the pair, or when the lookup or update threw.
+			// Reached only when no row exists for the pair.
 			string qry2 = (DataLayerGenerator_Settings.IsSQLorMSDE ? "insert into [dbo].[SmarterTicket_GroupAgentRelation] (AgentID, GroupID, weight, IsActive, IdleLogoffMinutes, IdleShouldAlertAdmin, IdleShouldHandoff) values (@agentid, @groupid, @weight, @isactive, @idlelogoffminutes, @idleshouldalertadmin, @idleshouldhandoff)"
 				: "insert into SmarterTicket_GroupAgentRelation (AgentID, GroupID, weight, IsActive, IdleLogoffMinutes, IdleShouldAlertAdmin, IdleShouldHandoff) values (@agentid, @groupid, @weight, @isactive, @idlelogoffminutes, @idleshouldalertadmin, @idleshouldhandoff)");
 			System.Data.SqlClient.SqlParameter[] parameters2 = new System.Data.SqlClient.SqlParameter[]{
