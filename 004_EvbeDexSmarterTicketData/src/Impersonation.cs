@@ -23,6 +23,9 @@ namespace EvbeDex.SmarterTicket.Data {
         [DllImport("advapi32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern int DuplicateToken(IntPtr hToken, int impersonationLevel, ref IntPtr hNewToken);
 
+        [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
+        private static extern bool CloseHandle(IntPtr handle);
+
         /// <summary>
         /// Set only by a successful BeginImpersonate. IsImpersonating and EndImpersonate read it.
         /// </summary>
@@ -74,13 +77,14 @@ namespace EvbeDex.SmarterTicket.Data {
                           LOGON32_LOGON_INTERACTIVE,
                           LOGON32_PROVIDER_DEFAULT,
                           ref tokenHandle) != 0) {
-
+                try {
 
                 // The logon token is duplicated at level 2, and WindowsIdentity wraps the
                 // duplicate, not the original logon token.
                 if (Impersonation.DuplicateToken(tokenHandle, 2, ref dupeTokenHandle) != 0) {
-                    WindowsIdentity newId = new WindowsIdentity(dupeTokenHandle);
-                    impersonationContext = newId.Impersonate();
+                    using (WindowsIdentity newId = new WindowsIdentity(dupeTokenHandle)) {
+                        impersonationContext = newId.Impersonate();
+                    }
                     if (impersonationContext != null) {
                         return true;
                     } else {
@@ -88,6 +92,12 @@ namespace EvbeDex.SmarterTicket.Data {
                     }
                 } else {
                     return false;
+                }
+                } finally {
+                    if (dupeTokenHandle != IntPtr.Zero) {
+                        CloseHandle(dupeTokenHandle);
+                    }
+                    CloseHandle(tokenHandle);
                 }
 
             } else {
