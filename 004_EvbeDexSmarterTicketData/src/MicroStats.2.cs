@@ -527,22 +527,22 @@ WHERE     (AgentID = @agentid and GroupID = @groupid and (eventcode=0 or eventco
 
             try
             {
-                // The query returns one value per matching row, +1 for a row with no agent and -1
-                // for a row with an agent, and ExecuteScalar keeps only the first row's value.
-                // Example: a first matching row with a NULL agent gives 1, so one event is added.
+                // The query sums +1 for each matching row with no agent and -1 for each row with
+                // an agent, so ExecuteScalar returns the balance over all rows (0 when none match).
+                // Example: two rows with a NULL agent and one with an agent give 1, so one event is added.
                 nCounter = DataLayerShortcut.ExecuteScalar(string.Format(
                     (DataLayerGenerator_Settings.IsSQLorMSDE == true ?
                     @"
-					select	case when AgentID is null then 1 else 0 end -
-							case when AgentID is not null then 1 else 0 end as counter
+					select	coalesce(sum(case when AgentID is null then 1 else 0 end -
+							case when AgentID is not null then 1 else 0 end), 0) as counter
 					from	[dbo].[SmarterTicket_MicroStats]
 					where	GroupID = {0}
 					and		EventCode = {1}
 					and		TicketID = {2}
 					" : 
                     @"
-					select	case when AgentID is null then 1 else 0 end -
-							case when AgentID is not null then 1 else 0 end as counter
+					select	coalesce(sum(case when AgentID is null then 1 else 0 end -
+							case when AgentID is not null then 1 else 0 end), 0) as counter
 					from	SmarterTicket_MicroStats
 					where	GroupID = {0}
 					and		EventCode = {1}
