@@ -1512,13 +1512,16 @@ HAVING      (opendate >= @startdate) and (opendate <= @enddate) and deleteddate 
 				else if (sType == TicketSearchType.EmailAddress)
 					fieldname = "FromAddress";
 
-				qry.AppendFormat(" and (TICKET.{0} like @searchstring)", fieldname);
+				if (sType == TicketSearchType.Body)
+					qry.Append(" and (SUM(CASE WHEN REPLY.bodytext like @searchstring THEN 1 ELSE 0 END) > 0)");
+				else
+					qry.AppendFormat(" and (TICKET.{0} like @searchstring)", fieldname);
 				alParams.Add(new SqlParameter("@searchstring", String.Format("%{0}%", searchString)));
 			}
 
 			// The state flags are ORed together inside one group, so any selected state qualifies.
 			// The earlier check guarantees at least one is present.
-			qry.Append("and (");
+			qry.Append(" and (");
 			int strCount = 0;
 			if (open)
 			{
@@ -2587,8 +2590,9 @@ GROUP	BY
 			string primaryResolution;
 			// The primary's resolution, or empty, is joined to the secondary's with a newline. For
 			// example, "Reboot" and "Reinstall" become "Reboot\nReinstall". The secondary's row is
-			// then deleted.
+			// then deleted. If the primary has no row, the secondary's row is moved to it instead.
 			DataTable table = ExecuteSql(sqlquery, sqlquery, alist);
+			bool primaryExists = table.Rows.Count > 0;
 			if (table.Rows.Count > 0)
 				primaryResolution = table.Rows[0]["ResolutionText"] as string;
 			else
@@ -2600,10 +2604,20 @@ GROUP	BY
 			if (table.Rows.Count > 0)
 				primaryResolution = primaryResolution + "\n" + (table.Rows[0]["ResolutionText"] as string);
 
-			sqlquery = "update SmarterTicket_TicketResolution set ResolutionText = @ResolutionText where TicketNumber = @TicketNumber";
-			alist = ResetParams();
-			alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
-			alist.Add(new SqlParameter("@ResolutionText", primaryResolution));
+			if (primaryExists)
+			{
+				sqlquery = "update SmarterTicket_TicketResolution set ResolutionText = @ResolutionText where TicketNumber = @TicketNumber";
+				alist = ResetParams();
+				alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
+				alist.Add(new SqlParameter("@ResolutionText", primaryResolution));
+			}
+			else
+			{
+				sqlquery = "update SmarterTicket_TicketResolution set TicketNumber = @TicketNumber where TicketNumber = @SecondaryTicketNumber";
+				alist = ResetParams();
+				alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
+				alist.Add(new SqlParameter("@SecondaryTicketNumber", secondaryTicketNumber));
+			}
 			ExecuteSql(sqlquery, sqlquery, alist);
 
 			alist = ResetParams();
@@ -2631,9 +2645,11 @@ GROUP	BY
 			ArrayList alist = ResetParams();
 			alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
 			string primaryResolution;
-			// Notes merge the same way as resolutions. The first note row of each ticket is joined
-			// with a newline onto the primary and the secondary's row is deleted.
+			// Notes merge the same way as resolutions. The note of each ticket is joined with a
+			// newline onto the primary and the secondary's row is deleted. If the primary has no
+			// note, the secondary's row is moved to it instead.
 			DataTable table = ExecuteSql(sqlquery, sqlquery, alist);
+			bool primaryExists = table.Rows.Count > 0;
 			if (table.Rows.Count > 0)
 				primaryResolution = table.Rows[0]["NoteText"] as string;
 			else
@@ -2645,10 +2661,20 @@ GROUP	BY
 			if (table.Rows.Count > 0)
 				primaryResolution = primaryResolution + "\n" + (table.Rows[0]["NoteText"] as string);
 
-			sqlquery = "update SmarterTicket_TicketNote set NoteText = @NoteText where TicketNumber = @TicketNumber";
-			alist = ResetParams();
-			alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
-			alist.Add(new SqlParameter("@NoteText", primaryResolution));
+			if (primaryExists)
+			{
+				sqlquery = "update SmarterTicket_TicketNote set NoteText = @NoteText where TicketNumber = @TicketNumber";
+				alist = ResetParams();
+				alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
+				alist.Add(new SqlParameter("@NoteText", primaryResolution));
+			}
+			else
+			{
+				sqlquery = "update SmarterTicket_TicketNote set TicketNumber = @TicketNumber where TicketNumber = @SecondaryTicketNumber";
+				alist = ResetParams();
+				alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
+				alist.Add(new SqlParameter("@SecondaryTicketNumber", secondaryTicketNumber));
+			}
 			ExecuteSql(sqlquery, sqlquery, alist);
 
 			alist = ResetParams();
