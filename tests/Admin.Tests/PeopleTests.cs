@@ -146,9 +146,14 @@ namespace Admin.Tests
 				s.Get("SystemAdmin/frmDeleteGroup.aspx?groupid=" + AdminSite.Id("select FrontLineGroupID from smarterticket_department where DepartmentID = @d", "@d", dept));
 				Assert.Contains("front line group", AdminSite.Text(s.Html));
 				Assert.DoesNotContain("SaveTextImageButton", s.Html);
+				// Its queued ticket moves to the group chosen on the page.
+				int front = AdminSite.Id("select FrontLineGroupID from smarterticket_department where DepartmentID = @d", "@d", dept);
+				Db.Execute("insert into smarterticket_ticket (TicketNumber, OpenDate, IsOpen, GroupID, ResponseTime_Sec, Subject, FromAddress, WaitingOnCustomer, IsPinned, PriorityLevel) values (@t, now(), 1, @g, 0, 'queued', 'queued@helpdesk.test', 0, 0, 50)", "@t", "Q" + run, "@g", group);
 				s.Get("SystemAdmin/frmDeleteGroup.aspx?groupid=" + group);
-				s.Click("SaveTextImageButton");
+				s.Click("SaveTextImageButton", new Dictionary<string, string> { { "lstGroups", front.ToString() } });
 				Assert.Equal(1L, Db.Count("select IsDeleted from smarterticket_agentgroup where GroupID = @g", "@g", group));
+				Assert.Equal((long)front, Db.Count("select GroupID from smarterticket_ticket where TicketNumber = @t", "@t", "Q" + run));
+				Db.Execute("delete from smarterticket_ticket where TicketNumber = @t", "@t", "Q" + run);
 			}
 			finally
 			{

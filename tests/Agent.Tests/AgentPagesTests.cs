@@ -173,6 +173,8 @@ namespace Agent.Tests
 						Assert.NotNull(mail);
 					else
 						Assert.Null(mail);
+					// A reply the server refused is not stored as sent.
+					Assert.Equal(password == "testsupport" ? 1L : 0L, Db.Count("select count(*) from smarterticket_reply where TicketNumber = @t and BodyHtml like @m", "@t", ticket, "@m", "%" + marker + "%"));
 				}
 			}
 			finally
@@ -228,6 +230,11 @@ namespace Agent.Tests
 		{
 			string a = site.CreateTicket(admin, Name("merge-a"));
 			string b = site.CreateTicket(admin, Name("merge-b"));
+			// Only the secondary has a note and a resolution: both move to the primary.
+			admin.Get("Agent/frmNotes.aspx?ticketnum=" + b);
+			admin.Click("SaveButton", Form("NotesBox", "merged note " + site.Run));
+			admin.Get("Agent/frmResolutions.aspx?ticketnum=" + b);
+			admin.Click("SaveButton", Form("ResolutionsBox", "merged resolution " + site.Run));
 			AgentSite.Find(admin, Name("merge"));
 			BulkAction(admin, "MultiTicketActionMergeTickets", a);
 			Assert.Contains("Please select at least two tickets to merge.", admin.Html);
@@ -242,6 +249,8 @@ namespace Agent.Tests
 			Assert.Contains("mode=mt&ticket=" + a, admin.Url);
 			Assert.Equal(0L, Db.Count("select count(*) from smarterticket_ticket where TicketNumber = @t", "@t", b));
 			Assert.Equal(2L, Db.Count("select count(*) from smarterticket_reply where TicketNumber = @t", "@t", a));
+			Assert.Equal("merged note " + site.Run, Db.Scalar("select NoteText from smarterticket_ticketnote where TicketNumber = @t", "@t", a));
+			Assert.Equal("merged resolution " + site.Run, Db.Scalar("select ResolutionText from smarterticket_ticketresolution where TicketNumber = @t", "@t", a));
 		}
 
 		[Fact]
