@@ -281,7 +281,7 @@ var DeleteConfirmation = ""{0}"";
 
         private void TakeOwnershipButton_Click(object sender, EventArgs e)
         {
-            Ticket tkt = (Ticket)TicketBase.Get(TicketNumber);
+            Ticket tkt = TicketBase.Get(TicketNumber);
             Ticket.TransferTicket(TicketNumber, UserHelper.CurrentAgent.AgentID, tkt.GroupID, string.Format("Ownership taken by {0}", UserHelper.CurrentAgent.FormattedNameRealFirst), false);
             ReplyButton.Visible = true;
             TakeOwnershipButton.Visible = false;

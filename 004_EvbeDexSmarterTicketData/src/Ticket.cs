@@ -519,7 +519,7 @@ namespace EvbeDex.SmarterTicket.Data
 
 			// The ticket is loaded before anything is removed. Its TicketID, GroupID and AgentID
 			// are needed for the deletes and for the statistics tick at the end.
-			Ticket t = (Ticket)TicketBase.Get(ticketNumber);
+			Ticket t = TicketBase.Get(ticketNumber);
 			TicketRead.ClearForTicket(t.TicketID);
 
 			string query;
@@ -758,7 +758,7 @@ namespace EvbeDex.SmarterTicket.Data
 			// The ticket is read after the action logs are written but before the update below.
 			// Its OriginalAgentID and OriginalGroupID therefore still show the pre-assignment
 			// values.
-			Ticket t = (Ticket)TicketBase.Get(ticketNumber);
+			Ticket t = TicketBase.Get(ticketNumber);
 			// Reassignment always unpins a ticket. This save runs before the raw update so the two
 			// writes do not overwrite each other's columns.
 			if (t.IsPinned)
@@ -1014,7 +1014,7 @@ namespace EvbeDex.SmarterTicket.Data
 			}
 
 			// log the transfer (also must happen before it is assigned below)
-			Ticket t = (Ticket)TicketBase.Get(ticketNumber);
+			Ticket t = TicketBase.Get(ticketNumber);
 			// Despite their names, these two hold the ticket's current group and agent names, the
 			// source side of the transfer. They stay "unknown" if that group or agent cannot be
 			// loaded.
@@ -1151,7 +1151,7 @@ namespace EvbeDex.SmarterTicket.Data
 			// Setting a ticket to waiting ends its running action log the same way a close does.
 			ActionLog.DoCloseOrSetWait(ticketNumber, fromReply);
 
-			Ticket t = (Ticket)TicketBase.Get(ticketNumber);
+			Ticket t = TicketBase.Get(ticketNumber);
 			MicroStats.Tick_MarkedWaiting(t.GroupID, t.AgentID, t.TicketID);
 		}
 
@@ -1173,7 +1173,7 @@ namespace EvbeDex.SmarterTicket.Data
 		{
 			// The ticket is read before the update, so t still reflects its state before this
 			// close.
-			Ticket t = (Ticket)TicketBase.Get(ticketNumber);
+			Ticket t = TicketBase.Get(ticketNumber);
 
 			string query = DataLayerGenerator_Settings.IsSQLorMSDE ? "update [dbo].[SmarterTicket_Ticket] set IsOpen = 0 where TicketNumber = @ticketnumber" : "update SmarterTicket_Ticket set IsOpen = 0 where TicketNumber = @ticketnumber";
 			SqlParameter[] p = new SqlParameter[] { new SqlParameter("@ticketnumber", ticketNumber) };
@@ -2472,7 +2472,7 @@ GROUP	BY
 					throw new Exception("Cannot merge the ticket to itself.");
 			}
 
-			Ticket primaryTicket = (Ticket)TicketBase.Get(primaryTicketNumber);
+			Ticket primaryTicket = TicketBase.Get(primaryTicketNumber);
 			Ticket secondaryTicket;
 
 			// start changing the primary ticket.  Note that we trash any dirty items in the primary ticket object during this operation
@@ -2488,7 +2488,7 @@ GROUP	BY
 				// and the loop moves on. The failures are returned, not thrown.
 				try
 				{
-					secondaryTicket = (Ticket)TicketBase.Get(s);
+					secondaryTicket = TicketBase.Get(s);
 
 					// concat resolutions
 					Change_TicketResolution(primaryTicket.TicketNumber, secondaryTicket.TicketNumber);
