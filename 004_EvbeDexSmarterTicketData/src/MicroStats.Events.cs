@@ -401,27 +401,27 @@ WHERE     (AgentID = @agentid and GroupID = @groupid and (eventcode=0 or eventco
         /// </summary>
         public static void Tick_NewTicketIn(int groupID, int ticketID)
         {
-            TickHelper(16, groupID, 0, ticketID);
+            TickHelper((short)MicroStatsCode.NewTicketIn, groupID, 0, ticketID);
         }
 
         public static void Tick_ExistingTicketIn(int groupID, int ticketID)
         {
-            TickHelper(17, groupID, 0, ticketID);
+            TickHelper((short)MicroStatsCode.ExistingTicketIn, groupID, 0, ticketID);
         }
 
         public static void Tick_AssignmentNew(int groupID, int agentID, int ticketID)
         {
-            TickHelper(0, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.AssignmentNew, groupID, agentID, ticketID);
         }
 
         public static void Tick_AssignmentExisting(int groupID, int agentID, int ticketID)
         {
-            TickHelper(1, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.AssignmentExisting, groupID, agentID, ticketID);
         }
 
         public static void Tick_EmailReceived(int groupID, int ticketID)
         {
-            TickHelper(2, groupID, 0, ticketID);
+            TickHelper((short)MicroStatsCode.EmailReceived, groupID, 0, ticketID);
         }
 
         /// <summary>
@@ -432,87 +432,87 @@ WHERE     (AgentID = @agentid and GroupID = @groupid and (eventcode=0 or eventco
         {
             // Only Catch Up email events... assignments will be handled by the "Tick_AssignmentExisting"
             if (agentID != 0)
-                Tick_CatchUp(2, groupID, agentID, ticketID);
+                Tick_CatchUp((short)MicroStatsCode.EmailReceived, groupID, agentID, ticketID);
         }
 
         public static void Tick_MarkedWaiting(int groupID, int agentID, int ticketID)
         {
-            TickHelper(3, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.MarkedWaiting, groupID, agentID, ticketID);
         }
 
         public static void Tick_AutoCloses(int groupID, int agentID, int ticketID)
         {
-            TickHelper(15, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.AutoCloses, groupID, agentID, ticketID);
         }
 
         public static void Tick_ReOpens(int groupID, int agentID, int ticketID)
         {
-            TickHelper(4, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.ReOpens, groupID, agentID, ticketID);
         }
 
         public static void Tick_TransferReceived(int groupID, int agentID, int ticketID)
         {
-            TickHelper(5, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.TransferReceived, groupID, agentID, ticketID);
         }
 
         public static void Tick_TransferSentToAnAgent(int groupID, int agentID, int ticketID)
         {
-            TickHelper(19, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.TransferSentToAnAgent, groupID, agentID, ticketID);
         }
 
         public static void Tick_TransferSentToAGroup(int groupID, int agentID, int ticketID)
         {
-            TickHelper(6, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.TransferSentToAGroup, groupID, agentID, ticketID);
         }
 
         public static void Tick_HandoffSent(int groupID, int agentID, int ticketID)
         {
-            TickHelper(7, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.HandoffSent, groupID, agentID, ticketID);
         }
 
         public static void Tick_HandoffReceived(int groupID, int ticketID)
         {
-            TickHelper(18, groupID, 0, ticketID);
+            TickHelper((short)MicroStatsCode.HandoffReceived, groupID, 0, ticketID);
         }
 
         public static void Tick_Closes(int groupID, int agentID, int ticketID)
         {
-            TickHelper(8, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.Closes, groupID, agentID, ticketID);
         }
 
         public static void Tick_Deletes(int groupID, int agentID, int ticketID)
         {
-            TickHelper(9, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.Deletes, groupID, agentID, ticketID);
         }
 
         public static void Tick_Merges(int groupID, int agentID, int ticketID)
         {
-            TickHelper(20, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.Merges, groupID, agentID, ticketID);
         }
 
         public static void Tick_ReCloses(int groupID, int agentID, int ticketID)
         {
-            TickHelper(10, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.ReCloses, groupID, agentID, ticketID);
         }
 
         public static void Tick_OutgoingMessages(int groupID, int agentID, int ticketID)
         {
-            TickHelper(11, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.OutgoingMessages, groupID, agentID, ticketID);
         }
 
         public static void Tick_TicketViews(int groupID, int agentID, int ticketID)
         {
-            TickHelper(12, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.TicketViews, groupID, agentID, ticketID);
         }
 
         public static void Tick_NoteChanges(int groupID, int agentID, int ticketID)
         {
-            TickHelper(13, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.NoteChanges, groupID, agentID, ticketID);
         }
 
         public static void Tick_ResolutionChanges(int groupID, int agentID, int ticketID)
         {
-            TickHelper(14, groupID, agentID, ticketID);
+            TickHelper((short)MicroStatsCode.ResolutionChanges, groupID, agentID, ticketID);
         }
 
         /// <summary>
