@@ -2644,29 +2644,29 @@ GROUP	BY
 
 			ArrayList alist = ResetParams();
 			alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
-			string primaryResolution;
+			string primaryNote;
 			// Notes merge the same way as resolutions. The note of each ticket is joined with a
 			// newline onto the primary and the secondary's row is deleted. If the primary has no
 			// note, the secondary's row is moved to it instead.
 			DataTable table = ExecuteSql(sqlquery, sqlquery, alist);
 			bool primaryExists = table.Rows.Count > 0;
 			if (table.Rows.Count > 0)
-				primaryResolution = table.Rows[0]["NoteText"] as string;
+				primaryNote = table.Rows[0]["NoteText"] as string;
 			else
-				primaryResolution = String.Empty;
+				primaryNote = String.Empty;
 
 			alist = ResetParams();
 			alist.Add(new SqlParameter("@TicketNumber", secondaryTicketNumber));
 			table = ExecuteSql(sqlquery, sqlquery, alist);
 			if (table.Rows.Count > 0)
-				primaryResolution = primaryResolution + "\n" + (table.Rows[0]["NoteText"] as string);
+				primaryNote = primaryNote + "\n" + (table.Rows[0]["NoteText"] as string);
 
 			if (primaryExists)
 			{
 				sqlquery = "update SmarterTicket_TicketNote set NoteText = @NoteText where TicketNumber = @TicketNumber";
 				alist = ResetParams();
 				alist.Add(new SqlParameter("@TicketNumber", primaryTicketNumber));
-				alist.Add(new SqlParameter("@NoteText", primaryResolution));
+				alist.Add(new SqlParameter("@NoteText", primaryNote));
 			}
 			else
 			{
