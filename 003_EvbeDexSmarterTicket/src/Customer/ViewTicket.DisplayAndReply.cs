@@ -44,8 +44,8 @@ namespace EvbeDex.SmarterTicket.Customer {
 			Subject.Text = Encode(ticket.DecodedSubject);
 		}
 
-		private string GetContent(string ticketNumber, bool firstOnly, string highlight, out int truncatedContentLength) {
-			return frmViewTicket.GetContent(ticketNumber, firstOnly, highlight, out truncatedContentLength);
+		private string GetContent(string ticketNumber, bool firstOnly, string highlight, out int messageCount) {
+			return frmViewTicket.GetContent(ticketNumber, firstOnly, highlight, out messageCount);
 		}
 	}
 }

@@ -199,8 +199,8 @@ window.onload = function() { timerID = window.setInterval(SetFTBFocus, 50); }
 			
 			Ticket ticket = new Ticket();
 			ticket.Load(ticketNumber);
-			int truncatedContentLength;
-			this.lblContent.Text = GetContent(ticketNumber, true, "", out truncatedContentLength);
+			int messageCount;
+			this.lblContent.Text = GetContent(ticketNumber, true, "", out messageCount);
 		}
 
 		private static string Encode(string text) {

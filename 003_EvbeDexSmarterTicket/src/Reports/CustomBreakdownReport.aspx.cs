@@ -640,13 +640,13 @@ order	by AGT.userName, AGT.realName",
                 // the five characters of "Field" leaves the code; "Field14" gives 14. The code
                 // then picks the colour and border, and renaming afterwards to the display name
                 // means this parse only works once per series.
-                int rootName = Int32.Parse(serie.Name.Substring(5));
+                int eventCode = Int32.Parse(serie.Name.Substring(5));
               // Twelve colours repeat by event code modulo 12, so code 14 gets the same colour as
               // code 2 (Red). The border pattern below tells those two apart.
-              serie.FillStyle = new Nevron.GraphicsCore.NGradientFillStyle(Nevron.GraphicsCore.GradientStyle.FromCenter, Nevron.GraphicsCore.GradientVariant.Variant1, colors[rootName % colors.Length], System.Drawing.Color.White);
+              serie.FillStyle = new Nevron.GraphicsCore.NGradientFillStyle(Nevron.GraphicsCore.GradientStyle.FromCenter, Nevron.GraphicsCore.GradientVariant.Variant1, colors[eventCode % colors.Length], System.Drawing.Color.White);
                 // Codes 0 to 11 give 0 here and get a solid border; codes 12 to 23 give 1, so code
                 // 14 gets the second pattern.
-                switch ((rootName / colors.Length) % 2)
+                switch ((eventCode / colors.Length) % 2)
                 {
                     case 0: //full solid line
                         serie.BorderStyle.Pattern = Nevron.GraphicsCore.LinePattern.Solid;
@@ -659,7 +659,7 @@ order	by AGT.userName, AGT.realName",
 
               // Must come after the parse above, because the name is the only place the event code
               // is kept.
-              serie.Name = GetEventNamePlural(rootName);
+              serie.Name = GetEventNamePlural(eventCode);
             }
         }
 

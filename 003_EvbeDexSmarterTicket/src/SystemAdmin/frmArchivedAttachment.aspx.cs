@@ -30,7 +30,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 
 		private void Page_Load(object sender, System.EventArgs e)
 		{
-			string archivesPath = Request.QueryString["an"];
+			string archiveName = Request.QueryString["an"];
 			string zipName = Request.QueryString["zd"];
 			string ticketNumber = Request.QueryString["tn"];
 			string fileName = Request.QueryString["af"];
@@ -38,7 +38,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			string archivesRoot = EvbeDex.Web.WebPath.PhysicalArchivesPath;
 			// Layout: root + an + \tmp\ + zd + \ + session ID, so only files extracted for the
 			// current session are reachable.
-			string sessionFolder = archivesRoot + archivesPath + @"\tmp\" + zipName + @"\" + this.Session.SessionID;
+			string sessionFolder = archivesRoot + archiveName + @"\tmp\" + zipName + @"\" + this.Session.SessionID;
 			string attachmentSource = sessionFolder + @"\" + ticketNumber + @"\" + fileName;
 			// Both checks are needed. Query values containing ".." can resolve outside either
 			// folder, and any such path gets a 404 without a file being read.
