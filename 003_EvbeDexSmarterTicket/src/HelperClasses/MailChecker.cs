@@ -282,7 +282,6 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 					Ticket ticket = new Ticket();
 					ticket.TicketNumber = reply.TicketNumber;
 
-					string subject = ticket.TicketNumber;
 					ticket.Subject = reply.Subject;
 					ticket.IsOpen = true;
 					ticket.OpenDate = date;
@@ -470,7 +469,7 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 							// Swallow this. If the agent is gone, then don't worry about them anyway
 						}
 
-						Agent smth = null;
+						Agent assignedAgent = null;
 						GroupAgentRelation gar = null;
 						
 						// figure out if they are an agent in this group
@@ -491,11 +490,11 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 							// reassign if the agent is gone, or inactive in this group and the ticket is not pinned
 							if(oldAgent == null || !GroupAgentRelation.Get(ticket.AgentID, ticket.GroupID).IsActive && !ticket.IsPinned)
 							{
-								smth = AgentGroup.GetAvailableAgent(ticket.GroupID);
-								if(smth == null)
+								assignedAgent = AgentGroup.GetAvailableAgent(ticket.GroupID);
+								if(assignedAgent == null)
 									agentID = 0;
 								else
-									agentID = smth.AgentID;
+									agentID = assignedAgent.AgentID;
 							}
 							else
 							{
@@ -513,9 +512,9 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
 							ticket.GroupID = groupId;
 
-							Agent smth2 = AgentGroup.GetAvailableAgent(groupId);
-							if(smth2 != null)
-								agentID = smth2.AgentID;
+							Agent availableAgent = AgentGroup.GetAvailableAgent(groupId);
+							if(availableAgent != null)
+								agentID = availableAgent.AgentID;
 							else
 								agentID = 0;
 
@@ -527,14 +526,14 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 
 						// if an agent's forwarding mail is enabled, then forward the mail
 						// with the changes above, we cannot do this right in the beginning like we do w/ new tickets
-						if(oldAgent != null && smth == null && agentID == oldAgent.AgentID)
-							smth = oldAgent;
-						else if(smth == null && agentID > 0)
-							smth = Agent.Get(agentID);
+						if(oldAgent != null && assignedAgent == null && agentID == oldAgent.AgentID)
+							assignedAgent = oldAgent;
+						else if(assignedAgent == null && agentID > 0)
+							assignedAgent = Agent.Get(agentID);
 						
-						if(smth != null && smth.ForwardingEnabled)
+						if(assignedAgent != null && assignedAgent.ForwardingEnabled)
 						{
-							Log(data.sb, "Starting a forward for a preexisting ticket to " + smth.ForwardingAddress);
+							Log(data.sb, "Starting a forward for a preexisting ticket to " + assignedAgent.ForwardingAddress);
 							string forwardBody = "This is a ticket reply from ";
 							string forwardSubject = reply.Subject;
 
@@ -557,10 +556,10 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 								forwardBody = reply.BodyText;
 								format = MailFormat.Text;
 							}
-							MailHelper.SendDepartmentMail(data.dept, smth.ForwardingAddress, string.Empty, string.Empty, forwardSubject, forwardBody, format);
-							TicketLog.AddEntry(reply.TicketNumber, "forward sent", "Send forward to " + HttpUtility.HtmlEncode(smth.ForwardingAddress));
-							Log(data.sb, "Finished forwarding for a preexisting ticket to " + smth.ForwardingAddress);
-						}//if(smth != null && smth.ForwardingEnabled)
+							MailHelper.SendDepartmentMail(data.dept, assignedAgent.ForwardingAddress, string.Empty, string.Empty, forwardSubject, forwardBody, format);
+							TicketLog.AddEntry(reply.TicketNumber, "forward sent", "Send forward to " + HttpUtility.HtmlEncode(assignedAgent.ForwardingAddress));
+							Log(data.sb, "Finished forwarding for a preexisting ticket to " + assignedAgent.ForwardingAddress);
+						}//if(assignedAgent != null && assignedAgent.ForwardingEnabled)
 
 						if(agentID != ticket.AgentID)
 						{
@@ -569,8 +568,8 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 						Ticket.OpenTicketNow(ticket.TicketNumber);
 
 						// if we are forwarded to an agent, edit the reply info so that the agent email is saved as our sender
-						if(smth != null)
-							newTicketAgentId = smth.AgentID;
+						if(assignedAgent != null)
+							newTicketAgentId = assignedAgent.AgentID;
 					}
 				}
 
