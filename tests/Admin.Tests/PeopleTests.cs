@@ -143,11 +143,11 @@ namespace Admin.Tests
 				}
 
 				// The front-line group stays; another group goes.
-				s.Get("SystemAdmin/frmDeleteGroup.aspx?groupid=" + AdminSite.Id("select FrontLineGroupID from smarterticket_department where DepartmentID = @d", "@d", dept));
+				int front = AdminSite.Id("select FrontLineGroupID from smarterticket_department where DepartmentID = @d", "@d", dept);
+				s.Get("SystemAdmin/frmDeleteGroup.aspx?groupid=" + front);
 				Assert.Contains("front line group", AdminSite.Text(s.Html));
 				Assert.DoesNotContain("SaveTextImageButton", s.Html);
 				// Its queued ticket moves to the group chosen on the page.
-				int front = AdminSite.Id("select FrontLineGroupID from smarterticket_department where DepartmentID = @d", "@d", dept);
 				Db.Execute("insert into smarterticket_ticket (TicketNumber, OpenDate, IsOpen, GroupID, ResponseTime_Sec, Subject, FromAddress, WaitingOnCustomer, IsPinned, PriorityLevel) values (@t, now(), 1, @g, 0, 'queued', 'queued@helpdesk.test', 0, 0, 50)", "@t", "Q" + run, "@g", group);
 				s.Get("SystemAdmin/frmDeleteGroup.aspx?groupid=" + group);
 				s.Click("SaveTextImageButton", new Dictionary<string, string> { { "lstGroups", front.ToString() } });
