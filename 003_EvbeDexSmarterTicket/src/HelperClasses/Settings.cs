@@ -51,6 +51,8 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		public bool UseNiceBox { get; set; } = true;
 		/// <summary>The activation service (UrlHelper.ActivationUrl); "{0}" is replaced by a server number.</summary>
 		public string ActivationUrl { get; set; } = "";
+		/// <summary>Base64 of the secret that Crypto's keys are drawn from; made on first use.</summary>
+		public string CookieKey { get; set; } = "";
 
 		// ---- GlobalSettings table ----
 		public string DB_Alert_SMTPServer { get; set; } = "";

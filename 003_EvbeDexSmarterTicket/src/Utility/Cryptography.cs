@@ -7,7 +7,7 @@ namespace EvbeDex.SmarterTicket.Utility
 {
 	/// <summary>
 	/// Symmetric encryption of short texts (Rijndael, 256-bit key) into Base64 and back. The key
-	/// and IV are drawn from a Random, so the same seed gives the same key.
+	/// and IV are the first 32 and the next 16 of the bytes given to SetKey.
 	/// </summary>
 	public class Cryptography
 	{
@@ -19,10 +19,10 @@ namespace EvbeDex.SmarterTicket.Utility
 		{
 		}
 
-		public void SetKey(ref Random rand)
+		public void SetKey(byte[] secret)
 		{
-			rand.NextBytes(key);
-			rand.NextBytes(iv);
+			Array.Copy(secret, 0, key, 0, key.Length);
+			Array.Copy(secret, key.Length, iv, 0, iv.Length);
 		}
 
 		public string EncodeToBase64(string value)
