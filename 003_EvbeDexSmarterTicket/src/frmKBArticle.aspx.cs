@@ -116,6 +116,7 @@ namespace EvbeDex.SmarterTicket
 			PrivateCategoryCheckBox.Checked = kbarticle.Private;
 			txtSubject.Text = kbarticle.Subject;
 			txtKeywords.Text = kbarticle.OtherKeywords;	
+			txtDisplayOrder.Text = kbarticle.DisplayOrder.ToString();
 			lblViews.Text = kbarticle.Views.ToString();
 			if (FreeTextBoxControls.Support.BrowserInfo.GetBrowserInfo(System.Web.HttpContext.Current).IsRichCapable)
             	txtResponseBody.Text = kbarticle.Body;
@@ -195,6 +196,7 @@ namespace EvbeDex.SmarterTicket
 			kbarticle.Private = PrivateCategoryCheckBox.Checked;
 			kbarticle.Subject = txtSubject.Text;
 			kbarticle.OtherKeywords = txtKeywords.Text;
+			kbarticle.DisplayOrder = Int32.Parse(txtDisplayOrder.Text);
 			kbarticle.Save();
 			
 			Response.Redirect("frmKBArticles.aspx?categoryid=" + Request.QueryString["categoryid"]);

@@ -60,7 +60,7 @@ var DeleteConfirmation = ""{0}"";
 			string articleid = Request.QueryString["articleid"];
 			string action = Request.QueryString["action"];
 			// Delete an article
-			if (articleid != null && articleid.Length > 0 && action != null && action.Length > 0 && action.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "delete") 
+			if (articleid != null && articleid.Length > 0 && action != null && action.Length > 0 && action.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "delete" && Request.QueryString["key"] == DeleteKey) 
 			{
 				try
 				{
@@ -164,7 +164,7 @@ var DeleteConfirmation = ""{0}"";
 				row["views"] = atl.Views;
 				row["displayorder"] = atl.DisplayOrder;
 				row["deletelink"] = string.Format("<a href=\"#\" onclick=\"ConfirmDeleteText='{0}'; ConfirmDeleteUrl='{1}'; ConfirmDelete(); return false;\">" + GlobalString("@deleteLower") + "</a>",
-					string.Format(PageString("Article") + ": {0}", atl.Subject.Replace(@"\","\\\\").Replace("&","&amp;").Replace("'","\\'").Replace("\r\n","\\r\\n").Replace("\"","&quot;")), string.Format("frmKBArticles.aspx?articleid={0}&action=delete&categoryid={1}", atl.ArticleID, Request.QueryString["categoryid"]));
+					string.Format(PageString("Article") + ": {0}", atl.Subject.Replace(@"\","\\\\").Replace("&","&amp;").Replace("'","\\'").Replace("\r\n","\\r\\n").Replace("\"","&quot;")), string.Format("frmKBArticles.aspx?articleid={0}&action=delete&categoryid={1}&key={2}", atl.ArticleID, Request.QueryString["categoryid"], DeleteKey));
 				row["editurl"] = "frmKBArticle.aspx?edit=" + atl.ArticleID.ToString() + "&categoryid=" + Request.QueryString["categoryid"];
 				
 				BDataList.Rows.Add(row);

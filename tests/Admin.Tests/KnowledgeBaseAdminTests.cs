@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Text.RegularExpressions;
 using EvbeDex.Tests.Shared;
 using Xunit;
 
@@ -62,16 +64,21 @@ namespace Admin.Tests
 			int publicId = AdminSite.Id("select ArticleID from smarterticket_kbarticle where Subject = @s", "@s", "admin-public-" + run);
 			s.Get("Agent/frmKBArticle.aspx?edit=" + publicId + "&categoryid=" + cat);
 			Assert.Equal("printer", s.Fields["txtKeywords"]);
-			s.Click("SaveButton", new Dictionary<string, string> { { "txtSubject", "admin-public-edited-" + run } });
+			s.Click("SaveButton", new Dictionary<string, string> { { "txtSubject", "admin-public-edited-" + run }, { "txtDisplayOrder", "7" } });
 			Assert.Contains("admin-public-edited-" + run, s.Html);
+			s.Get("Agent/frmKBArticle.aspx?edit=" + publicId + "&categoryid=" + cat);
+			Assert.Equal("7", s.Fields["txtDisplayOrder"]);
 
 			string portal = new WebSession().Get("Customer/KBCategory.aspx?categoryid=" + cat);
 			Assert.Contains("admin-public-edited-" + run, portal);
 			Assert.DoesNotContain("admin-private-" + run, portal);
 
+			// Only the page's own delete link, which carries the session's key, deletes.
 			s.Get("Agent/frmKBArticles.aspx?articleid=" + privateId + "&action=delete&categoryid=" + cat);
-			Assert.Equal(0L, Db.Count("select count(*) from smarterticket_kbarticle where ArticleID = @a", "@a", privateId));
-			s.Get("Agent/frmKBArticles.aspx?articleid=" + publicId + "&action=delete&categoryid=" + cat);
+			Assert.Equal(1L, Db.Count("select count(*) from smarterticket_kbarticle where ArticleID = @a", "@a", privateId));
+			foreach (int id in new[] { privateId, publicId })
+				s.Get("Agent/" + WebUtility.HtmlDecode(Regex.Match(s.Html, @"frmKBArticles\.aspx\?articleid=" + id + "&action=delete[^']*").Value));
+			Assert.Equal(0L, Db.Count("select count(*) from smarterticket_kbarticle where ArticleID in (@a, @b)", "@a", privateId, "@b", publicId));
 			Db.Execute("delete from smarterticket_kbcategory where CategoryID = @c", "@c", cat);
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -120,7 +121,10 @@ namespace Admin.Tests
 				Assert.DoesNotContain("FIRST-" + run, last);
 				// Only the .txt files of Config are shown.
 				Assert.DoesNotContain("<configuration", s.Get("SystemAdmin/frmManageLogsRead.aspx?filename=../web.config"));
+				// Only the page's own delete link, which carries the session's key, deletes.
 				s.Get("SystemAdmin/frmManageLogs.aspx?delfile=" + name);
+				Assert.True(File.Exists(path));
+				s.Get("SystemAdmin/" + WebUtility.HtmlDecode(Regex.Match(s.Html, @"frmManageLogs\.aspx\?key=\w+&amp;delfile=" + Regex.Escape(name)).Value));
 				Assert.False(File.Exists(path));
 				Assert.DoesNotContain("frmManageLogsRead.aspx?filename=" + name, s.Html);
 			}

@@ -541,6 +541,20 @@ namespace EvbeDex.SmarterTicket.HelperClasses
 		#endregion
 		#region Page Helper Methods
 		/// <summary>
+		/// A random value kept in the session. Delete links carry it and the page deletes only
+		/// when it comes back, so a link made elsewhere deletes nothing.
+		/// </summary>
+		protected string DeleteKey
+		{
+			get
+			{
+				if (Session["DeleteKey"] == null)
+					Session["DeleteKey"] = Guid.NewGuid().ToString("N");
+				return (string)Session["DeleteKey"];
+			}
+		}
+
+		/// <summary>
 		/// Refreshes page
 		/// </summary>
 		protected void RefreshPage()

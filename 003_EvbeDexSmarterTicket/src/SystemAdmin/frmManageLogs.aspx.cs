@@ -36,9 +36,10 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 			((HyperLinkColumn)dgMain.Columns[3]).Text = PageString("ViewFile");
 			((HyperLinkColumn)dgMain.Columns[4]).Text = PageString("ViewLast");
 			((HyperLinkColumn)dgMain.Columns[5]).Text = PageString("Delete");
+			((HyperLinkColumn)dgMain.Columns[5]).DataNavigateUrlFormatString = "frmManageLogs.aspx?key=" + DeleteKey + "&delfile={0}";
 
 			string sDelete = Request.QueryString["delfile"];
-			if (sDelete != null && sDelete.Length > 0) 
+			if (sDelete != null && sDelete.Length > 0 && Request.QueryString["key"] == DeleteKey) 
 			{	
 				DirectoryInfo oInfo = new DirectoryInfo(Path.Combine(WebPath.PhysicalAppPath,"Config"));
 				FileInfo[] oFiles = oInfo.GetFiles("*.txt");
