@@ -46,6 +46,9 @@ namespace EvbeDex.SmarterTicket
 				}
 
 				long ReplyID = Convert.ToInt64(replyid);
+				// Someone who is not an agent sees only a reply that a ticket page has shown him
+				if (UserHelper.CurrentAgent == null && (Session["Reply" + ReplyID] == null || Session["Reply" + ReplyID].ToString() != "1"))
+					Response.Redirect(WebPath.VirtualAppPath + "Default.aspx");
 
 				if (type.ToLower(System.Globalization.CultureInfo.InvariantCulture) == "fullmime" && replyid != null) 
 					ContentSpace.Text = "<pre>" + HttpUtility.HtmlEncode(ReplyBase.Get(ReplyID).FullMimeDecoded) + "</pre>";

@@ -70,7 +70,7 @@ namespace EvbeDex.SmarterTicket
 		{
 			if(!IsPostBack)
 			{
-				SessionAccess.SetValue(SessionAccess.Key.MergingTickets_UrlReferrer, Request.UrlReferrer.AbsoluteUri);
+				SessionAccess.SetValue(SessionAccess.Key.MergingTickets_UrlReferrer, Request.UrlReferrer == null ? null : Request.UrlReferrer.AbsoluteUri);
 
 				string[] ticketNumbers = SessionAccess.GetValue(SessionAccess.Key.TicketsToMerge, new string[0]) as string[];
 				ShowMergingTickets(ticketNumbers, true);
@@ -121,7 +121,7 @@ namespace EvbeDex.SmarterTicket
 				dr["TicketNumber"] = ticket.TicketNumber;
 				dr["OpenDate"] = ticket.OpenDate;
 				dr["FromAddress"] = HttpUtility.HtmlEncode(ticket.FromAddress);
-				dr["Subject"] = ticket.Subject + (ticket.IsPinned ? string.Format("&nbsp;<img src=\"{0}/Images/Misc/PinOn.gif\"/>", SmarterTicket.Global.SelectedSkinVPath) : string.Empty);
+				dr["Subject"] = HttpUtility.HtmlEncode(ticket.Subject) + (ticket.IsPinned ? string.Format("&nbsp;<img src=\"{0}/Images/Misc/PinOn.gif\"/>", SmarterTicket.Global.SelectedSkinVPath) : string.Empty);
 				dr["Status_Priority"] = string.Format("<img src=\"{0}/Images/Misc/Dot{1}On.gif\"/>/<img src=\"{0}/Images/Misc/Priority_{2}.gif\"/>", SmarterTicket.Global.SelectedSkinVPath, ticketStatus.ToString(), ticket.Priority.ToString());
 				dr["Unread"] = ticket.IsUnreadForThisAgent(ticket.AgentID) ? string.Format("<img src=\"{0}/Images/Misc/Unread.gif\"/>", SmarterTicket.Global.SelectedSkinVPath) : "&nbsp";
 				dr["CurrentDepartment"] = p.DepartmentName;

@@ -111,6 +111,8 @@ namespace Agent.Tests
 			Assert.Contains("first message of view-a", admin.Html);
 			admin.Get("Agent/frmDynamicText.aspx?type=text&replyid=" + first);
 			Assert.Contains("first message of view-a", admin.Html);
+			// Not to someone who is not signed in and was shown no ticket page.
+			Assert.DoesNotContain("first message of view-a", new WebSession().Get("Agent/frmDynamicText.aspx?type=text&replyid=" + first));
 			// The reply is not shown under another ticket's number.
 			admin.Get("Agent/frmReadMail_Body.aspx?ticketnum=" + b + "&replyid=" + first + "&type=plain");
 			Assert.DoesNotContain("first message of view-a", admin.Html);
@@ -228,7 +230,7 @@ namespace Agent.Tests
 		[Fact]
 		public void Merge_MovesTheMessagesIntoThePrimaryTicket()
 		{
-			string a = site.CreateTicket(admin, Name("merge-a"));
+			string a = site.CreateTicket(admin, Name("merge-a") + " <i>x</i>");
 			string b = site.CreateTicket(admin, Name("merge-b"));
 			// Only the secondary has a note and a resolution: both move to the primary.
 			admin.Get("Agent/frmNotes.aspx?ticketnum=" + b);
@@ -241,6 +243,11 @@ namespace Agent.Tests
 
 			BulkAction(admin, "MultiTicketActionMergeTickets", a, b);
 			Assert.Contains("frmMergeTickets.aspx", admin.Url);
+			Assert.Contains(Name("merge-a") + " &lt;i&gt;x&lt;/i&gt;", admin.Html);
+			// Opened without a referrer (GetBytes sends none), the page is still shown.
+			string type;
+			admin.GetBytes("Agent/frmMergeTickets.aspx", out type);
+			Assert.Equal(200, admin.Status);
 			admin.Click("btnMerge");
 			Assert.Contains("Please choose the ticket that the other tickets are merged into.", admin.Html);
 			string radio = Regex.Match(admin.Html, @"<tr\b(?:(?!</tr>).)*>" + a + "<", RegexOptions.Singleline).Value;
@@ -388,6 +395,9 @@ namespace Agent.Tests
 		public void MySettings_SavedForTheAgentOnly()
 		{
 			WebSession agent = site.AgentSession();
+			// The customer portal's settings are an admin's: the agent is sent away.
+			agent.Get("SystemAdmin/frmCustomerSettings.aspx");
+			Assert.DoesNotContain("frmCustomerSettings.aspx", agent.Url);
 			agent.Get("SystemAdmin/frmAddEditAgent.aspx?agentid=1");
 			Assert.Equal(site.AgentName, agent.Fields[agent.NameOf("txtName")]);
 			agent.Click("SaveTextImageButton", Form(agent.NameOf("txtRealName"), "Renamed " + site.Run, agent.NameOf("txtRowsPerPage"), "1"));

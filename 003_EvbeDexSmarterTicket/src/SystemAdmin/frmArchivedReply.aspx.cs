@@ -121,7 +121,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 
 			ShowAttachmentInfo(replyIndex);
 
-			lblContent.Text = HttpUtility.HtmlDecode(GetReplyValue(replyIndex, "Reply/Body/@Html"));
+			lblContent.Text = EvbeDex.SmarterTicket.HelperClasses.HtmlFilter.filter(HttpUtility.HtmlDecode(GetReplyValue(replyIndex, "Reply/Body/@Html")), 15);
 			lblContent.Text = lblContent.Text.Length > 0 ? lblContent.Text : HtmlConverter.PlainTextToHtml(GetReplyValue(replyIndex, "Reply/Body/@Text"));
 
 			ViewState[CURRENT_REPLY_INDEX] = replyIndex;

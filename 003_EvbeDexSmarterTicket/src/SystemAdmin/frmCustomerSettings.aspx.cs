@@ -29,6 +29,7 @@ namespace EvbeDex.SmarterTicket.SystemAdmin
 	
 		public frmCustomerSettings()
 		{
+			AdminOnly = true;
 			SkinPart = "Standard";
 		}
 		
