@@ -15,6 +15,7 @@ namespace SetupSqlExpress
         public long downloadsize = 0;
         public Exception lastException;
         public bool done = false;
+        private volatile bool cancelled = false;
         public string downloadurl = "https://www.vendor.example/downloads/installerfiles/sqlexpress/sqlexpr.exe";
 
         protected override void Dispose(bool disposing)
@@ -134,6 +135,7 @@ namespace SetupSqlExpress
         public void StartDownloading()
         {
             done = false;
+            cancelled = false;
             lastException = null;
             this.progressBar1.Value = 0;
             this.groupBox1.Visible = true;
@@ -178,6 +180,8 @@ namespace SetupSqlExpress
 
                 while (true)
                 {
+                    if (this.cancelled)
+                        throw new OperationCanceledException();
                     byte[] reader = new byte[10240];
                     int count = instream.Read(reader, 0, reader.Length);
                     if (count == 0)
@@ -248,6 +252,8 @@ namespace SetupSqlExpress
 
         private void CancelBtn_Click(object sender, EventArgs e)
         {
+            this.timer1.Enabled = false;
+            this.cancelled = true;
             holder.saPasswordForm.Show();
             this.Visible = false;
         }

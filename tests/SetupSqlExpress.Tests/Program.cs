@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using SetupSqlExpress;
 
 namespace SetupSqlExpress.Tests
@@ -33,6 +35,26 @@ namespace SetupSqlExpress.Tests
 						}
 					}
 					return 0;
+				case "cancel":
+					// Cancel pressed as soon as the download starts. After 5 s: did the installer run, is the file there?
+					// (Read on another thread: the install form waits in a message box.)
+					{
+						FormHolder holder = new FormHolder();
+						holder.downloadForm.downloadurl = args[1];
+						holder.downloadForm.Show();
+						holder.downloadForm.StartDownloading();
+						((Button)holder.downloadForm.CancelButton).PerformClick();
+						new Thread(delegate () {
+							Thread.Sleep(5000);
+							Console.WriteLine("{0} {1}", File.Exists(Path.Combine(Application.StartupPath, "installer-args.txt")), File.Exists(Path.Combine(Application.StartupPath, "SQLExpr.exe")));
+							Environment.Exit(0);
+						}).Start();
+						while (true)
+						{
+							Application.DoEvents();
+							Thread.Sleep(20);
+						}
+					}
 				case "install":
 					using (InstallingForm form = new InstallingForm())
 						form.RunInstaller(args[1]);

@@ -56,6 +56,15 @@ namespace SetupSqlExpress.Tests
 		}
 
 		[Fact]
+		public void Download_Cancelled_StopsWithoutShowingTheInstaller()
+		{
+			byte[] installer = File.ReadAllBytes(Path.Combine(app.Dir, "SqlExpressInstaller.exe"));
+			using (LocalServer server = new LocalServer(installer))
+				Assert.Equal("False False", app.Run("cancel", server.Url));
+			Assert.Empty(Directory.GetFiles(app.Dir, "*.tmp"));
+		}
+
+		[Fact]
 		public void Installer_TheDownloadedFileIsStartedWithTheArgumentsTheWizardBuilds()
 		{
 			// where the download puts it
