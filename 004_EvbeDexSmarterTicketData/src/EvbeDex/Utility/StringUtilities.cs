@@ -217,13 +217,12 @@ namespace EvbeDex.Utility
 		/// <returns>decoded string.</returns>
 		public static string XmlDecode(string val)
 		{
-			// "&amp;" is decoded first, so "&amp;lt;" becomes "<" rather than "&lt;". Decoding is
-			// therefore not an exact inverse of XmlEncode for such input.
-			val = val.Replace("&amp;", "&");
+			// "&amp;" is decoded last, so "&amp;lt;" becomes "&lt;" and not "<", as XmlEncode made it.
 			val = val.Replace("&apos;", "'");
 			val = val.Replace("&lt;", "<");
 			val = val.Replace("&gt;", ">");
 			val = val.Replace("&quot;", "\"");
+			val = val.Replace("&amp;", "&");
 			return val;
 		}
 	}
